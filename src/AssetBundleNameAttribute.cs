@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class AssetBundleNameAttribute : PropertyAttribute
+{
+	public bool editable;
+	public AssetBundleNameAttribute() {}
+	public AssetBundleNameAttribute(bool editable)
+	{
+		this.editable = editable;
+	}
+}

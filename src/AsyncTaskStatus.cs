@@ -1,0 +1,5 @@
+public enum AsyncTaskStatus {
+
+	None, Ready, Executing, Cancelled, Error, Success
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine.Events;
+
+[System.Serializable]
+public class BaseRequestEvent : UnityEvent<BaseRequest>
+{
+	
+}

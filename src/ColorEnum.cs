@@ -1,0 +1,5 @@
+public enum ColorEnum {
+
+	Black, Blue, Cyan, Gray, Green, Grey, Magenta, Red, White, Yellow
+
+}

@@ -1,0 +1,5 @@
+public enum CompositeConditionType {
+
+	AllTrue, OneOrMoreTrue, OnlyOneTrue, AllFalse, OneOrMoreFalse, OnlyOneFalse, MoreTrueThanFalse, MoreFalseThanTrue, AsManyTrueAsFalse
+
+}

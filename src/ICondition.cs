@@ -1,0 +1,11 @@
+/**
+ * Defines a condition that can be evaluated to true or false.
+ */
+public interface ICondition {
+
+	/**
+	 * Returns whether a condition is satisfied.
+	 */
+	bool Test();
+
+}

@@ -1,0 +1,7 @@
+public enum LogLevel
+{
+	/// <summary>
+	/// Ordered by verbosity, so comparing against a threshold level filters messages.
+	/// </summary>
+	Off, Fatal, Error, Warn, Info, Debug, Trace, All
+}

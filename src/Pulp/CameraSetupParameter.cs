@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Pulp
+{
+	public class CameraSetupParameter : SetupParameter<Camera, CameraEvent>
+	{
+	}
+}

@@ -1,0 +1,44 @@
+using UnityEngine;
+
+namespace Pulp
+{
+    /// Componnent that allows to display the parent of a transform.
+    public class DisplayTransformParent : TransformPropertyDisplayer
+    {
+        /// Event raised when an new parent is displayed.
+        public TransformEvent onDisplay = new TransformEvent();
+        /// Event raised when the displayed item is null.
+        public UnityEngine.Events.UnityEvent onNullItem = new UnityEngine.Events.UnityEvent();
+
+        /// Sets the parent of the displayed transform.
+        public void Set(Transform value)
+        {
+            var cur = Item;
+            if (cur != null)
+            {
+                cur.parent = value;
+            }
+        }
+
+        /// Called when the displayed transform change.
+        /// Each time the value is changed, the `onDispplay` field is called with the value.
+        protected override void OnDisplayedItemChange(Transform item)
+        {
+            // The 'this' is present for 'surprising' behaviour of Unity,
+            // which can make this script to be null.
+            if (this == null)
+            {
+                return;
+            }
+
+            if (item == null)
+            {
+                onNullItem.Invoke();
+            }
+            else
+            {
+                onDisplay.Invoke(item ? item.parent : null);
+            }
+        }
+    }
+}

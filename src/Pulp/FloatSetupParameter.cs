@@ -1,0 +1,6 @@
+namespace Pulp
+{
+	public class FloatSetupParameter : SetupParameter<float, FloatEvent>
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Pulp
+{
+	public class GameObjectSetupParameter : SetupParameter<GameObject, GameObjectEvent>
+	{
+	}
+}

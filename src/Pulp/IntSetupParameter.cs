@@ -1,0 +1,6 @@
+namespace Pulp
+{
+	public class IntSetupParameter : SetupParameter<int, IntEvent>
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Pulp {
+	[System.Serializable]
+	public class JsonSerializedItem {
+		public string type;
+		public string value;
+	}
+}

@@ -1,0 +1,6 @@
+namespace Pulp
+{
+	public class LocalizedHonorificDisplayer : ItemDisplayer<LocalizedHonorific, LocalizedHonorificEvent>
+	{
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Pulp
+{
+	[Obsolete]
+	public abstract class LocalizedHonorificsDropDownListElementsProvider : ItemDisplayersProvider<LocalizedHonorific, LocalizedHonorificEvent, LocalizedHonorificsDropDownListElement>
+	{
+		
+	}
+}

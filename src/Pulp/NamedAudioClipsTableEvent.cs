@@ -1,0 +1,11 @@
+using System;
+using UnityEngine.Events;
+
+namespace Pulp
+{
+    /// <summary>
+    /// Serializable so that listeners can be set in the Inspector.
+    /// </summary>
+    [Serializable]
+    public class NamedAudioClipsTableEvent : UnityEvent<NamedAudioClipsTable> { }
+}

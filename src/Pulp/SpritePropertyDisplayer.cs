@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Pulp
+{
+    /// Base class for components that displays properties of a sprite.
+    public abstract class SpritePropertyDisplayer : PropertyDisplayer<Sprite, SpriteEvent, SpriteDisplayer>
+    {
+    }
+}

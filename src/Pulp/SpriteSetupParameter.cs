@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Pulp
+{
+	public class SpriteSetupParameter : SetupParameter<Sprite, SpriteEvent>
+	{
+	}
+}

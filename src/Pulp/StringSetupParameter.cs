@@ -1,0 +1,6 @@
+namespace Pulp
+{
+	public class StringSetupParameter : SetupParameter<string, StringEvent>
+	{
+	}
+}

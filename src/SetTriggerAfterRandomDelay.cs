@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class SetTriggerAfterRandomDelay : StateMachineBehaviour
+{
+    public string triggerName;
+    public float minDelay = 1;
+    public float maxDelay = 10;
+
+    /// <summary>
+    /// Remaining delay per animator, counted in animator time.
+    /// </summary>
+    private Dictionary<Animator, float> timers = new Dictionary<Animator, float>();
+
+    public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        // Each entry starts a fresh delay between minDelay and maxDelay.
+        timers.Add(animator, Random.Range(minDelay, maxDelay));
+    }
+
+    public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        timers.Remove(animator);
+    }
+
+    public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        float time;
+        if(timers.TryGetValue(animator, out time))
+        {
+            // Uses the animator's own step, so its speed and update mode stretch or shrink the
+            // delay.
+            time -= animator.GetDeltaTime();
+            if (time <= 0)
+            {
+                // Removed before setting the trigger so it fires only once per visit.
+                timers.Remove(animator);
+                animator.SetTrigger(triggerName);
+            }
+            else
+            {
+                timers[animator] = time;
+            }
+        }
+    }
+}

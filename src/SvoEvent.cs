@@ -1,0 +1,4 @@
+using UnityEngine;
+
+[System.Serializable]
+public class SvoEvent : UnityEngine.Events.UnityEvent<SparseVoxelOctree> { }
