@@ -9,7 +9,7 @@ public static class CollectionUtils{
 	/// </summary>
 	/// <returns>true if the provided collection is either null or has zero elements</returns>
 	/// <param name='collection'>the given collection</param>
-	public static bool IsNullOrEmpty<T> (ICollection<T> collection)
+	public static bool IsNullOrEmpty<T> (this ICollection<T> collection)
 	{
 		return (collection == null || collection.Count == 0);
 	}
@@ -162,7 +162,7 @@ i++;
 	/// <returns>Value equality of two instances</returns>
 	/// <param name="l1">First list</param>
 	/// <param name="l2">Second list</param>
-	public static bool ContentEquals <T> (IList<T> l1, IList<T> l2)
+	public static bool ContentEquals <T> (this IList<T> l1, IList<T> l2)
 	{
 		if (l1 == null)
 		{
@@ -195,7 +195,7 @@ i++;
 	/// <returns>Value equality of two instances</returns>
 	/// <param name="c1">First collection</param>
 	/// <param name="c2">Second collection</param>
-	public static bool ContentEquals <T> (ICollection<T> c1, ICollection<T> c2)
+	public static bool ContentEquals <T> (this ICollection<T> c1, ICollection<T> c2)
 	{
 		if (c1 == null)
 		{
@@ -220,7 +220,7 @@ i++;
 	/// <returns>Value equality of two instances</returns>
 	/// <param name="c1">First enumerable</param>
 	/// <param name="c2">Second enumerable</param>
-	public static bool ContentEquals <T> (IEnumerable<T> c1, IEnumerable<T> c2)
+	public static bool ContentEquals <T> (this IEnumerable<T> c1, IEnumerable<T> c2)
 	{
 		if (c1 == null)
 		{

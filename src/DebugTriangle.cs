@@ -27,4 +27,19 @@ public class DebugTriangle : MonoBehaviour
 		Gizmos.DrawLine(p1, p2);
 		Gizmos.DrawLine(p2, p0);
 	}
+
+	/// <summary>
+	/// False until all three corners are assigned.
+	/// </summary>
+	public bool TryGetTriangle(out Triangle3 triangle)
+	{
+		if(v0 == null || v1 == null || v2 == null)
+		{
+			triangle = new Triangle3();
+			return false;
+		}
+
+		triangle = new Triangle3(v0.position, v1.position, v2.position);
+		return true;
+	}
 }

@@ -86,6 +86,18 @@ public class DropDownList<ITEM, EVENT, ITEMS_PROVIDER, ELEMENT, ELEMENTS_PROVIDE
         SetListVisibility(false);
     }
 
+    /// <summary>
+    /// Rebuilds the elements, each of which reports its selection to OnSelectItem.
+    /// </summary>
+    public override void Refresh()
+    {
+        base.Refresh();
+        foreach (ELEMENT element in displayers)
+        {
+            element.OnSelectEvent.AddListener(OnSelectItem);
+        }
+    }
+
     public virtual void SetListVisibility(bool visible)
     {
         container.gameObject.SetActive(visible);

@@ -9,7 +9,7 @@ public class HashSetSerializer<T> : CollectionSerializer<T,HashSet<T>>
 	public HashSetSerializer(ISerializer<T> itemSerializer) : base(itemSerializer, Instantiation.NewHashSet<T>){}
 }
 
-public class DefaultHashSetSerializer<T> : ListSerializer<T> where T : ISerializable, new ()
+public class DefaultHashSetSerializer<T> : HashSetSerializer<T> where T : ISerializable, new ()
 {
 	public DefaultHashSetSerializer() : base(Serializer<T>.Default){}
 }

@@ -144,7 +144,7 @@ public static class JsonableUtils
 	}
 
 	// vector2
-	public static void FromJsonClass(this IJsonable parent, ref Vector2 v, JSONObject json)
+	public static void FromJsonClass(this IJsonReader parent, ref Vector2 v, JSONObject json)
 	{
 		// Only the named keys are read; extra keys are ignored and missing ones use the AsFloat
 		// fallback.
@@ -153,7 +153,7 @@ public static class JsonableUtils
 	}
 
 	// vector3
-	public static void FromJsonClass(this IJsonable parent, ref Vector3 v, JSONObject json)
+	public static void FromJsonClass(this IJsonReader parent, ref Vector3 v, JSONObject json)
 	{
 		v.x = json["x"].AsFloat;
 		v.y = json["y"].AsFloat;
@@ -161,7 +161,7 @@ public static class JsonableUtils
 	}
 
 	// vector4
-	public static void FromJsonClass(this IJsonable parent, ref Vector4 v, JSONObject json)
+	public static void FromJsonClass(this IJsonReader parent, ref Vector4 v, JSONObject json)
 	{
 		v.x = json["x"].AsFloat;
 		v.y = json["y"].AsFloat;
@@ -170,7 +170,7 @@ public static class JsonableUtils
 	}
 
 	// quaternion
-	public static void FromJsonClass(this IJsonable parent, ref Quaternion q, JSONObject json)
+	public static void FromJsonClass(this IJsonReader parent, ref Quaternion q, JSONObject json)
 	{
 		q.x = json["x"].AsFloat;
 		q.y = json["y"].AsFloat;

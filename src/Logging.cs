@@ -15,7 +15,7 @@ public static class Logging
 		logger.Log(message, LogLevel.Debug, refObject);
 	}
 	
-	public static void Log(this ILogger logger, string message, object refObject)
+	public static void Log(this ILogger logger, string message, object refObject = null)
 	{
 		logger.Log(message, LogLevel.Info, refObject);
 	}

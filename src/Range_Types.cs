@@ -3,6 +3,53 @@ using UnityEngine;
 using System;
 using System.IO;
 
+[Serializable]
+public class FloatRange : Range<float>, ISerializable {
+    public FloatRange(){}
+    public FloatRange(float v1, float v2) : base(v1,v2) {}
+
+    public override int Compare(float v1, float v2) {
+        return v1.CompareTo(v2);
+    }
+    public override float Distance(float v1, float v2) {
+        return Mathf.Abs(v2 - v1);
+    }
+
+    public void ReadFrom(BinaryReader input) {
+        min = input.ReadSingle();
+        max = input.ReadSingle();
+    }
+    public void WriteTo(BinaryWriter output) {
+        output.Write(min);
+        output.Write(max);
+    }
+}
+
+/// <summary>
+/// A stretch of an XZ parabola between two of its points (x, z), ordered by x; the length is the
+/// straight distance between the ends.
+/// </summary>
+[Serializable]
+public class ParabolRange : Range<Vector2>, ISerializable {
+    public ParabolRange(){}
+    public ParabolRange(Vector2 v1, Vector2 v2) : base(v1,v2) {}
+
+    public override int Compare(Vector2 v1, Vector2 v2) {
+        return v1.x.CompareTo(v2.x);
+    }
+    public override float Distance(Vector2 v1, Vector2 v2) {
+        return Vector2.Distance(v1,v2);
+    }
+
+    public void ReadFrom(BinaryReader input) {
+        min = input.ReadVector2();
+        max = input.ReadVector2();
+    }
+    public void WriteTo(BinaryWriter output) {
+        IOUtility.Write(output,min);
+        IOUtility.Write(output,max);
+    }
+}
 
 public class ParabolRange2 : Range2<Vector2,float,ParabolRange,FloatRange> {}
 

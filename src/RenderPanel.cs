@@ -142,6 +142,24 @@ public abstract class RenderPanel : MonoBehaviour
 		return true;
 	}
 	
+	/// <summary>
+	/// The render camera's ray through the scene point shown under the screen point.
+	/// </summary>
+	public bool ScreenPointToRay(Vector2 screenPoint, out Ray ray)
+	{
+		Vector2 normalized;
+		
+		if (renderCamera == null || !ScreenPointToNormalizedLocalPoint (screenPoint, out normalized))
+		{
+			ray = new Ray ();
+			return false;
+		}
+		
+		// The panel shows the camera's whole viewport, so its 0–1 point is a viewport point.
+		ray = renderCamera.ViewportPointToRay (normalized);
+		return true;
+	}
+	
 	public virtual bool ContainsScreenPoint(Vector2 screenPoint)
 	{
 		Vector2 normalized;

@@ -96,7 +96,7 @@ public class RenderPanelRaycaster : BaseRaycaster
 		LookForGraphicRaycaster ();
 	}
 
-	private void OnTransformParentChange ()
+	private void OnTransformParentChanged ()
 	{
 		LookForGraphicRaycaster ();
 	}

@@ -41,6 +41,10 @@ public static class UIUtils {
         return canvas;
     }
 
+    public static float GetWidth(this RectTransform rectTransform) {
+        return rectTransform.rect.width;
+    }
+
     public static Camera GetCanvasCamera(this RectTransform rectTransform) {
         return GetCanvasCamera(GetRootCanvas(rectTransform));
     }

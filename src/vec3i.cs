@@ -205,7 +205,7 @@ public struct vec3i : ISerializable
 		return v * (1f / f);
 	}
 
-	public static explicit operator Vector3(vec3i v)
+	public static implicit operator Vector3(vec3i v)
 	{
 		return new Vector3((float)v.x, (float)v.y, (float)v.z);
 	}

@@ -95,7 +95,7 @@ namespace Pulp
             var requested = new DataBaseItemRequest(type, key);
             if (!pendingItems.Remove(requested))
             {
-                Debug.LogWarningFormat("{0} Cannot remove pending item request : type='{1}', key='{2}'", GetType().Name, type.Name, JsonUtils.ToJson(key));
+                Debug.LogWarningFormat("{0} Cannot remove pending item request : type='{1}', key='{2}'", GetType().Name, type.Name, JsonUtils.ToJson(key, false));
                 return false;
             }
             return true;

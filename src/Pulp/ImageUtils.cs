@@ -489,7 +489,7 @@ namespace Pulp
         public static Color32[] GrayScaleToColorArray(byte[,] grayScale)
             => ToColorArray(grayScale, value => new Color32(value, value, value, byte.MaxValue));
 
-        public static Texture2D CreateTexture(byte[,] grayScale, TextureFormat format, bool mipmap, bool linear, bool keepReadable)
+        public static Texture2D CreateTexture(byte[,] grayScale, TextureFormat format, bool mipmap, bool linear, bool keepReadable = true)
         {
             int
             width = grayScale.GetLength(0),
@@ -506,10 +506,10 @@ namespace Pulp
         public static Texture2D CreateTexture<T>(
             T[,] image,
             Func<T, Color32> toColor,
-            TextureFormat format,
-            bool mipmap,
-            bool linear,
-            bool keepReadable)
+            TextureFormat format = TextureFormat.ARGB32,
+            bool mipmap = true,
+            bool linear = true,
+            bool keepReadable = true)
         {
             int
             width = image.GetLength(0),

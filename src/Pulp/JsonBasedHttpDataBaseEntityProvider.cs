@@ -151,7 +151,7 @@ namespace Pulp
                 this.keys = keys;
                 this.Method = method;
                 this.Url = url;
-                string keysJsonArray = JsonUtils.ToJsonArray(keys);
+                string keysJsonArray = JsonUtils.ToJsonArray(keys, false);
                 this.SetFormField(keysParameter, keysJsonArray);
             }
 

@@ -26,7 +26,7 @@ namespace Pulp
 				{
 					if(item != null && item.value == value)
 					{
-						SelectedItem = item;
+						OnSelectItem(item);
 						break;
 					}
 				}

@@ -176,7 +176,7 @@ namespace Pulp {
 						
 						// Resets the accumulator so rotations do not carry over into the next
 						// iteration.
-						r.Reset();
+						r.Reset(0f);
 					}
 					
 					ApplyAndClearNodeTranslations(shape, nodeTranslations);
@@ -289,7 +289,7 @@ namespace Pulp {
 		
 		private static WeightedFloat GetLinkRotation(IDictionary<RoundShape2D.Link, WeightedFloat> rotations, RoundShape2D.Link link) {
 			if (!rotations.TryGetValue(link, out var result)) {
-				rotations.Add(link, result = new WeightedFloat(initialValue: 0f, initialTotalWeight: 0f));
+				rotations.Add(link, result = new WeightedFloat(value: 0f, totalWeight: 0f));
 			}
 			
 			return result;

@@ -104,8 +104,8 @@ namespace Pulp
         //==============================================================================================================================
         protected virtual void OnEnable()
         {
-            // The overload without arguments removes the displayer callback and unsubscribes from
-            // the selector; it does not subscribe.
+            // The overload without arguments subscribes to the displayer's item changes and to the
+            // selector.
             StartListening();
 
             // Lets visuals match the state an item already had when it was enabled.

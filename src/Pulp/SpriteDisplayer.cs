@@ -2,13 +2,6 @@ using UnityEngine;
 
 using Pulp;
 
-/// <summary>
-/// Declared outside the namespace, next to SpritePropertyDisplayer, which uses it.
-/// </summary>
-[System.Serializable]
-public class SpriteEvent : UnityEngine.Events.UnityEvent<Sprite>
-{ }
-
 public abstract class SpritePropertyDisplayer : PropertyDisplayer<Sprite, SpriteEvent, SpriteDisplayer>
 { }
 

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using Pulp.Actions;
-
 namespace Pulp
 {
     /// <summary>

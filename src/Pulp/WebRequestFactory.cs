@@ -3,8 +3,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Networking;
 
-using Pulp.Actions;
-
 namespace Pulp
 {
     public static class WebRequestFactory

@@ -79,8 +79,9 @@ namespace Pulp.Laravel
 
         public void Login()
         {
-            // A stored token for the url root skips login and raises no events at all.
-            LaravelTokenModel token = LaravelTokenStorage.Get((string)url.Root);
+            string domain;
+            // A token stored for the url's domain skips login and raises no events at all.
+            LaravelTokenModel token = HttpUtils.TryGetDomain((string)url, out domain) ? LaravelTokenStorage.Get(domain) : null;
             if (token == null)
             {
                 onLoginBegin.Invoke();
@@ -122,8 +123,8 @@ namespace Pulp.Laravel
             else
             {
                 string domain;
-                // The token is stored under the domain of the full url, while Login looks it up by
-                // url.Root.
+                // The token is stored under the domain of the url, the key Login, Logout and
+                // LaravelPassportAddAuthHeaders use.
                 if (HttpUtils.TryGetDomain((string)url, out domain))
                 {
                     LaravelTokenStorage.Set(domain, request.Response, saveToken);

@@ -21,9 +21,12 @@ namespace Pulp.Laravel
 
         public void LogOut()
         {
-            // Clears by url root; only effective if that matches the key the token was stored
-            // under.
-            LaravelTokenStorage.Clear((string)url.Root);
+            string domain;
+            // Clears by the url's domain, the key the token was stored under.
+            if (HttpUtils.TryGetDomain((string)url, out domain))
+            {
+                LaravelTokenStorage.Clear(domain);
+            }
             onLogout.Invoke();
         }
     }

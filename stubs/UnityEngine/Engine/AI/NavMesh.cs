@@ -1,0 +1,172 @@
+// Stand-in for Unity: navigation without a navmesh. A NavMeshAgent walks in a straight line to its destination at
+// its speed each frame (before Update), stopping within stoppingDistance, turning to face its way when
+// updateRotation is set; no obstacles, areas or off-mesh links are ever met (isOnOffMeshLink stays false).
+// NavMesh.SamplePosition returns the point itself.
+using System;
+
+namespace UnityEngine.AI
+{
+    public enum OffMeshLinkType { LinkTypeManual = 0, LinkTypeDropDown = 1, LinkTypeJumpAcross = 2 }
+
+    public enum NavMeshPathStatus { PathComplete = 0, PathPartial = 1, PathInvalid = 2 }
+
+    public partial struct NavMeshHit
+    {
+        public Vector3 position { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public int mask { get; set; }
+        public bool hit { get; set; }
+    }
+
+    public static partial class NavMesh
+    {
+        public const int AllAreas = -1;
+
+        /// <summary>Every point is on the (stand-in) navmesh: the hit is the point itself.</summary>
+        public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
+        {
+            hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, distance = 0f, mask = 1, hit = true };
+            return true;
+        }
+    }
+
+    public partial class OffMeshLink : Behaviour
+    {
+        public Transform startTransform { get; set; }
+        public Transform endTransform { get; set; }
+        public bool activated { get; set; } = true;
+        public bool occupied => false;
+        public float costOverride { get; set; } = -1f;
+        public bool biDirectional { get; set; } = true;
+        public bool autoUpdatePositions { get; set; }
+        public int area { get; set; }
+        public void UpdatePositions() { }
+    }
+
+    public partial struct OffMeshLinkData
+    {
+        internal OffMeshLink m_Link;
+        internal Vector3 m_Start, m_End;
+        internal bool m_Valid, m_Activated;
+        internal OffMeshLinkType m_Type;
+
+        public OffMeshLink offMeshLink => m_Link;
+        public Vector3 startPos => m_Start;
+        public Vector3 endPos => m_End;
+        public bool valid => m_Valid;
+        public bool activated => m_Activated;
+        public OffMeshLinkType linkType => m_Type;
+    }
+
+    public partial class NavMeshAgent : Behaviour
+    {
+        private static bool _hooked;
+        private readonly bool _isHooked = Hook();
+
+        private static bool Hook()
+        {
+            if (_hooked) return true;
+            _hooked = true;
+            EngineHost.BeforeUpdate += StepAll;
+            return true;
+        }
+
+        private Vector3 _destination;
+        private bool _hasPath;
+
+        public float speed { get; set; } = 3.5f;
+        public float angularSpeed { get; set; } = 120f;
+        public float acceleration { get; set; } = 8f;
+        public float stoppingDistance { get; set; }
+        public bool autoBraking { get; set; } = true;
+        public bool autoTraverseOffMeshLink { get; set; } = true;
+        public bool autoRepath { get; set; } = true;
+        public bool updatePosition { get; set; } = true;
+        public bool updateRotation { get; set; } = true;
+        public bool updateUpAxis { get; set; } = true;
+        public bool isStopped { get; set; }
+        public Vector3 velocity { get; set; }
+        public float baseOffset { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+        public int areaMask { get; set; } = NavMesh.AllAreas;
+        public int avoidancePriority { get; set; } = 50;
+        public int agentTypeID { get; set; }
+
+        public bool pathPending => false;
+        public bool hasPath => _hasPath;
+        public bool isPathStale => false;
+        public bool isOnNavMesh => true;
+        public bool isOnOffMeshLink => false;
+        public NavMeshPathStatus pathStatus => NavMeshPathStatus.PathComplete;
+        public OffMeshLinkData currentOffMeshLinkData => default(OffMeshLinkData);
+        public OffMeshLinkData nextOffMeshLinkData => default(OffMeshLinkData);
+        public Vector3 desiredVelocity => _hasPath && !isStopped ? (_destination - transform.position).normalized * speed : Vector3.zero;
+
+        public Vector3 destination
+        {
+            get => _hasPath ? _destination : transform.position;
+            set => SetDestination(value);
+        }
+
+        public bool SetDestination(Vector3 target)
+        {
+            _destination = target;
+            _hasPath = true;
+            return true;
+        }
+
+        public float remainingDistance => _hasPath ? Vector3.Distance(transform.position, _destination) : 0f;
+        public Vector3 steeringTarget => _hasPath ? _destination : transform.position;
+        public Vector3 nextPosition { get => transform.position; set => transform.position = value; }
+
+        public void Stop() { isStopped = true; velocity = Vector3.zero; }
+        public void Resume() { isStopped = false; }
+        public void ResetPath() { _hasPath = false; velocity = Vector3.zero; }
+        public void CompleteOffMeshLink() { }
+        public void ActivateCurrentOffMeshLink(bool activated) { }
+
+        public bool Warp(Vector3 newPosition)
+        {
+            transform.position = newPosition;
+            ResetPath();
+            return true;
+        }
+
+        public void Move(Vector3 offset) { transform.position += offset; }
+
+        private static void StepAll()
+        {
+            float dt = Time.deltaTime;
+            foreach (var a in Object.FindObjectsOfType<NavMeshAgent>())
+            {
+                if (a == null || !a.isActiveAndEnabled) continue;
+                try { a.Step(dt); } catch (Exception e) { Debug.LogException(e); }
+            }
+        }
+
+        private void Step(float dt)
+        {
+            if (!_hasPath || isStopped || dt <= 0f) { if (!_hasPath || isStopped) velocity = Vector3.zero; return; }
+            Vector3 pos = transform.position;
+            Vector3 to = _destination - pos;
+            float dist = to.magnitude;
+            if (dist <= Math.Max(stoppingDistance, 1e-4f))
+            {
+                velocity = Vector3.zero;
+                if (dist <= 1e-4f) _hasPath = false;
+                return;
+            }
+            float step = Math.Min(speed * dt, dist);
+            Vector3 dir = to / dist;
+            velocity = dir * (step / dt);
+            if (updatePosition) transform.position = pos + dir * step;
+            if (updateRotation)
+            {
+                var flat = new Vector3(dir.x, 0f, dir.z);
+                if (flat.sqrMagnitude > 1e-8f) transform.rotation = Quaternion.LookRotation(flat);
+            }
+        }
+    }
+}
