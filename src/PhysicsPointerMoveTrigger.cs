@@ -55,8 +55,9 @@ public class PhysicsPointerMoveTrigger : MonoBehaviour, IPointerEnterHandler, IP
         return;
         }
 
-    // Non-positive ids read the mouse; a positive id is passed to Input.GetTouch as an index.
-    Vector2 position = pointerId > 0 ? Input.GetTouch(pointerId).position : (Vector2)Input.mousePosition;
+    // Mouse ids are negative; a touch's id is its fingerId, so its touch is found by that id.
+    Vector2 position = pointerId < 0 ? (Vector2)Input.mousePosition : lastPosition;
+    foreach (Touch touch in Input.touches) if (touch.fingerId == pointerId) position = touch.position;
 
     if (position != lastPosition)
         {

@@ -60,14 +60,14 @@ public class RotationAxis : MonoBehaviour, IBeginDragHandler,IDragHandler, IEndD
 			raycaster = eventData.pointerCurrentRaycast.module;
 
 			rotationCenter = sourceSpace != null ? sourceSpace.TransformPoint(inSpaceRotationCenter) : inSpaceRotationCenter;
-			rotationAxis = sourceSpace != null ? TransformUtils.TransformDirectionRespectScale(sourceSpace, inSpaceRotationAxis) : inSpaceRotationAxis;
+			rotationAxis = sourceSpace != null ? TransformUtils.TransformDirectionRespectScale(sourceSpace, inSpaceRotationAxis) : inSpaceRotationAxis.normalized;
 
 			
 			// let's get our hit point on the plane
 			Ray ray = RenderPanelRaycasterUtils.ScreenPointToRay(raycaster, eventData.position);
 
 			// Abs folds rays pointing either way along the axis, so the angle is between 0 and 90.
-			// This assumes rotationAxis has unit length.
+			// rotationAxis has unit length in every space.
 			float angle = Mathf.Acos(Mathf.Abs(Vector3.Dot(ray.direction, rotationAxis))) * Mathf.Rad2Deg;
 			perpendicularDrag = angle > perpendicularDragMinAngle;
 			

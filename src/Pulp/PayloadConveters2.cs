@@ -79,7 +79,7 @@ public class IntToCustomBaseStringEventTrigger : MonoBehaviour
         onInvoke.Invoke(Convert(value));
     }
 
-    private string Convert(int value)
+    private string Convert(long value)
     {
         int length = ciffers != null ? ciffers.Length : 0;
         if (length == 0)
@@ -95,7 +95,7 @@ public class IntToCustomBaseStringEventTrigger : MonoBehaviour
         else
         {
             builder.Append(negativePrefix);
-            // Negating int.MinValue overflows and leaves it negative.
+            // value is a long, so negating int.MinValue does not overflow.
             value = -value;
         }
 
@@ -103,7 +103,7 @@ public class IntToCustomBaseStringEventTrigger : MonoBehaviour
         // for zero.
         if (length == 1)
         {
-            for (int i = value; i > 0; i--)
+            for (long i = value; i > 0; i--)
             {
                 builder.Append(ciffers[0]);
             }
@@ -116,9 +116,9 @@ public class IntToCustomBaseStringEventTrigger : MonoBehaviour
             return builder.ToString();
         }
 
-        // Finds the largest power of the base not above value; with 26 digits 27 gives h = 26,
-        // producing "BB".
-        int h = length;
+        // Finds the largest power of the base not above value (a long, so the next power cannot
+        // overflow); with 26 digits 27 gives h = 26, producing "BB".
+        long h = length;
         while (h <= value)
         {
             h *= length;
@@ -126,7 +126,7 @@ public class IntToCustomBaseStringEventTrigger : MonoBehaviour
         h /= length;
         while (h > 0)
         {
-            int idx = value / h;
+            long idx = value / h;
             value -= idx * h;
 
             builder.Append(ciffers[idx]);
