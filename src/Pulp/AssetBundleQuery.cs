@@ -65,8 +65,10 @@ namespace Pulp
 
 		protected virtual void OnDestroy()
 		{
-			// Releases this query's share of the cached result and cancels the queued request.
-			counter.Decrement(bundleName);
+			// Releases this query's share of the cached result, if it loaded, and cancels the
+			// queued request.
+			if(isLoaded)
+				counter.Decrement(bundleName);
 			StopLoading();
 		}
 

@@ -135,7 +135,8 @@ namespace Pulp
 					item.onItemLoaded.AddListener(
 						delegate(AssetBundleItem i, UnityEngine.Object[] o)
 						{
-							OnItemExtracted<TYPE>(i, o.Extract<TYPE>());
+							// A failed extract gives null; the item then leaves the queue unanswered.
+							OnItemExtracted<TYPE>(i, o != null ? o.Extract<TYPE>() : null);
 						});
 				}
 				waitingDownloads.Add(name, item);
@@ -248,6 +249,11 @@ namespace Pulp
 				{
 					waitingExtracts.Add(item.name, item);
 				}
+			}
+			else if(item.type == typeof(AssetBundle))
+			{
+				// A failed download answers with a null bundle, so the caller stops waiting.
+				item.callbacks.Invoke(new AssetBundle[]{null});
 			}
 			// Removal happens after the item is moved to waitingExtracts, so CurrentCount never
 			// drops to zero in between.

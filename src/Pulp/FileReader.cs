@@ -95,7 +95,7 @@ namespace Pulp
                 UnityWebRequest request = UnityWebRequest.Get(absolutePath);
                 yield return request.Send();
 
-                if (request.isNetworkError) {
+                if (request.isNetworkError || request.isHttpError) {
                     Debug.LogErrorFormat("[{0}] Unable to read '{1}' ({2} {3})", GetType().Name, absolutePath, request.responseCode, request.error);
                     onError.Invoke();
                 } else {

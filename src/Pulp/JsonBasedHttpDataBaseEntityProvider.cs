@@ -182,9 +182,9 @@ namespace Pulp
 
             BetterList<object> keys = request.keys;
 
-            // On a transport error every key of the batch fails with the same serialized error
-            // text.
-            if (request.IsError)
+            // On a transport error, or a reply without a JSON body, every key of the batch fails
+            // with the same serialized error text.
+            if (request.IsError || request.Response == null)
             {
                 string fullError = new WebRequestError(request).ToJson();
                 for (int i = keys.Count - 1; i >= 0; --i)
@@ -195,10 +195,6 @@ namespace Pulp
             else
             {
                 Response response = request.Response;
-                if (response == null)
-                {
-                    Debug.LogWarning(request.Url + " " + request.ResponseString + " " + request.Error);
-                }
                 JsonSerializedDatabaseItem[] successes = response.success;
                 ItemError[] errors = response.error;
                 for (int i = successes.Length - 1; i >= 0; --i)

@@ -46,7 +46,8 @@ public static class Program
         var app = builder.Build();
 
         app.MapMethods("/health", new[] { "GET", "HEAD" }, () => Results.Text("OK"));
-        app.MapMethods("/files/{**path}", new[] { "GET", "HEAD" }, (string path) => ServeFile(filesDir, path));
+        // POST too: the project's Request classes always send their form as a POST.
+        app.MapMethods("/files/{**path}", new[] { "GET", "HEAD", "POST" }, (string path) => ServeFile(filesDir, path));
         var analytics = new AnalyticsCollector(settings.analytics);
         app.MapPost(settings.analytics.route, (Delegate)analytics.Handle);
         new PassportServer(settings.passport).Map(app);

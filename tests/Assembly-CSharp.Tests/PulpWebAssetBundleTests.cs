@@ -1,0 +1,124 @@
+using System.Collections.Generic;
+using Pulp;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class PulpWebAssetBundleTests : EngineTest, IClassFixture<StubServer>
+    {
+        readonly StubServer server;
+        AssetBundlesId bundleId;
+        AssetBundlesQueue queue;
+
+        public PulpWebAssetBundleTests(StubServer server)
+        {
+            this.server = server;
+            PlayerPrefs.DeleteKey("BundleCacheIdKey");
+        }
+
+        /// <summary>The scene's queue, its bundles fetched from "http://127.0.0.1:port/files/".</summary>
+        void Queue()
+        {
+            var host = ScriptableObject.CreateInstance<CompositePath>();
+            host.m_path = server.Url.TrimEnd('/');
+            var files = ScriptableObject.CreateInstance<CompositePath>();
+            files.m_default = host;
+            files.m_path = "files";
+            bundleId = ScriptableObject.CreateInstance<AssetBundlesId>();
+            queue = Build<AssetBundlesQueue>("Bundles");
+            queue.rootUrl = files;
+            queue.bundleId = bundleId;
+            queue.gameObject.SetActive(true);
+        }
+
+        /// <summary>A renderer whose main texture comes from a bundle.</summary>
+        static AssetBundlesQueriableTexture TexturedRenderer(string bundleName, int priority = 0)
+        {
+            AssetBundlesQueriableTexture query = Build<AssetBundlesQueriableTexture>(bundleName);
+            query.renderer = query.gameObject.AddComponent<MeshRenderer>();
+            query.renderer.sharedMaterial = new Material(Shader.Find("Standard"));
+            query.textureProperty = "_MainTex";
+            query.BundleName = bundleName;
+            query.currentPriority = priority;
+            query.gameObject.SetActive(true);
+            return query;
+        }
+
+        static Texture MainTexture(AssetBundleQuery query) => ((AssetBundlesQueriableTexture)query).renderer.sharedMaterial.GetTexture("_MainTex");
+
+        [Fact]
+        public void AQueryAppliesTheTextureOfItsBundleAndTheBundleVersionIsKept()
+        {
+            Queue();
+            AssetBundlesQueriableTexture query = TexturedRenderer("Crate Texture");
+            AssetBundleQuery loaded = null;
+            query.onLoaded.AddListener(q => loaded = q);
+
+            Assert.True(StubServer.RunFramesUntil(() => loaded != null && MainTexture(query) != null));
+
+            var texture = (Texture2D)MainTexture(query);
+            Assert.Equal(new Color32(255, 0, 0, 255), texture.GetPixels32()[0]);
+            Assert.Equal(3, bundleId.BundleVersion);
+            Assert.Equal(3, ScriptableObject.CreateInstance<AssetBundlesId>().BundleVersion);
+            Assert.Equal(0, queue.CurrentCount);
+        }
+
+        [Fact]
+        public void ALodGroupShowsALevelOnceItsQueriesHaveLoaded()
+        {
+            Queue();
+            AssetBundlesQueriableTexture textured = TexturedRenderer("crate_texture");
+            Renderer plain = Build<MeshRenderer>("Plain");
+            LODGroup group = Build<LODGroup>("Lods");
+            group.SetLODs(new[] { new LOD(0.5f, new Renderer[] { textured.renderer }), new LOD(0.1f, new[] { plain }) });
+            group.gameObject.AddComponent<BundlableLODGroup>();
+            group.gameObject.SetActive(true);
+            EngineHost.RunFrame();
+
+            Assert.Equal(new[] { plain }, group.GetLODs()[0].renderers);
+            Assert.True(StubServer.RunFramesUntil(() => group.GetLODs().Length == 2));
+            Assert.Equal(new Renderer[] { textured.renderer }, group.GetLODs()[0].renderers);
+        }
+
+        [Fact]
+        public void ABundleAskedAsAWholeIsGivenToTheCallerOrNullWhenItCannotBeDownloaded()
+        {
+            Queue();
+            var answers = new Dictionary<string, AssetBundle[]>();
+            foreach (string name in new[] { "crate_notes", "missing_scene" })
+                queue.Add<AssetBundle>(name, () => 0, bundles => answers[name] = bundles);
+
+            Assert.True(StubServer.RunFramesUntil(() => answers.Count == 2));
+            Assert.Equal(new[] { "assets/notes.txt" }, answers["crate_notes"][0].GetAllAssetNames());
+            Assert.Null(answers["missing_scene"][0]);
+        }
+
+        [Fact]
+        public void ABundleWithoutTheAssetsAskedDoesNotHoldUpTheOtherQueries()
+        {
+            Queue();
+            TexturedRenderer("crate_notes", 10);
+            AssetBundlesQueriableTexture query = TexturedRenderer("crate_texture");
+
+            Assert.True(StubServer.RunFramesUntil(() => MainTexture(query) != null));
+            Assert.Equal(0, queue.CurrentCount);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+
+        [Fact]
+        public void AQueryDestroyedBeforeItsBundleArrivesLeavesTheQueue()
+        {
+            Queue();
+            AssetBundlesQueriableTexture query = TexturedRenderer("crate_texture");
+            EngineHost.RunFrame();
+            Assert.Equal(1, queue.CurrentCount);
+
+            Object.Destroy(query.gameObject);
+            EngineHost.RunFrame();
+
+            Assert.Equal(0, queue.CurrentCount);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+    }
+}
