@@ -62,7 +62,7 @@ public class BetterList<T> : IList<T>, ICollection<T>
 	/// Converts the list to the array.
 	/// </summary>
 	public T[] ToArray (T[] array) {
-		if (array == null || array.Length < size)
+		if (array == null || array.Length != size)
 			array = new T[size];
 	
 		CopyTo (array, 0);

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Text;
 using UnityEngine;
@@ -66,10 +67,10 @@ public static class ObjUtility
 
     private static int WriteVertexBuffer(Vector3 v, byte[] buffer, Encoding encoding)
     {
-        // Take dimensions
-        string x = v.x.ToString();
-        string y = v.y.ToString();
-        string z = (-v.z).ToString();
+        // Take dimensions (with a '.' decimal point whatever the culture, as OBJ requires)
+        string x = v.x.ToString(CultureInfo.InvariantCulture);
+        string y = v.y.ToString(CultureInfo.InvariantCulture);
+        string z = (-v.z).ToString(CultureInfo.InvariantCulture);
 
         // Write them
         int charCount = encoding.GetBytes(x, 0, x.Length, buffer, 0);

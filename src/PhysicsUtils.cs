@@ -9,7 +9,7 @@ public static class PhysicsUtils {
 	{
 		var min = bounds.min;
 		var max = bounds.max;
-        float tmin = float.PositiveInfinity, tmax = float.NegativeInfinity;
+        float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
 		for (int i = 2; i >= 0; --i) {
 			float direction = ray.direction[i];
 			if (direction == 0) {
@@ -25,9 +25,9 @@ public static class PhysicsUtils {
 				t2 = (min[i] - origin) * invD;
 				t1 = (max[i] - origin) * invD;
 			}
-			if (t1 < tmin)
+			if (t1 > tmin)
 				tmin = t1;
-			if (t2 > tmax)
+			if (t2 < tmax)
 				tmax = t2;
 		}
 		intersection = new FloatRange(tmin, tmax);

@@ -58,9 +58,8 @@ public class SimpleCubesSvoVectorizer : SvoVectorizer {
         int start2 = start[axis2];
         int end1 = end[axis1];
         int end2 = end[axis2];
-        // Vertex positions start at zero regardless of start, so chunk meshes are built in local
-        // coordinates relative to the chunk corner.
-        Vector3 lineOrigin = Vector3.zero;
+        // Vertex positions start at the start corner, so chunk meshes sit where their chunk is.
+        Vector3 lineOrigin = new Vector3(start.x, start.y, start.z);
         for (int i1 = start1; i1 < end1; i1++) {
             Vector3 vec = lineOrigin;
             for (int i2 = start2; i2 < end2; i2++) {

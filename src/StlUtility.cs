@@ -93,13 +93,14 @@ public static class StlUtility
             Vector3 v2 = ReadVector3(input);
 
             // The stored normal is discarded and recomputed from the corners, so files with zero
-            // or inconsistent normals still load.
-            normal = Vector3.Cross(v1 - v0, v2 - v0).normalized;
-            triangles[vertIndex] = AddVertex(vertIndex, v0, normal, vertices, normals);
+            // or inconsistent normals still load. Corners are stored as v2, v1, v0, as in the
+            // merging reader, because negating z reversed their winding.
+            normal = Vector3.Cross(v1 - v2, v0 - v2).normalized;
+            triangles[vertIndex] = AddVertex(vertIndex, v2, normal, vertices, normals);
             ++vertIndex;
             triangles[vertIndex] = AddVertex(vertIndex, v1, normal, vertices, normals);
             ++vertIndex;
-            triangles[vertIndex] = AddVertex(vertIndex, v2, normal, vertices, normals);
+            triangles[vertIndex] = AddVertex(vertIndex, v0, normal, vertices, normals);
             ++vertIndex;
 
             // Skips the 2-byte attribute count that ends each 50-byte record (normal 12, three
