@@ -138,7 +138,7 @@ public class MachineManager : MonoBehaviour
     IEnumerator RotateCircle()
     {
         ActivePopupInfo(false);
-        while (Vector3.Distance(theCircle.eulerAngles, rotateTo) > 0.1f)
+        while (Quaternion.Angle(theCircle.rotation, Quaternion.Euler(rotateTo)) > 0.1f)
         {
             theCircle.rotation = Quaternion.Lerp(theCircle.rotation, Quaternion.Euler(rotateTo.x, rotateTo.y, rotateTo.z), rotateSpeed * Time.deltaTime);
             yield return null;

@@ -26,7 +26,7 @@ public class PopupCadenas : MonoBehaviour
     {
         // Start hides this popup's own object, so Start has to run while it is still active;
         // ClickCadenas later shows it again.
-        ActivePopup(false);
+        this.gameObject.SetActive(false);
         textUnlock.SetActive(false);
 
         cadenasButton.onClick.AddListener(ClickCadenas);
@@ -53,12 +53,12 @@ public class PopupCadenas : MonoBehaviour
 
     void ClickCadenas()
     {
-        this.gameObject.SetActive(true);
+        ActivePopup(true);
     }
 
     void ClickCancel()
     {
-        this.gameObject.SetActive(false);
+        ActivePopup(false);
     }
     void ClickValid()
     {

@@ -30,10 +30,11 @@ public abstract class StepsManagerListenerBase : MonoBehaviour
 				int currentStep = object.ReferenceEquals (listenedManager, null) ? -1 : listenedManager.CurrentStep;
 				StopListening ();
 				stepsManager = value;
-				StartListening ();
+				// A new manager is not replayed from -1: the jump below reports it once.
+				StartListening (value == null);
 				
 				// After rebinding, this reports the jump from the old manager's step to the new
-				// one. It only happens when both are known and they differ.
+				// one, when they differ.
 				if (value != null && value.CurrentStep != currentStep)
 				{
 					OnStepChange (currentStep, value.CurrentStep);
@@ -54,7 +55,7 @@ public abstract class StepsManagerListenerBase : MonoBehaviour
 		}
 	}
 	
-	protected void StartListening ()
+	protected void StartListening (bool replay = true)
 	{
 		if (stepsManager != null)
 		{
@@ -71,7 +72,8 @@ public abstract class StepsManagerListenerBase : MonoBehaviour
 		{
 			listenedManager.onStepChange.AddListener (HandleStepChange);
 			// Replays the current step with -1 as the old step, so a new listener starts in sync.
-			HandleStepChange (-1, listenedManager.CurrentStep);
+			if (replay)
+				HandleStepChange (-1, listenedManager.CurrentStep);
 		}
 	}
 	
@@ -116,7 +118,9 @@ public abstract class StepsManagerListenerBase : MonoBehaviour
 			StepsManager newDefault = StepsManager.Default;
 			
 			StopListening ();
-			StartListening ();
+			// Replayed from -1 only when there was no default before; otherwise the step difference
+			// below is the one notification.
+			StartListening (object.ReferenceEquals (oldDefault, null));
 			
 			// Reports the step difference between the old and the new default instance, when both
 			// exist.

@@ -57,12 +57,12 @@ namespace Pulp
                     dropdown = GetComponent<UnityEngine.UI.Dropdown>();
                 }
                 // Index -1 means no selection; with 3 options, 7 becomes 2 and -4 becomes -1.
-                dropdown.value = options != null ?
+                // Set without the Dropdown's own change event, so listeners are told once, here.
+                dropdown.SetValueWithoutNotify(options != null ?
                     Mathf.Clamp(value, -1, options.Count - 1) :
-                    -1;
+                    -1);
 
-                // Fires even when the index did not change, and the Dropdown's own change event
-                // may fire as well, so listeners can be told twice.
+                // Fires even when the index did not change.
                 onSelected.Invoke(SelectedItem);
             }
         }

@@ -79,9 +79,6 @@ namespace Pulp
 				return false;
 			}
 
-			// The header's first cell is overwritten before the check, so any first header value
-			// is accepted and the check below always passes.
-			values[0] = "KEY";
 			if(!string.Equals(values[0], "KEY"))
 			{
 				Debug.LogError("Invalid localization CSV file. The first value is expected to be 'KEY', followed by language columns.\nInstead found '" + values[0] + "'" , asset );

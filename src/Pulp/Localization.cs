@@ -36,7 +36,7 @@ namespace Pulp
 
         // -- Fields
 
-        private const string LangPrefKey = "Language";
+        private static string LangPrefKey { get { return Config.langPlayerPrefKey; } }
 
         public static UnityEvent onSelectedLanguageChange = new UnityEvent();
 

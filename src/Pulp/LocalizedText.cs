@@ -120,6 +120,8 @@ namespace Pulp
 
         private void FlipHorizontalAlignment()
         {
+            // Through the property, as this can run before Awake (a Key set on an inactive object).
+            Text text = Text;
             // Centered alignments are left as they are.
             switch (text.alignment) {
                 case TextAnchor.MiddleRight:

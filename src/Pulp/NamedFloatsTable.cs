@@ -16,10 +16,10 @@ namespace Pulp
 		/// </summary>
 		public void ScaleAllValues(float scale)
 		{
-			foreach (var entry in this)
+			// Each name once, from a copy of the lookup map: the indexer updates every list entry of
+			// a name, so walking the list would scale a duplicated name once per entry.
+			foreach (var entry in ToDictionary())
 			{
-				// Writes through the indexer while iterating; this relies on the table's
-				// enumerator tolerating changes to values.
 				this[entry.Key] *= scale;
 			}
 		}

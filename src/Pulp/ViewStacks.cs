@@ -272,6 +272,7 @@ namespace Pulp {
 				selectedView = activeView;
 				onSelectedViewChanged.Invoke();
 			}
+			lastSelectedView = selectedView;
 		}
 		
 		void Start() {

@@ -3,7 +3,8 @@
 // is read from <path>.json through JsonUtility.FromJsonOverwrite (a component comes on a prefab asset GameObject);
 // TextAsset from <path>.txt/.json/.csv/.bytes/... (text and bytes). Loaded assets are cached per path and type
 // until EngineHost.Reset. Missing files give null. Other types (textures...) only through the partial method
-// LoadOtherAsset that another area may implement. No asset database, no GameObject prefabs from files.
+// LoadOtherAsset that another area may implement. No asset database; of a prefab, only the loaded component and the
+// components it refers to (ResourcesPrefabComponents.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -114,7 +115,9 @@ namespace UnityEngine
                 if (file == null) return null;
                 var go = EngineHost.NewPrefab(Path.GetFileName(path));
                 var c = go.GetComponent(type) ?? go.AddComponent(type);
-                JsonUtility.FromJsonOverwrite(File.ReadAllText(file), c);
+                string json = File.ReadAllText(file);
+                JsonUtility.FromJsonOverwrite(json, c);
+                ReadPrefabComponents(c, json);
                 return c;
             }
             if (type == typeof(TextAsset) || type == typeof(Object))
@@ -137,6 +140,9 @@ namespace UnityEngine
         }
 
         static partial void LoadOtherAsset(string path, Type type, ref Object result);
+
+        /// <summary>Other components of a prefab asset that the loaded component refers to (ResourcesPrefabComponents.cs).</summary>
+        static partial void ReadPrefabComponents(Component component, string json);
 
         public static T[] LoadAll<T>(string path) where T : Object
         {
