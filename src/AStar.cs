@@ -102,6 +102,8 @@ public static class AStar
 		public PathNode<T> previous;
 		public float        costFromStart;
 		public float        estimatedCostToEnd;
+		internal readonly int order = created++;
+		static int created;
 
 		public PathNode(T node , PathNode<T> previous , float costFromStart , float estimatedCostToEnd)
 		{
@@ -120,11 +122,11 @@ public static class AStar
 		{
 			float xEstimatedTotalCost = x.EstimatedTotalCost;
 			float yEstimatedTotalCost = y.EstimatedTotalCost;
-			// Equal costs are broken by hash code so distinct nodes are not treated as duplicates
-			// in the sorted set.
+			// Equal costs are broken by creation order, unique per node, so distinct nodes are not
+			// treated as duplicates in the sorted set.
 			if ( xEstimatedTotalCost == yEstimatedTotalCost )
 			{
-				return ( x.GetHashCode().CompareTo( y.GetHashCode() ) );
+				return ( x.order.CompareTo( y.order ) );
 			}
 			return ( ( xEstimatedTotalCost < yEstimatedTotalCost ) ? -1 : 1 );
 		}

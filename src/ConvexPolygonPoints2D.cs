@@ -111,7 +111,10 @@ public class ConvexPolygonPoints2D : IEnumerable<vec2i>
         int newX = current.x;
         while (true)
         {
-            while (sideIt.MoveNext() && current.y == y)
+            bool more;
+            // A point is taken only while it is still on row y; the first point of the next row stays
+            // current for the next call.
+            while ((more = sideIt.MoveNext()) && sideIt.Current.y == y)
             {
                 current = sideIt.Current;
                 // Keeps the larger X for the right side and the smaller X for the left side.
@@ -121,7 +124,7 @@ public class ConvexPolygonPoints2D : IEnumerable<vec2i>
                 }
             }
             // are we at the end? if so, process next part of side line
-            if (current.y == y)
+            if (!more)
             {
                 if (++vertexIndex < vertices.Length)
                 {

@@ -292,15 +292,16 @@ public class Octree {
 					BetterList<IBoundsCollidable> childItemsList = children[i].items;
 					if (childItemsList != null) {
 						for (int j = childItemsList.size - 1; j >= 0; j--) {
-							// An item that sat in several children is added more than once to the
-							// merged list.
-							items.Add(childItemsList[j]);
+							// An item that sat in several children is added only once to the merged
+							// list.
+							if (!items.Contains(childItemsList[j])) items.Add(childItemsList[j]);
 						}
 					}
 				}
+				// A leaf child, merged above, has no children to free.
+				FreeChildren();
 			}
 			itemCount = items.Count;
-			FreeChildren();
 		}
 
 		private void AllocateItemsList(int subdivisionThreshold) {

@@ -193,7 +193,7 @@ public class OrbitalLookAt : MonoBehaviour
         if (mode == Mode.WorldSpace)
             target.position = transform.position + value * transform.forward;
         else
-            target.position = transform.position + target.TransformVector(new Vector3(0, 0, value));
+            target.position = transform.position + target.TransformVector(Quaternion.Euler(pitch, yaw, 0) * new Vector3(0, 0, value));
         Distance = value;
     }
 }

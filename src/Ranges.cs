@@ -82,12 +82,12 @@ public abstract class Range<T> : IRange<Range<T>> {
         // No overlap
         if (Compare(a.max,b.min) < 0) {
             return 0f;
-        // Full inclusion
+        // Full inclusion: all of the other range, or this whole range as a part of the other
         } else if (Compare(a.max,b.max) >= 0) {
-            return 1f;
-        // Partial overlap
+            return b == other ? 1f : Distance(b.min,b.max) / Distance(other.min,other.max);
+        // Partial overlap, as a part of the other range's length
         } else {
-            return Distance(b.min,a.max) / Distance(min,max);
+            return Distance(b.min,a.max) / Distance(other.min,other.max);
         }
     }
 }

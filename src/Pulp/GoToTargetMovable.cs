@@ -119,14 +119,14 @@ namespace Pulp
             var startPos = transform.position;
             var endTime = duration + Time.time;
             var startTime = Time.time;
-            // The last frame stops just before t reaches 1, so the object may stop slightly short
-            // of target.position. A duration of 0 skips the loop and reports the target as reached
-            // at once.
+            // The last frame of the loop stops just before t reaches 1, so the object is put on
+            // target.position after it. A duration of 0 skips the loop and moves it there at once.
             while (endTime > Time.time) 
             {
                 transform.position = Vector3.Lerp(Vector3.Lerp(startPos, transform.position, decelerateFactor), target.position, (Time.time - startTime) / duration);
                 yield return null;
             }
+            transform.position = target.position;
 
             coroutine = null;
             // goingToTarget is cleared before the reached event, so a later Stop does not also
