@@ -93,8 +93,7 @@ public abstract class AbstractBorderBasedSvoVectorizer : SvoVectorizer {
 		SparseVoxelOctree.NodeRef backNeighbour, SparseVoxelOctree.NodeRef frontNeighbour
 	) {
 		// A face is emitted only where one side is empty and the other full at the same depth;
-		// mixed nodes recurse. The empty-side and full-side branches both run, so one face may be
-		// emitted from each side.
+		// mixed nodes recurse. The empty-side and full-side branches may both reach one face.
 		if (IsEmpty(node, depth)) {
 			// For an empty node the face normal points away from the full neighbour, so the flags
 			// are the inverse of the full-node branch below.
@@ -217,6 +216,8 @@ public class CheapSvoVectorizer : AbstractBorderBasedSvoVectorizer {
 	}
 
 	protected override void DoCubesOnBorder(int depth, int dimension, vec3i pos, bool towardPositive) {
+		// A face reached from both of its sides is emitted once.
+		if (!doneFaces.Add(new Face(depth, dimension, pos))) return;
 		// Converts pos at this depth into stopDepth voxel units: one cell spans 2^k voxels, e.g.
 		// depth 3 with stopDepth 5 gives scale 4 and pos 2 -> 8.
 		int k = (stopDepth - depth);

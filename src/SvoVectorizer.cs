@@ -188,8 +188,8 @@ public abstract class SvoVectorizer : MonoBehaviour, IEnumerable<Mesh>
     private void OnVoxelsChanged(SparseVoxelOctree svo, IEnumerable<vec3i> dirtyChunks)
     {
         // A null or empty dirty set is treated as "anything may have changed" and triggers a full
-        // rebuild.
-        if (dirtyChunks != null && dirtyChunks.GetEnumerator().MoveNext())
+        // rebuild; so does any change in whole-mesh mode, which has a single mesh to rebuild.
+        if (oneMeshPerChunk && dirtyChunks != null && dirtyChunks.GetEnumerator().MoveNext())
         {
             foreach (vec3i chunkPos in dirtyChunks)
             {

@@ -199,7 +199,7 @@ public class SvoVoxelsSphereCast: IEnumerable<vec3i>
 			for (int mask = 7; mask > 0; mask--)
 			{
 				// Exclude from border list voxels that lie within sphere
-				if (((Vector3)(voxel + maskDeltas[mask])).sqrMagnitude >= sqrVoxelsRadius)
+				if (((Vector3)(voxel + maskDeltas[mask])).sqrMagnitude > sqrVoxelsRadius)
 				{
 					sphereBorders[mask].Add(voxel);
 				}

@@ -282,6 +282,7 @@ public class UndoManager : MonoBehaviour {
 		if (currentGroup == lastGroup && currentGroup > lastFinalizedGroup) {
 			if (currGroup.Count != 0) {
 				FinalizeCurrentGroup();
+				currGroup = groups[currentGroupIndex];
 			} else {
 				currentGroup --;
 				lastGroup --;

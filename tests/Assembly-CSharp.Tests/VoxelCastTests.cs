@@ -36,6 +36,8 @@ namespace Tests
             Assert.Equal(wide, new SvoVoxelsSphereCast(t, svo, ray, float.PositiveInfinity, 3f, SvoVoxelsSphereCast.RadiusType.World, true));
             Assert.Equal(wide, new SvoVoxelsSphereCast(t, svo, ray, float.PositiveInfinity, 1.5f, SvoVoxelsSphereCast.RadiusType.Local, true));
             Assert.Equal(row, new SvoVoxelsSphereCast(t, svo, ray, float.PositiveInfinity, 0.5f, SvoVoxelsSphereCast.RadiusType.Voxels, true));
+            // A whole-number radius reaches (3,0,1) exactly; voxels on the sphere's edge come once.
+            Assert.Equal(wide, new SvoVoxelsSphereCast(t, svo, ray, float.PositiveInfinity, 1f, SvoVoxelsSphereCast.RadiusType.Voxels, true));
         }
 
         [Fact]

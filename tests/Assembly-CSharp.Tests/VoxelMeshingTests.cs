@@ -61,6 +61,18 @@ namespace Tests
         }
 
         [Fact]
+        public void TheWholeMeshFollowsEditsWithEachFaceOnce()
+        {
+            var (svo, renderer) = Scene<CheapSvoVectorizer>(new vec3i(1, 1, 1), keepMeshDataInMemory: true);
+            EngineHost.RunFrames(2);
+            svo.Set(new vec3i(1, 1, 1), true);
+            EngineHost.RunFrames(2);
+            Mesh cube = Meshes(renderer).Single();
+            Assert.Equal(8, cube.vertexCount);
+            Assert.Equal(6 * 2 * 3, cube.triangles.Length);
+        }
+
+        [Fact]
         public void OneMeshPerChunkShowsEachChunkWhereItIs()
         {
             var (svo, renderer) = Scene<SimpleCubesSvoVectorizer>(new vec3i(2, 1, 1), oneMeshPerChunk: true);

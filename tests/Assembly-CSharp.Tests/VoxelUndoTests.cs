@@ -68,5 +68,23 @@ namespace Tests
             Assert.Equal(new vec3i(2, 2, 2), path.GetPoint(0));
             Assert.True(undo.interactable && redo.interactable);
         }
+
+        [Fact]
+        public void UndoWhileAPressIsStillOpenTakesItsEditBack()
+        {
+            UndoManager manager = Build<UndoManager>("UndoManager");
+            manager.gameObject.SetActive(true);
+            SparseVoxelOctree svo = Ball();
+            UndoableVoxelsEditor editor = Build<UndoableVoxelsEditor>("Editor");
+            Serialize(editor, "target", Filter(svo));
+            editor.undoManager = manager;
+            editor.gameObject.SetActive(true);
+            EngineHost.RunFrame();
+
+            editor.RegisterForUndo();
+            editor.Set(new vec3i(2, 2, 2), false);
+            manager.Undo();
+            Assert.Equal(19, Solid(svo).Count);
+        }
     }
 }
