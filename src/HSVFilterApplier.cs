@@ -70,12 +70,7 @@ public class HSVFilterApplier : MonoBehaviour
             {
                 keepHue = value;
                 onKeepHueChanged.Invoke(value);
-                // Only turning a keep flag on marks the result dirty. Turning one off does not
-                // trigger a rebuild by itself.
-                if (keepHue)
-                {
-                    dirty = true;
-                }
+                dirty = true;
             }
         }
     }
@@ -89,10 +84,7 @@ public class HSVFilterApplier : MonoBehaviour
             {
                 keepSaturation = value;
                 onKeepSaturationChanged.Invoke(value);
-                if (keepSaturation)
-                {
-                    dirty = true;
-                }
+                dirty = true;
             }
         }
     }
@@ -106,10 +98,7 @@ public class HSVFilterApplier : MonoBehaviour
             {
                 keepValue = value;
                 onKeepValueChanged.Invoke(value);
-                if (keepValue)
-                {
-                    dirty = true;
-                }
+                dirty = true;
             }
         }
     }
@@ -174,7 +163,7 @@ public class HSVFilterApplier : MonoBehaviour
         Texture2D texture = Pulp.ImageUtils.CreateTexture(array, c => c, TextureFormat.ARGB32, true, true);
 
         Result = Sprite.Create(texture, 
-            new Rect(0, 0, texture.width, texture.height), source.pivot, source.pixelsPerUnit);
+            new Rect(0, 0, texture.width, texture.height), new Vector2(source.pivot.x / source.rect.width, source.pivot.y / source.rect.height), source.pixelsPerUnit);
     }
 
     private Color32[,] ApplyTo(Sprite source)

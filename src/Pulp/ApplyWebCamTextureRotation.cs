@@ -25,6 +25,7 @@ namespace Pulp
 			using (var vh = new VertexHelper(mesh))
 			{
 				ModifyMesh(vh);
+				vh.FillMesh(mesh);
 			}
 		}
 

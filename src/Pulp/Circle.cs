@@ -333,10 +333,9 @@ namespace Pulp
             var stretchVec = (stretch - 1.0f) * stretchDir;
 
             var oldPivotCenter = pivotCenter;
-            // The loop runs from the branch root down to the target. It uses each node's position
-            // before its parent's translation, measured relative to the previous node, so that
-            // every segment stretches by the same ratio. Translating a node also moves its
-            // children, so the offsets add up along the path.
+            // The loop runs from the branch root down to the target. Translating a node also moves
+            // its children, so each node is measured from the previous node's translated position:
+            // the offset is the segment's own, and every segment stretches by the same ratio.
             for (int i = path.Count - 1; i >= 0; --i)
             {
                 node = path[i];
@@ -348,7 +347,7 @@ namespace Pulp
 
                 shapeHierarchy.TranslateNodeAndChildren(node, translateVec);
 
-                oldPivotCenter = newPivotCenter;
+                oldPivotCenter = newPivotCenter + translateVec;
             }
 
             // The event is raised once per drag step, after all the node moves, so listeners see a

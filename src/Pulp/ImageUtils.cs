@@ -155,7 +155,7 @@ namespace Pulp
                     // opposite directions compare the same neighbours. C# % keeps the sign of the
                     // dividend, so a negative result has to be brought back into 0..180 on the
                     // next line.
-                    degrees = (degrees - 22.5f) % 180.0f;
+                    degrees = (degrees + 22.5f) % 180.0f;
                     if (degrees < 0) degrees += 180;
 
                     var m = magnitudes[x, y];
@@ -403,9 +403,9 @@ namespace Pulp
             => CreateImage(texture, pixelsRect, color => color);
 
         /// <summary>
-        /// The rect is rounded to pixels and clamped into the texture, and both ends are inclusive,
-        /// hence the +1 on the sizes. A 32-pixel-wide rect at 0 has xMax 32, which clamps to 31 on
-        /// a 32-wide texture, so the width stays 32. The texture must be readable for GetPixels32.
+        /// The rect is rounded to pixels and clamped into the texture; xMax and yMax are exclusive,
+        /// so a 32-pixel-wide rect at 0 gives 32 columns. The texture must be readable for
+        /// GetPixels32.
         /// </summary>
         public static T[,] CreateImage<T>(Texture2D texture, Rect pixelsRect, Func<Color32, T> colorToValue)
         {
@@ -420,13 +420,13 @@ namespace Pulp
             hei = texture.height;
 
             originX = Mathf.Clamp(originX, 0, wid - 1);
-            otherX = Mathf.Clamp(otherX, 0, wid - 1);
+            otherX = Mathf.Clamp(otherX, 0, wid);
             originY = Mathf.Clamp(originY, 0, hei - 1);
-            otherY = Mathf.Clamp(otherY, 0, hei - 1);
+            otherY = Mathf.Clamp(otherY, 0, hei);
 
             int
-            width = otherX - originX + 1,
-            height = otherY - originY + 1;
+            width = otherX - originX,
+            height = otherY - originY;
 
             var image = new T[width, height];
 

@@ -474,7 +474,7 @@ namespace Pulp
     {
       if(runtimeShape != null)
       {
-        runtimeShape.CopyFrom(Shape);
+        runtimeShape.CopyFrom(shape);
       }
       else
       {

@@ -324,14 +324,14 @@ namespace Pulp {
 		}
 
 		/// <summary>
-		/// Adds each averaged translation to its node and zeroes the weight so the entry can be
-		/// reused; the dictionary keeps its keys.
+		/// Adds each averaged translation to its node and zeroes the entry so it can be reused; the
+		/// dictionary keeps its keys.
 		/// </summary>
 		public static void ApplyAndClearNodeTranslations(this RoundShape2D shape, IDictionary<RoundShape2D.Node, WeightedVector2> translations) {
 			foreach (var kvp in translations) {
 				var t = kvp.Value;
 				kvp.Key.center += t.value;
-				t.totalWeight = 0f;
+				t.Set(Vector2.zero, 0f);
 			}
 		}
 

@@ -47,14 +47,14 @@ namespace Pulp
 				return;
 
 			Color32[] inputColors = camTex.GetPixels32();
-			// Snaps the angle to the nearest quarter turn, 0..3; for example, -90 becomes 270, and
-			// (270+45)/90 is 3.
+			// Snaps the angle to the nearest quarter turn, 0..3; for example, -90 becomes 270,
+			// (270+45)/90 is 3, and 315 or more wraps to 0.
 			int rotation = camTex.videoRotationAngle;
 			if (rotation < 0)
 			{
 				rotation += 360;
 			}
-			rotation = (rotation + 45) / 90;
+			rotation = (rotation + 45) / 90 % 4;
 
 			int width = camTex.width;
 			int height = camTex.height;

@@ -21,7 +21,8 @@ namespace UnityEngine
     {
         static Material s_DefaultMaterial;
 
-        static Canvas() { EngineHost.ResetHooks += () => s_DefaultMaterial = null; }
+        // Touching the registry hooks its per-frame pass, which drives the root rects even with no Graphic in the scene.
+        static Canvas() { EngineHost.ResetHooks += () => s_DefaultMaterial = null; CanvasUpdateRegistry.Touch(); }
 
         [SerializeField] RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
         [SerializeField] Camera m_Camera;
