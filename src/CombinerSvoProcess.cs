@@ -29,7 +29,7 @@ public class CombinerSvoProcess : SvoProcess
         SparseVoxelOctree source = target.Svo;
         // Copies the source's layout and solid voxels into the result target; the mode field is
         // not read here.
-        if (resultTarget != null && resultTarget != source)
+        if (resultTarget != null && resultTarget.SharedSvo != source)
         {
             // Falls back to the private copy when the shared octree is absent.
             SparseVoxelOctree resultSvo = resultToSharedSvo ? resultTarget.SharedSvo : resultTarget.SvoCopy;

@@ -17,7 +17,7 @@ public class DuplicateSvoProcess : SvoProcess
         SparseVoxelOctree source = target.Svo;
         // Rebuilds the result with the source's chunk count, depth, scale and origin, then copies
         // every solid voxel.
-        if (resultTarget != null && resultTarget != source)
+        if (resultTarget != null && resultTarget.SharedSvo != source)
         {
             SparseVoxelOctree resultSvo = resultToSharedSvo ? resultTarget.SharedSvo : resultTarget.SvoCopy;
             if (resultSvo == null)

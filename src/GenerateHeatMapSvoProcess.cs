@@ -56,7 +56,7 @@ public class GenerateHeatMapSvoProcess : SvoProcess {
         var svo = target.Svo;
         if (svo == null) { yield break; }
 
-        var tex = (Texture2D)material.mainTexture;
+        var tex = material.mainTexture as Texture2D;
 
         int axisId = (int)axis;
         int axis1, axis2;

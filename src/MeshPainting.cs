@@ -110,20 +110,20 @@ internal class MeshPainting{
         
     public static void PaintFacesByValue( MeshData meshData, System.Func<FaceData, float> getValue, Color zeroColor, Color oneColor, SetColorFunc setColor ) {
         Color32[] meshColors = meshData.Colors;
+        int[] triangles = meshData.Triangles;
         int index = 0;
         
-        // The colour index here is the running corner count, not the vertex index stored in
-        // Triangles. Face k writes colours 3k, 3k+1 and 3k+2.
+        // Face k colours the vertices stored in Triangles at 3k, 3k+1 and 3k+2.
         foreach ( FaceData d in meshData.faces ) {
             float value = getValue( d );
             // Color.Lerp clamps its parameter, so values below 0 give zeroColor and values above 1
             // give oneColor.
             Color32 color = Color.Lerp(zeroColor, oneColor, value);
-            setColor( meshColors, index, color );
+            setColor( meshColors, triangles[ index ], color );
             ++index;
-            setColor( meshColors, index, color );
+            setColor( meshColors, triangles[ index ], color );
             ++index;
-            setColor( meshColors, index, color );
+            setColor( meshColors, triangles[ index ], color );
             ++index;
         }
 

@@ -309,7 +309,7 @@ public class SphericalBlurVoxelsPencil : UndoableVoxelsEditorTool, IDragHandler,
 		Transform svoTransform = editor.Target.transform;
 
 		SvoVoxelsRaycast raycast = new SvoVoxelsRaycast(svoTransform, svo, ray,
-			float.PositiveInfinity, svo.MaxDepth);
+			range, svo.MaxDepth);
 
 		var voxels = raycast.GetEnumerator();
 

@@ -258,7 +258,7 @@ public class SphericalDiggerVoxelsPencil : UndoableVoxelsEditorTool, IDragHandle
 		SvoVoxelsSphereCast.RadiusType radiusType = radiusInVoxels
 			                                            ?
 			                                            SvoVoxelsSphereCast.RadiusType.Voxels
-			                                            : SvoVoxelsSphereCast.RadiusType.Local;
+			                                            : SvoVoxelsSphereCast.RadiusType.World;
 		
 		var svoEnumerable = new SvoVoxelsSphereCast(svoTransform, svo, ray, range,
 			radius, radiusType, true);

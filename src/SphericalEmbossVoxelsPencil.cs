@@ -225,7 +225,7 @@ public class SphericalEmbossVoxelsPencil : UndoableVoxelsEditorTool, IDragHandle
 		);
 
 		// Ray hits are enumerated near to far, so the first one is the entry voxel.
-		SvoVoxelsRaycast raycast = new SvoVoxelsRaycast(svoTransform, svo, ray, Mathf.Infinity, svo.MaxDepth);
+		SvoVoxelsRaycast raycast = new SvoVoxelsRaycast(svoTransform, svo, ray, range, svo.MaxDepth);
 		IEnumerator<vec3i> raycastEnum = raycast.GetEnumerator();
 		if (!raycastEnum.MoveNext()) {
 			embossedDepth = 0;

@@ -384,7 +384,8 @@ public class VertexPath : MonoBehaviour, IUndoable, ISerializationCallbackReceiv
 
     public void RestoreState(object currentState, object newState, bool isUndo) {
         points.Clear();
-        points.AddRange((Point[])newState);
+        // Copies, so later edits of the points do not change the saved state.
+        points.AddRange(System.Array.ConvertAll((Point[])newState, p => p.Clone()));
         UpdateAllIntermediateVertices();
         onChange.Invoke();
     }

@@ -70,8 +70,7 @@ public class VertexPathEditor : MonoBehaviour, IDragHandler, IPointerDownHandler
 		}
 
 		path.Target = hitMesh;
-		// hitPoint is local, yet it is compared against local vertices here; worldPosition is used
-		// for distances.
+		// Distances are measured in world space, where the scaled grab radius applies.
 		Vector3 worldPosition = hitMesh.transform.TransformPoint(hitPoint);
 		Vector3 scale = hitMesh.transform.lossyScale;
 		// The radius is in local units, scaled by the largest axis so it stays comparable across
@@ -83,7 +82,7 @@ public class VertexPathEditor : MonoBehaviour, IDragHandler, IPointerDownHandler
 		float bestDistance = adjustedGrabRadius * adjustedGrabRadius;
 		int count = path.KeyPointsCount;
 		for (int i = 0; i < count; i++) {
-			Vector3 keyPoint = vertices[path.GetKeyPoint(i).id];
+			Vector3 keyPoint = hitMesh.transform.TransformPoint(vertices[path.GetKeyPoint(i).id]);
 			float distance = (keyPoint - worldPosition).sqrMagnitude;
 			if (distance < bestDistance) {
 				foundIndex = i;
@@ -102,14 +101,14 @@ public class VertexPathEditor : MonoBehaviour, IDragHandler, IPointerDownHandler
 				int vertexCount = path.GetAllPointsCount(false);
 				IEnumerator<VertexData> enumerator = path.AllPoints.GetEnumerator();
 				enumerator.MoveNext();
-				Vector3 start = vertices[enumerator.Current.id];
+				Vector3 start = hitMesh.transform.TransformPoint(vertices[enumerator.Current.id]);
 				// Walks only the open path (vertexCount), so the closing segment is never an
 				// insertion target.
 				for (int i = 1; enumerator.MoveNext() && i < vertexCount; i++) {
-					Vector3 end = vertices[enumerator.Current.id];
+					Vector3 end = hitMesh.transform.TransformPoint(vertices[enumerator.Current.id]);
 					Vector3 d = end - start;
 					Vector3 n = d.normalized;
-					Vector3 v = hitPoint - start;
+					Vector3 v = worldPosition - start;
 					float vn = Vector3.Dot(v, n);
 					// Only points projecting inside the segment count; the squared perpendicular
 					// distance must beat the grab radius.
