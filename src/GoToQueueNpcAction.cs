@@ -50,9 +50,9 @@ public class GoToQueueNpcAction : NpcAction
 					break;
 				}
 				isTargetFree = false;
-				// Yields once per occupied target checked, so a full scan spans several frames.
-				yield return null;
 			}
+			// Waits a frame between scans, also when there is no target at all.
+			if ( !isTargetFree ) yield return null;
 		} while ( !isTargetFree );
 	}
 

@@ -17,7 +17,7 @@ public class NpcSpawner : MonoBehaviour
 
 	public void SpawnNpc()
 	{
-		if ( npcPrefab != null )
+		if ( npcPrefab != null && System.Array.Exists( npcPrefab , p => p != null ) )
 		{
 			Transform t = transform;
 
@@ -25,7 +25,7 @@ public class NpcSpawner : MonoBehaviour
 
 			int i;
 
-			// Retries on null slots; loops forever if every slot is null.
+			// Retries on null slots; at least one slot holds a prefab.
 			do
 			{
 				i = Random.Range( 0 , npcPrefab.Length );

@@ -64,7 +64,7 @@ public class WithTransitionSceneLoader : ScriptableObject
 		if (!ReferenceEquals(loader, null))
 		{
 			loader.onDisable.RemoveListener(DestroyLoader);
-			if (loader != null) { Destroy(loader); }
+			if (loader != null) { Destroy(loader.gameObject); }
 		}
 		loader = null;
 	}

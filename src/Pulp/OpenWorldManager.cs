@@ -18,14 +18,14 @@ namespace Pulp
         float unloadDistance = 5;
 
         [Header("Events")]
-        FloatEvent onLoadDistanceChanged = new FloatEvent();
-        FloatEvent onUnloadDistanceChanged = new FloatEvent();
+        public FloatEvent onLoadDistanceChanged = new FloatEvent();
+        public FloatEvent onUnloadDistanceChanged = new FloatEvent();
         [Space]
-        OpenWorldNodeEvent onNodeRegistered = new OpenWorldNodeEvent();
-        OpenWorldNodeEvent onNodeUnregistered = new OpenWorldNodeEvent();
+        public OpenWorldNodeEvent onNodeRegistered = new OpenWorldNodeEvent();
+        public OpenWorldNodeEvent onNodeUnregistered = new OpenWorldNodeEvent();
         [Space]
-        private UnityEvent onWillRefresh = new UnityEvent();
-        private UnityEvent onRefreshed = new UnityEvent();
+        public UnityEvent onWillRefresh = new UnityEvent();
+        public UnityEvent onRefreshed = new UnityEvent();
 
         /// <summary>
         /// Starts dirty so the first LateUpdate computes distances.

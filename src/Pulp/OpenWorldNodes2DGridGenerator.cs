@@ -210,9 +210,6 @@ namespace Pulp {
 
 					// Let the node empty its neighbour list
 					node.Neighbours = new List<OpenWorldNode.Neighbour>();
-
-					// Set the manager
-					node.Manager = manager;
 				}
 			}
 
