@@ -86,9 +86,9 @@ public class OffMeshLinksHandler : MonoBehaviour
 					yield return new WaitForFixedUpdate();
 				}
 
-				// Clearing the path before resuming makes the agent recompute from its new side of
-				// the link instead of replaying the old link.
-				navMeshAgent.ResetPath();
+				// Asking again for the same destination makes the agent recompute from its new side of
+				// the link instead of replaying the old link (ResetPath would drop the destination).
+				navMeshAgent.SetDestination( navMeshAgent.destination );
 				navMeshAgent.Resume();
 
 				onLeaveOnOffMeshLink.Invoke( offMeshLink );

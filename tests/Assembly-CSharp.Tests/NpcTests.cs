@@ -10,10 +10,10 @@ namespace Tests
         static GameObject Villager() =>
             EngineHost.NewPrefab("Villager", typeof(NavMeshAgent), typeof(Npc), typeof(NpcNavMeshAgentHandler), typeof(WalkingOffMeshLinksHandler));
 
-        static Transform Spot(string name, float x)
+        static Transform Spot(string name, float x, float z = 0)
         {
             Transform t = new GameObject(name).transform;
-            t.position = new Vector3(x, 0, 0);
+            t.position = new Vector3(x, 0, z);
             return t;
         }
 
@@ -77,6 +77,31 @@ namespace Tests
 
             Assert.True(Task.Run(() => { setter.SetNpcAction(villager); EngineHost.RunSeconds(2); }).Wait(5000), "the game froze");
             Assert.Equal(new Vector3(2, 0, 0), villager.transform.position);
+        }
+
+        [Fact]
+        public void NpcCrossesALinkOnItsWayThenWalksOnToItsTarget()
+        {
+            OffMeshLink bridge = new GameObject("Bridge").AddComponent<OffMeshLink>();
+            bridge.startTransform = Spot("Near", 3);
+            bridge.endTransform = Spot("Far", 6, 2);
+            GoToTargetNpcAction goToMarket = Build<GoToTargetNpcAction>("GoToMarket");
+            goToMarket.target = Spot("Market", 10);
+            NpcActionSetter setter = Build<NpcActionSetter>("Setter");
+            setter.action = goToMarket;
+            goToMarket.gameObject.SetActive(true);
+            setter.gameObject.SetActive(true);
+            Npc villager = Object.Instantiate(Villager()).GetComponent<Npc>();
+
+            setter.SetNpcAction(villager);
+            float farthestAside = 0;
+            for (int frame = 0; frame < 300; frame++)
+            {
+                EngineHost.RunFrame();
+                farthestAside = Mathf.Max(farthestAside, villager.transform.position.z);
+            }
+            Assert.InRange(farthestAside, 1.5f, 2f);
+            Assert.Equal(goToMarket.target.position, villager.transform.position);
         }
     }
 }

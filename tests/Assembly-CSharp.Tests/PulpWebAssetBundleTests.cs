@@ -55,7 +55,8 @@ namespace Tests
             AssetBundleQuery loaded = null;
             query.onLoaded.AddListener(q => loaded = q);
 
-            Assert.True(StubServer.RunFramesUntil(() => loaded != null && MainTexture(query) != null));
+            // The version file and the bundle are fetched side by side: wait for both.
+            Assert.True(StubServer.RunFramesUntil(() => loaded != null && MainTexture(query) != null && bundleId.BundleVersion != 0));
 
             var texture = (Texture2D)MainTexture(query);
             Assert.Equal(new Color32(255, 0, 0, 255), texture.GetPixels32()[0]);

@@ -1,7 +1,12 @@
 // Stand-in for Unity: navigation without a navmesh. A NavMeshAgent walks in a straight line to its destination at
 // its speed each frame (before Update), stopping within stoppingDistance, turning to face its way when
-// updateRotation is set; no obstacles, areas or off-mesh links are ever met (isOnOffMeshLink stays false).
-// NavMesh.SamplePosition returns the point itself.
+// updateRotation is set; no obstacles or areas are ever met. Off-mesh links: the next link (nextOffMeshLinkData,
+// and steeringTarget its near end) is the nearest enabled, activated OffMeshLink whose start (or end, when
+// biDirectional) lies ahead within the agent's radius of its straight way and whose other end is nearer the
+// destination (while on a link, that link). With autoTraverseOffMeshLink false the agent stops at that near end,
+// isOnOffMeshLink with currentOffMeshLinkData, until CompleteOffMeshLink puts it at the far end (or a new path,
+// ResetPath or Warp drops the link); then it walks on. With autoTraverseOffMeshLink true it keeps walking
+// straight, crossing nothing. NavMesh.SamplePosition returns the point itself.
 using System;
 
 namespace UnityEngine.AI
@@ -74,6 +79,7 @@ namespace UnityEngine.AI
 
         private Vector3 _destination;
         private bool _hasPath;
+        private OffMeshLinkData _link;
 
         public float speed { get; set; } = 3.5f;
         public float angularSpeed { get; set; } = 120f;
@@ -98,10 +104,10 @@ namespace UnityEngine.AI
         public bool hasPath => _hasPath;
         public bool isPathStale => false;
         public bool isOnNavMesh => true;
-        public bool isOnOffMeshLink => false;
+        public bool isOnOffMeshLink => _link.m_Link != null;
         public NavMeshPathStatus pathStatus => NavMeshPathStatus.PathComplete;
-        public OffMeshLinkData currentOffMeshLinkData => default(OffMeshLinkData);
-        public OffMeshLinkData nextOffMeshLinkData => default(OffMeshLinkData);
+        public OffMeshLinkData currentOffMeshLinkData => _link;
+        public OffMeshLinkData nextOffMeshLinkData => NextLink();
         public Vector3 desiredVelocity => _hasPath && !isStopped ? (_destination - transform.position).normalized * speed : Vector3.zero;
 
         public Vector3 destination
@@ -114,17 +120,18 @@ namespace UnityEngine.AI
         {
             _destination = target;
             _hasPath = true;
+            _link = default(OffMeshLinkData);
             return true;
         }
 
         public float remainingDistance => _hasPath ? Vector3.Distance(transform.position, _destination) : 0f;
-        public Vector3 steeringTarget => _hasPath ? _destination : transform.position;
+        public Vector3 steeringTarget { get { var l = NextLink(); return l.m_Link != null ? l.m_Start : _hasPath ? _destination : transform.position; } }
         public Vector3 nextPosition { get => transform.position; set => transform.position = value; }
 
         public void Stop() { isStopped = true; velocity = Vector3.zero; }
         public void Resume() { isStopped = false; }
-        public void ResetPath() { _hasPath = false; velocity = Vector3.zero; }
-        public void CompleteOffMeshLink() { }
+        public void ResetPath() { _hasPath = false; velocity = Vector3.zero; _link = default(OffMeshLinkData); }
+        public void CompleteOffMeshLink() { if (_link.m_Link != null) transform.position = _link.m_End; _link = default(OffMeshLinkData); }
         public void ActivateCurrentOffMeshLink(bool activated) { }
 
         public bool Warp(Vector3 newPosition)
@@ -135,6 +142,30 @@ namespace UnityEngine.AI
         }
 
         public void Move(Vector3 offset) { transform.position += offset; }
+
+        // The first link on the straight way ahead (see the file's comment), oriented from its near end to its far end.
+        private OffMeshLinkData NextLink()
+        {
+            var next = default(OffMeshLinkData);
+            if (!_hasPath || isOnOffMeshLink) return _link;
+            Vector3 pos = transform.position, way = _destination - pos;
+            float len = way.magnitude, best = float.MaxValue;
+            if (len <= 1e-4f) return next;
+            foreach (var l in Object.FindObjectsOfType<OffMeshLink>())
+            {
+                if (!l.isActiveAndEnabled || !l.activated || l.startTransform == null || l.endTransform == null) continue;
+                for (int i = 0; i < (l.biDirectional ? 2 : 1); i++)
+                {
+                    Vector3 near = (i == 0 ? l.startTransform : l.endTransform).position, far = (i == 0 ? l.endTransform : l.startTransform).position;
+                    float t = Vector3.Dot(near - pos, way) / len;
+                    if (t < 0f || t > len || t >= best || (pos + way * (t / len) - near).magnitude > Math.Max(radius, 1e-4f)
+                        || Vector3.Distance(far, _destination) >= Vector3.Distance(near, _destination)) continue;
+                    best = t;
+                    next = new OffMeshLinkData { m_Link = l, m_Start = near, m_End = far, m_Valid = true, m_Activated = true, m_Type = OffMeshLinkType.LinkTypeManual };
+                }
+            }
+            return next;
+        }
 
         private static void StepAll()
         {
@@ -148,14 +179,16 @@ namespace UnityEngine.AI
 
         private void Step(float dt)
         {
-            if (!_hasPath || isStopped || dt <= 0f) { if (!_hasPath || isStopped) velocity = Vector3.zero; return; }
+            if (!_hasPath || isStopped || isOnOffMeshLink || dt <= 0f) { if (!_hasPath || isStopped || isOnOffMeshLink) velocity = Vector3.zero; return; }
             Vector3 pos = transform.position;
-            Vector3 to = _destination - pos;
+            OffMeshLinkData link = autoTraverseOffMeshLink ? default(OffMeshLinkData) : NextLink();
+            Vector3 to = (link.m_Link != null ? link.m_Start : _destination) - pos;
             float dist = to.magnitude;
-            if (dist <= Math.Max(stoppingDistance, 1e-4f))
+            if (dist <= Math.Max(link.m_Link != null ? 0f : stoppingDistance, 1e-4f))
             {
                 velocity = Vector3.zero;
-                if (dist <= 1e-4f) _hasPath = false;
+                if (link.m_Link != null) _link = link;
+                else if (dist <= 1e-4f) _hasPath = false;
                 return;
             }
             float step = Math.Min(speed * dt, dist);
