@@ -105,7 +105,7 @@ public class ZoomController : MonoBehaviour
                 float minDist = machineManager.ProduitZoom ? machineManager.SelectedProduitBehaviour.OffsetCamera * defaultMinDistValue * machineManager.SelectedProduitBehaviour.customMinDistProduit : minDistanceMachine;
                 Vector3 target = machineManager.ProduitZoom ? machineManager.SelectedProduitBehaviour.transform.position : machineManager.SelectedMachineBehaviour.transform.position;
 
-                Vector3 positionInbetween = (Vector3)(touchZeroPrevPos + (touchOnePrevPos - touchZero.position) / 2f);
+                Vector3 positionInbetween = (Vector3)((touchZeroPrevPos + touchOnePrevPos) / 2f);
                 Ray ray = Camera_Manager.instance.cameraRender.ScreenPointToRay(positionInbetween);
 
                 dest = machineManager.CameraGoTo + ray.direction * ( Vector3.Distance(machineManager.CameraGoTo, target) - minDist );

@@ -125,6 +125,27 @@ namespace Tests
         }
 
         [Fact]
+        public void SpreadingTwoFingersZoomsTowardThePointBetweenThem()
+        {
+            Unlocked();
+            Click("MachineB", 3);
+            Click("MachineB", 3);
+            Transform camera = Camera_Manager.instance.cameraRender.transform;
+            Vector3 before = camera.position;
+
+            // The left finger moves 200 px further left; the right one stays.
+            Vector2 left = new Vector2(400, 300), right = new Vector2(700, 300), move = new Vector2(-200, 0);
+            EngineHost.SetTouches(
+                new Touch { fingerId = 0, position = left + move, deltaPosition = move, phase = TouchPhase.Moved },
+                new Touch { fingerId = 1, position = right, phase = TouchPhase.Stationary });
+            EngineHost.RunFrame();
+            EngineHost.SetTouches();
+
+            Vector3 between = Camera_Manager.instance.cameraRender.ScreenPointToRay((left + right) / 2f).direction;
+            Assert.True(Vector3.Angle(camera.position - before, between) < 0.5f);
+        }
+
+        [Fact]
         public void TheRingTurnsOnItsOwnAgainAfterTurningToTheFirstMachine()
         {
             Unlocked();
