@@ -310,11 +310,11 @@ public class SphericalDiggerVoxelsPencil : UndoableVoxelsEditorTool, IDragHandle
 			float distance =
 				PhysicsUtils.GetSphereCastCollisionDistance(point, ray, svoRadiusSqr);
 
-			// The cast returns voxels in order of distance, so the first one beyond toDist ends
-			// the removal.
+			// The cast sorts voxels by distance only within each step along the ray, so one beyond
+			// toDist is skipped rather than ending the removal.
 			if (distance > toDist)
 			{
-				break;
+				continue;
 			}
 
 			SetVoxel(voxel, false);

@@ -36,6 +36,9 @@ namespace Pulp
             }
         }
 
+        // The list the Dropdown's options were last built from.
+        private List<ITEM> shownOptions = null;
+
         protected abstract UnityEngine.UI.Dropdown.OptionData ToOptionData(ITEM item);
 
         public EVENT onSelected = new EVENT();
@@ -155,10 +158,13 @@ namespace Pulp
             }
             else
             {
-                // Capture the selection before the options are replaced, then pick it again by
-                // value, so the same item stays selected after reordering. If it is gone, nothing
-                // is selected.
-                ITEM selectedItem = SelectedItem;
+                // Capture the selection from the list the options on screen were built from (Options
+                // already holds the new one), then pick it again by value, so the same item stays
+                // selected after reordering. If it is gone, nothing is selected.
+                List<ITEM> shown = shownOptions ?? options;
+                int index = dropdown.value;
+                ITEM selectedItem = index >= 0 && index < shown.Count ? shown[index] : default(ITEM);
+                shownOptions = options;
 
                 var dataOptions = new List<UnityEngine.UI.Dropdown.OptionData>(options.Count);
                 foreach (var item in options)

@@ -163,12 +163,14 @@ namespace Pulp
         //==============================================================================================================================
         private void OnItemChange(ITEM newItem)
         {
+            ITEM oldItem = lastItem;
+            lastItem = newItem;
             if (selector == null)
                 return;
 
             // When the displayed item changes, the visuals follow the selection state of the new
             // item.
-            if (selector.IsSelected(lastItem))
+            if (selector.IsSelected(oldItem))
                 onDeselected.Invoke();
 
             if (selector.IsSelected(newItem))

@@ -124,7 +124,8 @@ namespace Pulp
 
         public void RemoveDestroyedItems()
         {
-            RemoveWhere(item => item == null);
+            // Equals(null) is Unity's test for a destroyed object; == on the open type only compares references.
+            RemoveWhere(item => item == null || item.Equals(null));
         }
     }
 }

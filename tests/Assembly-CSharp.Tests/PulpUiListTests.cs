@@ -142,6 +142,42 @@ namespace Tests
             Assert.Equal(1, sizes.GetComponent<Dropdown>().value);
         }
 
+        [Fact]
+        public void ADropDownKeepsThePickedItemWhenItsOptionsAreReplaced()
+        {
+            IntDropDown sizes = Build<IntDropDown>("Sizes");
+            sizes.Options = new List<int> { 10, 20, 30 };
+            Activate(sizes);
+            EngineHost.RunFrame();
+            Dropdown dropdown = sizes.GetComponent<Dropdown>();
+            dropdown.value = 1;
+
+            sizes.Options = new List<int> { 5, 10, 20, 30 };
+            EngineHost.RunFrame();
+            Assert.Equal(20, sizes.SelectedItem);
+            Assert.Equal(2, dropdown.value);
+        }
+
+        [Fact]
+        public void AMarkFollowsEachItemItsViewShowsInTurn()
+        {
+            IntSelector selector = Build<IntSelector>("Selection");
+            IntDisplayer view = Build<IntDisplayer>("View", selector.transform);
+            view.Item = 1;
+            var selectable = view.gameObject.AddComponent<SelectableInt>();
+            bool marked = false;
+            selectable.onSelected.AddListener(() => marked = true);
+            selectable.onDeselected.AddListener(() => marked = false);
+            Activate(selector, view);
+            EngineHost.RunFrame();
+            selector.Select(2);
+
+            view.Item = 2;
+            Assert.True(marked);
+            view.Item = 3;
+            Assert.False(marked);
+        }
+
         /// <summary>A list of rows, each showing its int with a button that selects (or switches) it and a mark shown while selected.</summary>
         static IntListDisplayer ListOf(bool switchOnClick)
         {

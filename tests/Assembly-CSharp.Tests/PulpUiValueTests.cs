@@ -153,6 +153,19 @@ namespace Tests
             Assert.Equal(3f, speeds["walk"]);
         }
 
+        [Fact]
+        public void RemovingDestroyedItemsDropsTheObjectsThatWereDestroyed()
+        {
+            UnityObjectSet set = ScriptableObject.CreateInstance<UnityObjectSet>();
+            GameObject ann = new GameObject("Ann"), bob = new GameObject("Bob");
+            set.Add(ann);
+            set.Add(bob);
+            Object.DestroyImmediate(bob);
+
+            set.RemoveDestroyedItems();
+            Assert.Equal(ann, Assert.Single(set));
+        }
+
         /// <summary>A table asset as Unity loads it (its list deserialized).</summary>
         static NamedFloatsTable Table(string json)
         {

@@ -193,5 +193,22 @@ namespace Tests
             Assert.False(editor.Svo.Get(4, 4, 0));
             Assert.True(editor.Svo.Get(3, 4, 0) && editor.Svo.Get(4, 5, 0));
         }
+
+        [Fact]
+        public void TheDiggerPressedBetweenVoxelCentresDigsEveryVoxelItsSphereMeetsFirst()
+        {
+            var editor = Model((x, y, z) => true);
+            var digger = editor.gameObject.AddComponent<SphericalDiggerVoxelsPencil>();
+            digger.editor = editor;
+            digger.Radius = 1.5f; digger.DigSpeed = 1;
+            editor.gameObject.SetActive(true);
+            var svo = editor.Svo;
+
+            // The corner of columns (3,3), (3,4), (4,3) and (4,4): the sphere meets their front voxels at once.
+            Stroke(editor.gameObject, new Vector3(0, 0, -4), 1);
+
+            Assert.False(svo.Get(3, 3, 0) || svo.Get(3, 4, 0) || svo.Get(4, 3, 0) || svo.Get(4, 4, 0));
+            Assert.True(svo.Get(5, 4, 0) && svo.Get(3, 3, 2));
+        }
     }
 }
