@@ -21,8 +21,7 @@ namespace UnityEngine
     {
         static Material s_DefaultMaterial;
 
-        // Touching the registry hooks its per-frame pass, which drives the root rects even with no Graphic in the scene.
-        static Canvas() { EngineHost.ResetHooks += () => s_DefaultMaterial = null; CanvasUpdateRegistry.Touch(); }
+        static Canvas() { EngineHost.ResetHooks += () => s_DefaultMaterial = null; }
 
         [SerializeField] RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
         [SerializeField] Camera m_Camera;

@@ -38,8 +38,9 @@ namespace UnityEngine.UI
 
         public static CanvasUpdateRegistry instance => s_Instance ?? (s_Instance = new CanvasUpdateRegistry());
 
-        /// <summary>Makes sure the per-frame pass is hooked (the static constructor does it).</summary>
-        internal static void Touch() { _ = instance; }
+        /// <summary>Hooks the per-frame pass (the static constructor does it) as soon as the engine is loaded.</summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void HookFramePass() { _ = instance; }
 
         public static void RegisterCanvasElementForLayoutRebuild(ICanvasElement element) { TryRegisterCanvasElementForLayoutRebuild(element); }
 

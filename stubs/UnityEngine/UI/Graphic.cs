@@ -295,7 +295,6 @@ namespace UnityEngine.UI
         {
             base.OnEnable();
             if (!s_Enabled.Contains(this)) s_Enabled.Add(this);
-            CanvasUpdateRegistry.Touch();
             UIHierarchy.DriveCanvasAbove(transform);
             SetAllDirty();
         }

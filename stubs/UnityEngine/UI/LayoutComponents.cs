@@ -25,7 +25,6 @@ namespace UnityEngine.UI
         {
             base.OnEnable();
             LayoutRebuilder.Watch(this);
-            CanvasUpdateRegistry.Touch();
             SetDirty();
         }
 
@@ -76,7 +75,6 @@ namespace UnityEngine.UI
         {
             base.OnEnable();
             LayoutRebuilder.Watch(this);
-            CanvasUpdateRegistry.Touch();
             SetDirty();
         }
 

@@ -110,7 +110,6 @@ namespace UnityEngine.UI
         {
             base.OnEnable();
             LayoutRebuilder.Watch(this);
-            CanvasUpdateRegistry.Touch();
             UIHierarchy.DriveCanvasAbove(transform);
             SetDirty();
         }
