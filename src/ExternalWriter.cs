@@ -10,6 +10,6 @@ public class ExternalWriter<T> : IExternalWriter<T> where T : ISerializable
 
 	public void Write(T obj, BinaryWriter output)
 	{
-		obj.WriteTo(output);
+		SerializationUtility.Write(output, obj);
 	}
 }

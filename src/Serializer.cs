@@ -10,12 +10,11 @@ public class Serializer<T> : ISerializer<T> where T : ISerializable, new()
 
 	public void Read(BinaryReader input, out T result)
 	{
-		result = new T();
-		result.ReadFrom(input);
+		result = SerializationUtility.Read<T>(input);
 	}
 
 	public void Write(T obj, BinaryWriter output)
 	{
-		obj.WriteTo(output);
+		SerializationUtility.Write(output, obj);
 	}
 }
