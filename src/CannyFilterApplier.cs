@@ -169,7 +169,7 @@ public class CannyFilterApplier : MonoBehaviour
         Texture2D texture = Pulp.ImageUtils.CreateTexture(array, TextureFormat.ARGB32, true, true);
 
         Result = Sprite.Create(texture,
-            new Rect(0, 0, texture.width, texture.height), new Vector2(source.pivot.x / source.rect.width, source.pivot.y / source.rect.height), source.pixelsPerUnit);
+            new Rect(0, 0, texture.width, texture.height), Pulp.ImageUtils.GetNormalizedPivot(source), source.pixelsPerUnit);
 
         // temp
         int xMedian = Pulp.ImageUtils.GetMedian(array, 0, b => b < 128 ? 1.0f : 0.0f);

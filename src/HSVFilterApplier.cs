@@ -163,7 +163,7 @@ public class HSVFilterApplier : MonoBehaviour
         Texture2D texture = Pulp.ImageUtils.CreateTexture(array, c => c, TextureFormat.ARGB32, true, true);
 
         Result = Sprite.Create(texture, 
-            new Rect(0, 0, texture.width, texture.height), new Vector2(source.pivot.x / source.rect.width, source.pivot.y / source.rect.height), source.pixelsPerUnit);
+            new Rect(0, 0, texture.width, texture.height), Pulp.ImageUtils.GetNormalizedPivot(source), source.pixelsPerUnit);
     }
 
     private Color32[,] ApplyTo(Sprite source)

@@ -399,6 +399,11 @@ namespace Pulp
 
         public static Color32[,] CreateImage(Sprite sprite) => CreateImage(sprite.texture, sprite.textureRect);
 
+        /// <summary>
+        /// The sprite's pivot as a fraction of its size, as Sprite.Create takes it (Sprite.pivot is in pixels).
+        /// </summary>
+        public static Vector2 GetNormalizedPivot(Sprite sprite) => new Vector2(sprite.pivot.x / sprite.rect.width, sprite.pivot.y / sprite.rect.height);
+
         public static Color32[,] CreateImage(Texture2D texture, Rect pixelsRect)
             => CreateImage(texture, pixelsRect, color => color);
 

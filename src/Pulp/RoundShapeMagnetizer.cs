@@ -331,7 +331,7 @@ namespace Pulp
                 // Sprite.Create keeps the source's pivot and pixels per unit, so the debug sprite
                 // lines up over the source.
                 cannyContoursSprite = Sprite.Create(texture,
-                    new Rect(0, 0, texture.width, texture.height), new Vector2(source.pivot.x / source.rect.width, source.pivot.y / source.rect.height), source.pixelsPerUnit);
+                    new Rect(0, 0, texture.width, texture.height), Pulp.ImageUtils.GetNormalizedPivot(source), source.pixelsPerUnit);
             }
             else
             {
@@ -360,7 +360,7 @@ namespace Pulp
                 Texture2D texture = Pulp.ImageUtils.CreateTexture(array, c => c, TextureFormat.ARGB32, true, true);
 
                 shapeSprite = Sprite.Create(texture,
-                    new Rect(0, 0, texture.width, texture.height), new Vector2(source.pivot.x / source.rect.width, source.pivot.y / source.rect.height), source.pixelsPerUnit);
+                    new Rect(0, 0, texture.width, texture.height), Pulp.ImageUtils.GetNormalizedPivot(source), source.pixelsPerUnit);
             }
             else
             {
