@@ -1,4 +1,4 @@
-// Stand-in for Unity: Application - isPlaying true, isEditor false, platform set by the host (default LinuxPlayer),
+// Stand-in for Unity: Application - isPlaying true, isEditor false, platform LinuxPlayer,
 // the data folders (persistentDataPath from UNITY_PERSISTENT_DATA_PATH or a temp folder), OpenURL prints
 // "OpenURL: <url>" and records it in EngineHost.OpenedUrls, Quit sends OnApplicationQuit and records the request
 // (EngineHost.QuitRequested); nothing is opened or closed for real.
@@ -17,7 +17,6 @@ namespace UnityEngine
         WiiU = 30, tvOS = 31, Switch = 32, Lumin = 33, Stadia = 34
     }
 
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
     public enum SystemLanguage
     {
         Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7,
@@ -48,23 +47,14 @@ namespace UnityEngine
 
         public static bool isPlaying => true;
         public static bool isEditor => false;
-        public static bool isMobilePlatform => s_Platform == RuntimePlatform.Android || s_Platform == RuntimePlatform.IPhonePlayer;
-        public static bool isConsolePlatform => false;
         public static bool isFocused => true;
-        public static bool isBatchMode => true;
         public static RuntimePlatform platform => s_Platform;
         public static SystemLanguage systemLanguage { get; internal set; } = SystemLanguage.English;
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; } = -1;
         public static string version { get; internal set; } = "1.0";
-        public static string unityVersion => "2018.4.0f1";
         public static string productName { get; internal set; } = "Product";
         public static string companyName { get; internal set; } = "Company";
-        public static string identifier { get; internal set; } = "com.company.product";
-        public static string absoluteURL { get; internal set; } = "";
-        public static bool genuine => true;
-        public static bool genuineCheckAvailable => false;
 
         public static string dataPath => Path.Combine(AppContext.BaseDirectory, "Data");
         public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");

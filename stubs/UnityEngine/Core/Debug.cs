@@ -10,8 +10,6 @@ namespace UnityEngine
     public partial class Debug
     {
         static readonly object s_Lock = new object();
-        public static bool isDebugBuild => true;
-        public static bool developerConsoleVisible { get; set; }
 
         static string Str(object message) => message == null ? "Null" : Convert.ToString(message, CultureInfo.InvariantCulture);
         static string Fmt(string format, object[] args) => args == null || args.Length == 0 ? format : string.Format(format, args);
@@ -57,13 +55,11 @@ namespace UnityEngine
         }
 
         public static void LogAssertion(object message) => Write(LogType.Assert, Str(message));
-        public static void LogAssertionFormat(string format, params object[] args) => Write(LogType.Assert, Fmt(format, args));
 
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, Str(message)); }
         public static void Assert(bool condition, string message) { if (!condition) Write(LogType.Assert, message); }
         public static void Assert(bool condition, object message, Object context) { if (!condition) Write(LogType.Assert, Str(message)); }
-        public static void AssertFormat(bool condition, string format, params object[] args) { if (!condition) Write(LogType.Assert, Fmt(format, args)); }
 
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
@@ -74,6 +70,5 @@ namespace UnityEngine
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
         public static void Break() { }
-        public static void ClearDeveloperConsole() { }
     }
 }

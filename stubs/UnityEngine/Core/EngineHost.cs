@@ -107,10 +107,6 @@ namespace UnityEngine
                 if (go.transform is RectTransform rt && !(rt.m_Parent is RectTransform)) rt.NotifyDimensionsChanged();
         }
 
-        public static void SetScreenDpi(float dpi) => Screen.dpi = dpi;
-        public static void SetPlatform(RuntimePlatform platform) => Application.s_Platform = platform;
-        public static void SetSystemLanguage(SystemLanguage language) => Application.systemLanguage = language;
-
         /// <summary>Folder of Application.persistentDataPath (PlayerPrefs file included); null: back to the default.</summary>
         public static void SetPersistentDataPath(string path)
         {
@@ -134,9 +130,5 @@ namespace UnityEngine
 
         public static void SetGyro(Quaternion attitude, Vector3 rotationRate, Vector3 gravity, Vector3 userAcceleration) =>
             Input.SetGyro(attitude, rotationRate, gravity, userAcceleration);
-
-        // ---- application events ----
-        public static void SendApplicationPause(bool paused) => Lifecycle.SendToAllBehaviours("OnApplicationPause", paused);
-        public static void SendApplicationFocus(bool focused) => Lifecycle.SendToAllBehaviours("OnApplicationFocus", focused);
     }
 }

@@ -17,8 +17,6 @@ namespace UnityEngine.Events
 
     public enum UnityEventCallState { Off = 0, EditorAndRuntime = 1, RuntimeOnly = 2 }
 
-    public enum PersistentListenerMode { EventDefined = 0, Void = 1, Object = 2, Int = 3, Float = 4, String = 5, Bool = 6 }
-
     [Serializable]
     public abstract partial class UnityEventBase
     {
@@ -44,12 +42,6 @@ namespace UnityEngine.Events
         protected UnityEventBase() { }
 
         public int GetPersistentEventCount() => m_PersistentCalls.Count;
-
-        public Object GetPersistentTarget(int index) =>
-            index >= 0 && index < m_PersistentCalls.Count ? m_PersistentCalls[index].Call.Target as Object : null;
-
-        public string GetPersistentMethodName(int index) =>
-            index >= 0 && index < m_PersistentCalls.Count ? m_PersistentCalls[index].Call.Method.Name : "";
 
         public void SetPersistentListenerState(int index, UnityEventCallState state)
         {
@@ -118,17 +110,6 @@ namespace UnityEngine.Events
                 e.m_PersistentCalls.Add(new PersistentCall { Call = d, FixedArgs = args, State = p.State });
             }
             return e;
-        }
-
-        public static MethodInfo GetValidMethodInfo(object obj, string functionName, Type[] argumentTypes)
-        {
-            for (Type t = obj.GetType(); t != null && t != typeof(object); t = t.BaseType)
-            {
-                var m = t.GetMethod(functionName, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic,
-                    null, argumentTypes, null);
-                if (m != null) return m;
-            }
-            return null;
         }
 
         public override string ToString() => base.ToString() + " " + GetType().FullName;

@@ -279,14 +279,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (var go in Lifecycle.AllGameObjects())
-                if (go.activeInHierarchy && go.m_Tag == tag) list.Add(go);
-            return list.ToArray();
-        }
-
         // ---- messages ----
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);

@@ -1,5 +1,5 @@
 // Stand-in for Unity: Input reads the state the host sets through EngineHost (mouse, keys, buttons, axes, touches,
-// scroll, acceleration, gyro). GetKeyDown/Up, GetMouseButtonDown/Up and GetButtonDown/Up compare the state at the
+// scroll, acceleration, gyro). GetKeyDown/Up, GetMouseButtonDown/Up and GetButtonDown compare the state at the
 // start of this frame with the previous frame. Touches set with Began move on to Stationary after a frame; Ended and
 // Canceled ones go away. Scroll lasts one frame. Keys, buttons and mouse buttons set between frames are seen from the
 // next frame on (the state is sampled at the start of each frame, as in Unity). No device, no input manager (axes/buttons are whatever the host set).
@@ -10,32 +10,23 @@ namespace UnityEngine
 {
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
     public enum TouchType { Direct = 0, Indirect = 1, Stylus = 2 }
-    public enum DeviceOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, FaceUp = 5, FaceDown = 6 }
-    public enum IMECompositionMode { Auto = 0, On = 1, Off = 2 }
 
     public partial struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
         public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
-        public float pressure { get; set; }
-        public float maximumPossiblePressure { get; set; }
         public TouchType type { get; set; }
-        public float altitudeAngle { get; set; }
-        public float azimuthAngle { get; set; }
         public float radius { get; set; }
-        public float radiusVariance { get; set; }
     }
 
     public partial class Gyroscope
     {
         internal Gyroscope() { }
         public bool enabled { get; set; }
-        public float updateInterval { get; set; } = 1f / 60f;
         public Quaternion attitude { get; internal set; } = Quaternion.identity;
         public Vector3 rotationRate { get; internal set; }
         public Vector3 rotationRateUnbiased { get; internal set; }
@@ -64,21 +55,11 @@ namespace UnityEngine
 
         public static Vector3 mousePosition => s_MousePosition;
         public static Vector2 mouseScrollDelta => s_Scroll;
-        public static bool mousePresent => true;
         public static Vector3 acceleration => s_Acceleration;
         public static Gyroscope gyro => s_Gyro;
         public static bool touchSupported { get; set; } = true;
         public static bool multiTouchEnabled { get; set; } = true;
         public static bool simulateMouseWithTouches { get; set; } = true;
-        public static bool touchPressureSupported => false;
-        public static bool stylusTouchSupported => false;
-        public static bool compensateSensors { get; set; } = true;
-        public static DeviceOrientation deviceOrientation => DeviceOrientation.Unknown;
-        public static string inputString => "";
-        public static string compositionString => "";
-        public static IMECompositionMode imeCompositionMode { get; set; }
-        public static Vector2 compositionCursorPos { get; set; }
-        public static bool imeIsSelected => false;
 
         public static int touchCount => s_Touches.Length;
         public static Touch[] touches => (Touch[])s_Touches.Clone();
@@ -133,11 +114,7 @@ namespace UnityEngine
         }
 
         public static float GetAxis(string axisName) => s_Axes.TryGetValue(axisName, out var v) ? v : 0f;
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-        public static bool GetButton(string buttonName) => s_ButtonsFrame.Contains(buttonName);
         public static bool GetButtonDown(string buttonName) => s_ButtonsFrame.Contains(buttonName) && !s_ButtonsPrev.Contains(buttonName);
-        public static bool GetButtonUp(string buttonName) => !s_ButtonsFrame.Contains(buttonName) && s_ButtonsPrev.Contains(buttonName);
-        public static void ResetInputAxes() { s_Axes.Clear(); }
 
         internal static KeyCode KeyFromName(string name)
         {

@@ -13,7 +13,6 @@ namespace UnityEngine
         internal bool m_Started;
         internal bool m_DestroyCalled;
 
-        public bool useGUILayout { get; set; } = true;
         public bool runInEditMode { get; set; }
 
         public static void print(object message) => Debug.Log(message);

@@ -87,9 +87,6 @@ namespace UnityEngine
             Lifecycle.DestroyNow(obj);
         }
 
-        public static void DestroyObject(Object obj) => Destroy(obj);
-        public static void DestroyObject(Object obj, float t) => Destroy(obj, t);
-
         public static void DontDestroyOnLoad(Object target)
         {
             if (!IsAlive(target)) return;

@@ -166,8 +166,6 @@ namespace UnityEngine
             for (int i = 0; i < 4; i++) fourCornersArray[i] = m.MultiplyPoint3x4(fourCornersArray[i]);
         }
 
-        public void ForceUpdateRectTransforms() { }
-
         internal override void OnParentChangedInternal() => NotifyDimensionsChanged();
 
         /// <summary>Sends OnRectTransformDimensionsChange here and to the children whose size follows this one.</summary>
@@ -199,7 +197,5 @@ namespace UnityEngine
         public void Add(Object driver, RectTransform rectTransform, DrivenTransformProperties drivenProperties) { }
         public void Clear() { }
         public void Clear(bool revertValues) { }
-        public static void StopRecordingUndo() { }
-        public static void StartRecordingUndo() { }
     }
 }

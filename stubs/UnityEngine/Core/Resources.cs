@@ -44,7 +44,6 @@ namespace UnityEngine
         }
 
         public byte[] bytes => m_Bytes;
-        public long dataSize => m_Bytes.Length;
         public override string ToString() => text;
     }
 
@@ -173,8 +172,6 @@ namespace UnityEngine
         public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
         public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
         public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest { m_Asset = Load(path, type) };
-
-        public static void UnloadAsset(Object assetToUnload) { }
 
         public static AsyncOperation UnloadUnusedAssets()
         {

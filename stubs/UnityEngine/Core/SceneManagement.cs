@@ -25,8 +25,6 @@ namespace UnityEngine.SceneManagement
         public int buildIndex => Data?.BuildIndex ?? -1;
         public bool isLoaded => Data?.Loaded ?? false;
         public bool isDirty => false;
-        public bool isSubScene { get => false; set { } }
-        public int rootCount => GetRootGameObjects().Length;
         public bool IsValid() => Data != null;
 
         public GameObject[] GetRootGameObjects()
@@ -92,7 +90,6 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene> sceneUnloaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
 
-        public static int sceneCount => s_Loaded.Count;
         public static int sceneCountInBuildSettings
         {
             get
@@ -219,7 +216,6 @@ namespace UnityEngine.SceneManagement
                 var previous = new Scene(s_Active);
                 s_Loaded.Add(data);
                 s_Active = data.Handle;
-                Time.MarkLevelLoad();
                 RaiseSafe(() => activeSceneChanged?.Invoke(previous, new Scene(data.Handle)));
             }
             else s_Loaded.Add(data);
@@ -256,31 +252,11 @@ namespace UnityEngine.SceneManagement
         // ---- public API ----
         public static Scene GetActiveScene() { EnsureInit(); return new Scene(s_Active); }
 
-        public static bool SetActiveScene(Scene scene)
-        {
-            var d = Data(scene.handle);
-            if (d == null || !s_Loaded.Contains(d)) return false;
-            if (s_Active == d.Handle) return true;
-            var previous = new Scene(s_Active);
-            s_Active = d.Handle;
-            RaiseSafe(() => activeSceneChanged?.Invoke(previous, scene));
-            return true;
-        }
-
-        public static Scene GetSceneAt(int index)
-        {
-            EnsureInit();
-            if (index < 0 || index >= s_Loaded.Count) throw new ArgumentException("Invalid scene index " + index);
-            return new Scene(s_Loaded[index].Handle);
-        }
-
         public static Scene GetSceneByName(string name)
         {
             foreach (var d in s_Loaded) if (d.Name == name || d.Path == name) return new Scene(d.Handle);
             return new Scene(0);
         }
-
-        public static Scene GetSceneByPath(string scenePath) => GetSceneByName(scenePath);
 
         public static Scene GetSceneByBuildIndex(int buildIndex)
         {
@@ -327,13 +303,6 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation UnloadSceneAsync(Scene scene, UnloadSceneOptions options) => UnloadSceneAsync(scene);
 
-        public static Scene CreateScene(string sceneName)
-        {
-            var d = NewScene(sceneName, -1);
-            s_Loaded.Add(d);
-            return new Scene(d.Handle);
-        }
-
         public static void MoveGameObjectToScene(GameObject go, Scene scene)
         {
             if (go == null || !scene.IsValid()) throw new ArgumentException("Could not move the GameObject to an invalid scene.");
@@ -343,12 +312,6 @@ namespace UnityEngine.SceneManagement
                 return;
             }
             Lifecycle.SetSceneRecursive(go.transform, scene.handle);
-        }
-
-        public static void MergeScenes(Scene sourceScene, Scene destinationScene)
-        {
-            foreach (var go in sourceScene.GetRootGameObjects()) Lifecycle.SetSceneRecursive(go.transform, destinationScene.handle);
-            DoUnload(sourceScene.handle, force: true);
         }
     }
 }

@@ -29,15 +29,9 @@ namespace UnityEngine
         public static float dpi { get; internal set; } = 96f;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static bool autorotateToPortrait { get; set; } = true;
-        public static bool autorotateToPortraitUpsideDown { get; set; } = true;
-        public static bool autorotateToLandscapeLeft { get; set; } = true;
-        public static bool autorotateToLandscapeRight { get; set; } = true;
         public static bool fullScreen { get; set; }
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.Windowed;
-        public static Rect safeArea => new Rect(0f, 0f, s_Width, s_Height);
         public static Resolution currentResolution => new Resolution { width = s_Width, height = s_Height, refreshRate = 60 };
-        public static Resolution[] resolutions => new[] { currentResolution };
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {

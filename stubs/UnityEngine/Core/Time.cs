@@ -7,31 +7,19 @@ namespace UnityEngine
         internal const float FrameSeconds = 1f / 60f;
         static float s_TimeScale = 1f;
         static bool s_InFixed;
-        static float s_FixedTime;
-        static float s_LevelLoadTime;
 
         static double s_Time, s_UnscaledTime;
         public static float time => (float)s_Time;
         public static float unscaledTime => (float)s_UnscaledTime;
         public static float realtimeSinceStartup => unscaledTime;
-        public static double realtimeSinceStartupAsDouble => s_UnscaledTime;
-        public static double timeAsDouble => s_Time;
         public static int frameCount { get; private set; }
-        public static int renderedFrameCount => frameCount;
         public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = FrameSeconds;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float fixedTime => s_FixedTime;
-        public static float fixedUnscaledTime => s_FixedTime;
         public static float maximumDeltaTime { get; set; } = 1f / 3f;
-        public static float maximumParticleDeltaTime { get; set; } = 0.03f;
         public static float captureFramerate { get; set; }
-        public static bool inFixedTimeStep => s_InFixed;
-        public static float timeSinceLevelLoad => time - s_LevelLoadTime;
 
         static float s_DeltaTime;
         public static float deltaTime => s_InFixed ? fixedDeltaTime * s_TimeScale : s_DeltaTime;
-        public static float smoothDeltaTime => s_DeltaTime;
 
         public static float timeScale
         {
@@ -51,17 +39,14 @@ namespace UnityEngine
         internal static void BeginFixedStep()
         {
             s_InFixed = true;
-            s_FixedTime += fixedDeltaTime * s_TimeScale;
         }
 
         internal static void EndFixedStep() { s_InFixed = false; }
 
-        internal static void MarkLevelLoad() { s_LevelLoadTime = time; }
-
         internal static void Reset()
         {
             s_Time = 0; s_UnscaledTime = 0; frameCount = 0; unscaledDeltaTime = 0f; s_DeltaTime = 0f;
-            s_TimeScale = 1f; s_InFixed = false; s_FixedTime = 0f; s_LevelLoadTime = 0f;
+            s_TimeScale = 1f; s_InFixed = false;
             fixedDeltaTime = FrameSeconds; maximumDeltaTime = 1f / 3f; captureFramerate = 0f;
         }
     }

@@ -10,10 +10,5 @@ namespace UnityEngine.EventSystems
         protected EventSystem eventSystem => GetComponent<EventSystem>();
 
         public virtual bool IsPointerOverGameObject(int pointerId) { return EngineHost.IsPointerOver(pointerId); }
-        public virtual bool ShouldActivateModule() { return enabled && gameObject.activeInHierarchy; }
-        public virtual void DeactivateModule() { }
-        public virtual void ActivateModule() { }
-        public virtual void UpdateModule() { }
-        public virtual bool IsModuleSupported() { return true; }
     }
 }

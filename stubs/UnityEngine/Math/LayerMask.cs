@@ -30,9 +30,6 @@ namespace UnityEngine
         /// <summary>Names a user layer (8..31 in Unity); the host uses it to mirror the project's tag manager.</summary>
         internal static void SetLayerName(int layer, string name) => s_Names[layer] = string.IsNullOrEmpty(name) ? null : name;
 
-        /// <summary>Layer name, or "" for a layer without a name.</summary>
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? s_Names[layer] ?? "" : "";
-
         /// <summary>Layer index of a name, or -1.</summary>
         public static int NameToLayer(string layerName)
         {

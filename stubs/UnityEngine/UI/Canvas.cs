@@ -28,13 +28,9 @@ namespace UnityEngine
         [SerializeField] float m_ScaleFactor = 1f;
         [SerializeField] float m_PlaneDistance = 100f;
         [SerializeField] float m_ReferencePixelsPerUnit = 100f;
-        [SerializeField] bool m_PixelPerfect;
         [SerializeField] bool m_OverrideSorting;
-        [SerializeField] bool m_OverridePixelPerfect;
         [SerializeField] int m_SortingOrder;
         [SerializeField] int m_SortingLayerID;
-        [SerializeField] string m_SortingLayerName = "Default";
-        [SerializeField] int m_TargetDisplay;
 
         public delegate void WillRenderCanvases();
         public static event WillRenderCanvases willRenderCanvases;
@@ -44,13 +40,9 @@ namespace UnityEngine
         public float scaleFactor { get => m_ScaleFactor; set { if (value > 0f) { m_ScaleFactor = value; DriveRootRect(); } } }
         public float planeDistance { get => m_PlaneDistance; set { m_PlaneDistance = value; DriveRootRect(); } }
         public float referencePixelsPerUnit { get => m_ReferencePixelsPerUnit; set => m_ReferencePixelsPerUnit = value; }
-        public bool pixelPerfect { get => m_PixelPerfect; set => m_PixelPerfect = value; }
         public bool overrideSorting { get => m_OverrideSorting; set => m_OverrideSorting = value; }
-        public bool overridePixelPerfect { get => m_OverridePixelPerfect; set => m_OverridePixelPerfect = value; }
         public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
         public int sortingLayerID { get => m_SortingLayerID; set => m_SortingLayerID = value; }
-        public string sortingLayerName { get => m_SortingLayerName; set => m_SortingLayerName = value; }
-        public int targetDisplay { get => m_TargetDisplay; set => m_TargetDisplay = value; }
 
         /// <summary>True when no enabled Canvas sits above this one.</summary>
         public bool isRootCanvas => ParentCanvas() == null;
@@ -109,8 +101,6 @@ namespace UnityEngine
             if (s_DefaultMaterial == null) s_DefaultMaterial = new Material(Shader.Find("UI/Default")) { name = "Default UI Material" };
             return s_DefaultMaterial;
         }
-
-        public static Material GetETC1SupportedCanvasMaterial() => GetDefaultCanvasMaterial();
 
         Canvas ParentCanvas()
         {
@@ -201,26 +191,10 @@ namespace UnityEngine
         Mesh m_Mesh;
 
         public bool cull { get; set; }
-        public bool hasMoved => false;
-        public bool cullTransparentMesh { get; set; }
-        public int absoluteDepth => GetComponent<Graphic>() is Graphic g ? g.depth : -1;
-        public bool hasPopInstruction { get; set; }
 
         public void SetColor(Color color) { m_Color = color; }
         public Color GetColor() => m_Color;
         public void SetAlpha(float alpha) { m_Color.a = alpha; }
-        public float GetAlpha() => m_Color.a;
-        public float GetInheritedAlpha()
-        {
-            float a = m_Color.a;
-            foreach (var g in GetComponentsInParent<CanvasGroup>())
-            {
-                if (g == null || !g.enabled) continue;
-                a *= g.alpha;
-                if (g.ignoreParentGroups) break;
-            }
-            return a;
-        }
 
         public int materialCount
         {

@@ -25,7 +25,6 @@ namespace UnityEngine.UI
         readonly List<ICanvasElement> m_LayoutQueue = new List<ICanvasElement>();
         readonly List<ICanvasElement> m_GraphicQueue = new List<ICanvasElement>();
         bool m_PerformingLayout;
-        bool m_PerformingGraphics;
         bool m_InUpdate;
 
         static CanvasUpdateRegistry()
@@ -68,7 +67,6 @@ namespace UnityEngine.UI
         }
 
         public static bool IsRebuildingLayout() => s_Instance != null && s_Instance.m_PerformingLayout;
-        public static bool IsRebuildingGraphics() => s_Instance != null && s_Instance.m_PerformingGraphics;
 
         internal static bool HasPendingLayout => s_Instance != null && s_Instance.m_LayoutQueue.Count > 0;
 
@@ -125,17 +123,9 @@ namespace UnityEngine.UI
         void RunGraphics()
         {
             var queue = Take(m_GraphicQueue);
-            m_PerformingGraphics = true;
-            try
-            {
-                for (var step = CanvasUpdate.PreRender; step < CanvasUpdate.MaxUpdateValue; step++)
-                    foreach (var e in queue) Run(e, step);
-                foreach (var e in queue) if (!Dead(e)) e.GraphicUpdateComplete();
-            }
-            finally
-            {
-                m_PerformingGraphics = false;
-            }
+            for (var step = CanvasUpdate.PreRender; step < CanvasUpdate.MaxUpdateValue; step++)
+                foreach (var e in queue) Run(e, step);
+            foreach (var e in queue) if (!Dead(e)) e.GraphicUpdateComplete();
         }
 
         static List<ICanvasElement> Take(List<ICanvasElement> list)

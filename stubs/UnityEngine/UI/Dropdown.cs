@@ -1,7 +1,7 @@
 // Stand-in for Unity: Dropdown. Real: the options (OptionData text/image), value (kept in the options' range; setting it
 // raises onValueChanged), RefreshShownValue showing the chosen option in captionText/captionImage, AddOptions/ClearOptions.
-// The pop-up list is a plain stand-in: Show/Hide (a click, submit or cancel) only mark it shown or hidden; no list objects
-// are made from the template.
+// The pop-up list is a plain stand-in: Show/Hide (a click, submit or cancel) do nothing; no list objects are made from the
+// template.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -41,14 +41,9 @@ namespace UnityEngine.UI
         [SerializeField] private RectTransform m_Template;
         [SerializeField] private Text m_CaptionText;
         [SerializeField] private Image m_CaptionImage;
-        [SerializeField] private Text m_ItemText;
-        [SerializeField] private Image m_ItemImage;
         [SerializeField] private int m_Value;
         [SerializeField] private OptionDataList m_Options = new OptionDataList();
         [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
-        [SerializeField] private float m_AlphaFadeSpeed = 0.15f;
-
-        [NonSerialized] private bool m_Shown;
 
         static readonly OptionData s_NoOptionData = new OptionData();
 
@@ -57,8 +52,6 @@ namespace UnityEngine.UI
         public RectTransform template { get => m_Template; set { m_Template = value; RefreshShownValue(); } }
         public Text captionText { get => m_CaptionText; set { m_CaptionText = value; RefreshShownValue(); } }
         public Image captionImage { get => m_CaptionImage; set { m_CaptionImage = value; RefreshShownValue(); } }
-        public Text itemText { get => m_ItemText; set { m_ItemText = value; RefreshShownValue(); } }
-        public Image itemImage { get => m_ItemImage; set { m_ItemImage = value; RefreshShownValue(); } }
 
         public List<OptionData> options
         {
@@ -67,10 +60,6 @@ namespace UnityEngine.UI
         }
 
         public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public float alphaFadeSpeed { get => m_AlphaFadeSpeed; set => m_AlphaFadeSpeed = value; }
-
-        /// <summary>True while the list is shown (Show until Hide).</summary>
-        public bool IsExpanded => m_Shown;
 
         public int value
         {
@@ -139,13 +128,9 @@ namespace UnityEngine.UI
             RefreshShownValue();
         }
 
-        public void Show()
-        {
-            if (!IsActive() || !IsInteractable()) return;
-            m_Shown = true;
-        }
+        public void Show() { }
 
-        public void Hide() { m_Shown = false; }
+        public void Hide() { }
 
         public virtual void OnPointerClick(PointerEventData eventData) { Show(); }
         public virtual void OnSubmit(BaseEventData eventData) { Show(); }

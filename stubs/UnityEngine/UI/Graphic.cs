@@ -266,7 +266,6 @@ namespace UnityEngine.UI
             return true;
         }
 
-        public Vector2 PixelAdjustPoint(Vector2 point) => point;
         public Rect GetPixelAdjustedRect() => rectTransform.rect;
 
         public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
@@ -287,9 +286,6 @@ namespace UnityEngine.UI
         {
             CrossFadeColor(new Color(1f, 1f, 1f, alpha), duration, ignoreTimeScale, true, false);
         }
-
-        public void RegisterDirtyLayoutCallback(UnityAction action) { }
-        public void UnregisterDirtyLayoutCallback(UnityAction action) { }
 
         protected override void OnEnable()
         {
@@ -335,13 +331,10 @@ namespace UnityEngine.UI
     {
         [System.Serializable] public partial class CullStateChangedEvent : UnityEvent<bool> { }
 
-        [SerializeField] private bool m_Maskable = true;
         [SerializeField] private CullStateChangedEvent m_OnCullStateChanged = new CullStateChangedEvent();
 
         protected MaskableGraphic() { }
 
-        public bool maskable { get => m_Maskable; set { if (m_Maskable == value) return; m_Maskable = value; SetMaterialDirty(); } }
-        public CullStateChangedEvent onCullStateChanged { get => m_OnCullStateChanged; set => m_OnCullStateChanged = value; }
 
         public virtual Material GetModifiedMaterial(Material baseMaterial) => baseMaterial;
         public virtual void RecalculateClipping() { }

@@ -9,16 +9,10 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public partial class GraphicRaycaster : BaseRaycaster
     {
-        public enum BlockingObjects { None = 0, TwoD = 1, ThreeD = 2, All = 3 }
-
         [SerializeField] private bool m_IgnoreReversedGraphics = true;
-        [SerializeField] private BlockingObjects m_BlockingObjects = BlockingObjects.None;
         [SerializeField] protected LayerMask m_BlockingMask = -1;
 
         protected GraphicRaycaster() { }
-
-        public bool ignoreReversedGraphics { get => m_IgnoreReversedGraphics; set => m_IgnoreReversedGraphics = value; }
-        public BlockingObjects blockingObjects { get => m_BlockingObjects; set => m_BlockingObjects = value; }
 
         Canvas canvas => GetComponent<Canvas>();
 

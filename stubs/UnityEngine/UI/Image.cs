@@ -11,20 +11,14 @@ namespace UnityEngine.UI
         public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         public enum OriginHorizontal { Left, Right }
         public enum OriginVertical { Bottom, Top }
-        public enum Origin90 { BottomLeft, TopLeft, TopRight, BottomRight }
-        public enum Origin180 { Bottom, Left, Top, Right }
-        public enum Origin360 { Bottom, Right, Top, Left }
 
         [SerializeField] private Sprite m_Sprite;
         [System.NonSerialized] private Sprite m_OverrideSprite;
         [SerializeField] private Type m_Type = Type.Simple;
         [SerializeField] private bool m_PreserveAspect;
-        [SerializeField] private bool m_FillCenter = true;
         [SerializeField] private FillMethod m_FillMethod = FillMethod.Radial360;
         [SerializeField] private float m_FillAmount = 1.0f;
-        [SerializeField] private bool m_FillClockwise = true;
         [SerializeField] private int m_FillOrigin;
-        private float m_AlphaHitTestMinimumThreshold;
 
         protected Image() { }
 
@@ -44,13 +38,7 @@ namespace UnityEngine.UI
 
         public Type type { get => m_Type; set { if (m_Type == value) return; m_Type = value; SetVerticesDirty(); } }
         public bool preserveAspect { get => m_PreserveAspect; set { if (m_PreserveAspect == value) return; m_PreserveAspect = value; SetVerticesDirty(); } }
-        public bool fillCenter { get => m_FillCenter; set { if (m_FillCenter == value) return; m_FillCenter = value; SetVerticesDirty(); } }
-        public FillMethod fillMethod { get => m_FillMethod; set { if (m_FillMethod == value) return; m_FillMethod = value; m_FillOrigin = 0; SetVerticesDirty(); } }
         public float fillAmount { get => m_FillAmount; set { float v = Mathf.Clamp01(value); if (m_FillAmount == v) return; m_FillAmount = v; SetVerticesDirty(); } }
-        public bool fillClockwise { get => m_FillClockwise; set { if (m_FillClockwise == value) return; m_FillClockwise = value; SetVerticesDirty(); } }
-        public int fillOrigin { get => m_FillOrigin; set { if (m_FillOrigin == value) return; m_FillOrigin = value; SetVerticesDirty(); } }
-        public float alphaHitTestMinimumThreshold { get => m_AlphaHitTestMinimumThreshold; set => m_AlphaHitTestMinimumThreshold = value; }
-        public bool hasBorder => activeSprite != null && activeSprite.border.sqrMagnitude > 0f;
 
         /// <summary>Sprite pixels per canvas unit (the sprite's pixels per unit over the canvas' reference, 100).</summary>
         public float pixelsPerUnit

@@ -28,18 +28,12 @@ namespace UnityEngine.UI
         [SerializeField] private InputType m_InputType = InputType.Standard;
         [SerializeField] private char m_AsteriskChar = '*';
         [SerializeField] private LineType m_LineType = LineType.SingleLine;
-        [SerializeField] private bool m_HideMobileInput;
         [SerializeField] private CharacterValidation m_CharacterValidation = CharacterValidation.None;
         [SerializeField] private int m_CharacterLimit;
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [NonSerialized] private OnValidateInput m_OnValidateInput;
-        [SerializeField] private Color m_CaretColor = new Color(50f / 255f, 50f / 255f, 50f / 255f, 1f);
-        [SerializeField] private bool m_CustomCaretColor;
-        [SerializeField] private Color m_SelectionColor = new Color(168f / 255f, 206f / 255f, 255f / 255f, 192f / 255f);
         [SerializeField] protected string m_Text = string.Empty;
-        [SerializeField] private float m_CaretBlinkRate = 0.85f;
-        [SerializeField] private int m_CaretWidth = 1;
         [SerializeField] private bool m_ReadOnly;
 
         [NonSerialized] private bool m_AllowInput;
@@ -50,17 +44,7 @@ namespace UnityEngine.UI
 
         protected InputField() { }
 
-        public bool shouldHideMobileInput { get => m_HideMobileInput; set => m_HideMobileInput = value; }
         public bool isFocused => m_AllowInput;
-        public bool wasCanceled => m_WasCanceled;
-        public bool multiLine => m_LineType != LineType.SingleLine;
-        public bool readOnly { get => m_ReadOnly; set => m_ReadOnly = value; }
-        public char asteriskChar { get => m_AsteriskChar; set { if (m_AsteriskChar == value) return; m_AsteriskChar = value; UpdateLabel(); } }
-        public float caretBlinkRate { get => m_CaretBlinkRate; set => m_CaretBlinkRate = value; }
-        public int caretWidth { get => m_CaretWidth; set => m_CaretWidth = value; }
-        public Color caretColor { get => m_CustomCaretColor ? m_CaretColor : textComponent != null ? textComponent.color : m_CaretColor; set => m_CaretColor = value; }
-        public bool customCaretColor { get => m_CustomCaretColor; set => m_CustomCaretColor = value; }
-        public Color selectionColor { get => m_SelectionColor; set => m_SelectionColor = value; }
 
         public Text textComponent { get => m_TextComponent; set { m_TextComponent = value; UpdateLabel(); } }
         public Graphic placeholder { get => m_Placeholder; set { m_Placeholder = value; UpdateLabel(); } }
@@ -82,9 +66,6 @@ namespace UnityEngine.UI
         }
 
         public ContentType contentType { get => m_ContentType; set { m_ContentType = value; EnforceContentType(); } }
-        public LineType lineType { get => m_LineType; set { m_LineType = value; SetToCustomIfContentTypeIsNot(ContentType.Standard, ContentType.Autocorrected); } }
-        public InputType inputType { get => m_InputType; set { m_InputType = value; SetToCustom(); } }
-        public CharacterValidation characterValidation { get => m_CharacterValidation; set { m_CharacterValidation = value; SetToCustom(); } }
 
         public int caretPosition
         {
@@ -100,8 +81,6 @@ namespace UnityEngine.UI
             get => m_Text;
             set => SetText(value, true);
         }
-
-        public void SetTextWithoutNotify(string input) { SetText(input, false); }
 
         void SetText(string value, bool sendCallback)
         {
@@ -125,18 +104,6 @@ namespace UnityEngine.UI
             m_CaretSelectPosition = Mathf.Clamp(m_CaretSelectPosition, 0, m_Text.Length);
             if (sendCallback) m_OnValueChanged.Invoke(m_Text);
             UpdateLabel();
-        }
-
-        void SetToCustomIfContentTypeIsNot(params ContentType[] allowed)
-        {
-            if (m_ContentType == ContentType.Custom) return;
-            foreach (var t in allowed) if (m_ContentType == t) return;
-            m_ContentType = ContentType.Custom;
-        }
-
-        void SetToCustom()
-        {
-            if (m_ContentType != ContentType.Custom) m_ContentType = ContentType.Custom;
         }
 
         void EnforceContentType()
@@ -215,8 +182,6 @@ namespace UnityEngine.UI
             if (m_Placeholder != null) m_Placeholder.enabled = string.IsNullOrEmpty(m_Text);
         }
 
-        public void ForceLabelUpdate() { UpdateLabel(); }
-
         public void ActivateInputField()
         {
             if (!IsActive() || !IsInteractable() || m_AllowInput) return;
@@ -240,18 +205,6 @@ namespace UnityEngine.UI
         {
             m_CaretSelectPosition = m_Text.Length;
             if (!shift) m_CaretPosition = m_CaretSelectPosition;
-        }
-
-        public void MoveTextStart(bool shift)
-        {
-            m_CaretSelectPosition = 0;
-            if (!shift) m_CaretPosition = 0;
-        }
-
-        public void SelectAll()
-        {
-            m_CaretPosition = 0;
-            m_CaretSelectPosition = m_Text.Length;
         }
 
         /// <summary>One typed character at the caret (replacing a selection), after validation and the character limit.</summary>

@@ -104,12 +104,6 @@ namespace UnityEngine.UI
             if (executing == CanvasUpdate.Layout && m_Root != null) RebuildNow(m_Root);
         }
 
-        /// <summary>Lays out rect and everything it controls now, taking rect as the root.</summary>
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-        {
-            if (layoutRoot != null) RebuildNow(layoutRoot);
-        }
-
         /// <summary>Queues the layout root above rect for the next rebuild pass.</summary>
         public static void MarkLayoutForRebuild(RectTransform rect)
         {

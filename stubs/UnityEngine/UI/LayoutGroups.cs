@@ -297,7 +297,6 @@ namespace UnityEngine.UI
 
         protected GridLayoutGroup() { }
 
-        public Corner startCorner { get => m_StartCorner; set => SetProperty(ref m_StartCorner, value); }
         public Axis startAxis { get => m_StartAxis; set => SetProperty(ref m_StartAxis, value); }
         public Vector2 cellSize { get => m_CellSize; set => SetProperty(ref m_CellSize, value); }
         public Vector2 spacing { get => m_Spacing; set => SetProperty(ref m_Spacing, value); }

@@ -128,14 +128,9 @@ namespace UnityEngine.UI
 
         protected Selectable() { }
 
-        public static List<Selectable> allSelectables => new List<Selectable>(s_List);
-        public static int allSelectableCount => s_List.Count;
-
         public Navigation navigation { get => m_Navigation; set { m_Navigation = value; } }
         public Transition transition { get => m_Transition; set { m_Transition = value; OnSetProperty(); } }
         public ColorBlock colors { get => m_Colors; set { m_Colors = value; OnSetProperty(); } }
-        public SpriteState spriteState { get => m_SpriteState; set { m_SpriteState = value; OnSetProperty(); } }
-        public AnimationTriggers animationTriggers { get => m_AnimationTriggers; set { m_AnimationTriggers = value; OnSetProperty(); } }
         public Graphic targetGraphic { get => m_TargetGraphic; set { m_TargetGraphic = value; OnSetProperty(); } }
 
         public bool interactable

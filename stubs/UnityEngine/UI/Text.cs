@@ -80,7 +80,6 @@ namespace UnityEngine.UI
         public int resizeTextMaxSize { get => m_MaxSize; set { if (m_MaxSize == value) return; m_MaxSize = value; Changed(); } }
         public TextAnchor alignment { get => m_Alignment; set { if (m_Alignment == value) return; m_Alignment = value; Changed(); } }
         public bool alignByGeometry { get => m_AlignByGeometry; set { if (m_AlignByGeometry == value) return; m_AlignByGeometry = value; SetVerticesDirty(); } }
-        public bool supportRichText { get => m_RichText; set { if (m_RichText == value) return; m_RichText = value; Changed(); } }
         public HorizontalWrapMode horizontalOverflow { get => m_HorizontalOverflow; set { if (m_HorizontalOverflow == value) return; m_HorizontalOverflow = value; Changed(); } }
         public VerticalWrapMode verticalOverflow { get => m_VerticalOverflow; set { if (m_VerticalOverflow == value) return; m_VerticalOverflow = value; Changed(); } }
         public float lineSpacing { get => m_LineSpacing; set { if (m_LineSpacing == value) return; m_LineSpacing = value; Changed(); } }
@@ -123,11 +122,6 @@ namespace UnityEngine.UI
                 pivot = rectTransform.pivot,
                 generateOutOfBounds = false
             };
-        }
-
-        public static Vector2 GetTextAnchorPivot(TextAnchor anchor)
-        {
-            return new Vector2((int)anchor % 3 * 0.5f, 1f - (int)anchor / 3 * 0.5f);
         }
 
         protected override void OnPopulateMesh(VertexHelper toFill)

@@ -18,21 +18,12 @@ namespace UnityEngine
         public Font() { }
         public Font(string name) { this.name = name; }
 
-        public static Font CreateDynamicFontFromOSFont(string fontname, int size) => new Font(fontname) { m_FontSize = size };
-        public static Font CreateDynamicFontFromOSFont(string[] fontnames, int size) => new Font(fontnames != null && fontnames.Length > 0 ? fontnames[0] : "") { m_FontSize = size, fontNames = fontnames };
-        public static string[] GetOSInstalledFontNames() => new[] { "Arial" };
-
         int m_FontSize = 16;
         public Material material { get; set; }
         public string[] fontNames { get; set; }
         public bool dynamic => true;
         public int fontSize => m_FontSize;
-        public int ascent => m_FontSize;
         public int lineHeight => m_FontSize;
-        public bool HasCharacter(char c) => true;
-        public void RequestCharactersInTexture(string characters) { }
-        public void RequestCharactersInTexture(string characters, int size) { }
-        public void RequestCharactersInTexture(string characters, int size, FontStyle style) { }
         public static event Action<Font> textureRebuilt;
         internal static void RaiseTextureRebuilt(Font f) => textureRebuilt?.Invoke(f);
     }
@@ -92,22 +83,15 @@ namespace UnityEngine
         public int vertexCount => m_Verts.Count;
         public int characterCount => m_Characters.Count;
         public int characterCountVisible { get; private set; }
-        public int lineCount => m_Lines.Count;
         public IList<UIVertex> verts => m_Verts;
         public IList<UICharInfo> characters => m_Characters;
         public IList<UILineInfo> lines => m_Lines;
 
-        public UIVertex[] GetVerticesArray() => m_Verts.ToArray();
         public UICharInfo[] GetCharactersArray() => m_Characters.ToArray();
         public UILineInfo[] GetLinesArray() => m_Lines.ToArray();
-        public void GetVertices(List<UIVertex> vertices) { vertices.Clear(); vertices.AddRange(m_Verts); }
-        public void GetCharacters(List<UICharInfo> characters) { characters.Clear(); characters.AddRange(m_Characters); }
         public void GetLines(List<UILineInfo> lines) { lines.Clear(); lines.AddRange(m_Lines); }
 
-        public void Invalidate() { m_HasGenerated = false; }
         public void Dispose() { }
-
-        public bool PopulateWithErrors(string str, TextGenerationSettings settings, GameObject context) => Populate(str, settings);
 
         public bool Populate(string str, TextGenerationSettings settings)
         {

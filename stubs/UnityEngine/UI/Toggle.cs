@@ -155,30 +155,5 @@ namespace UnityEngine.UI
             foreach (var t in Toggles) if (t.isOn) return true;
             return false;
         }
-
-        public IEnumerable<Toggle> ActiveToggles()
-        {
-            var on = new List<Toggle>();
-            foreach (var t in Toggles) if (t.isOn) on.Add(t);
-            return on;
-        }
-
-        public Toggle GetFirstActiveToggle()
-        {
-            foreach (var t in Toggles) if (t.isOn) return t;
-            return null;
-        }
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (var t in Toggles.ToArray())
-            {
-                if (sendCallback) t.isOn = false;
-                else t.SetIsOnWithoutNotify(false);
-            }
-            m_AllowSwitchOff = old;
-        }
     }
 }

@@ -87,7 +87,6 @@ namespace UnityEngine.UI
         }
 
         public int currentVertCount => m_Positions.Count;
-        public int currentIndexCount => m_Indices.Count;
 
         public void PopulateUIVertex(ref UIVertex vertex, int i)
         {
@@ -99,18 +98,6 @@ namespace UnityEngine.UI
             vertex.uv3 = m_Uv3[i];
             vertex.normal = m_Normals[i];
             vertex.tangent = m_Tangents[i];
-        }
-
-        public void SetUIVertex(UIVertex vertex, int i)
-        {
-            m_Positions[i] = vertex.position;
-            m_Colors[i] = vertex.color;
-            m_Uv0[i] = vertex.uv0;
-            m_Uv1[i] = vertex.uv1;
-            m_Uv2[i] = vertex.uv2;
-            m_Uv3[i] = vertex.uv3;
-            m_Normals[i] = vertex.normal;
-            m_Tangents[i] = vertex.tangent;
         }
 
         /// <summary>Writes the vertices and triangles into the mesh (replacing what it held).</summary>
@@ -173,12 +160,6 @@ namespace UnityEngine.UI
             for (int i = 0; i < 4; i++) AddVert(verts[i]);
             AddTriangle(start, start + 1, start + 2);
             AddTriangle(start + 2, start + 3, start);
-        }
-
-        public void AddUIVertexStream(List<UIVertex> verts, List<int> indices)
-        {
-            if (verts != null) foreach (var v in verts) AddVert(v);
-            if (indices != null) m_Indices.AddRange(indices);
         }
 
         /// <summary>Adds a triangle list: every three vertices make one triangle.</summary>

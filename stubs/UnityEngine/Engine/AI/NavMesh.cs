@@ -11,10 +11,6 @@ using System;
 
 namespace UnityEngine.AI
 {
-    public enum OffMeshLinkType { LinkTypeManual = 0, LinkTypeDropDown = 1, LinkTypeJumpAcross = 2 }
-
-    public enum NavMeshPathStatus { PathComplete = 0, PathPartial = 1, PathInvalid = 2 }
-
     public partial struct NavMeshHit
     {
         public Vector3 position { get; set; }
@@ -41,12 +37,8 @@ namespace UnityEngine.AI
         public Transform startTransform { get; set; }
         public Transform endTransform { get; set; }
         public bool activated { get; set; } = true;
-        public bool occupied => false;
-        public float costOverride { get; set; } = -1f;
         public bool biDirectional { get; set; } = true;
-        public bool autoUpdatePositions { get; set; }
         public int area { get; set; }
-        public void UpdatePositions() { }
     }
 
     public partial struct OffMeshLinkData
@@ -54,14 +46,11 @@ namespace UnityEngine.AI
         internal OffMeshLink m_Link;
         internal Vector3 m_Start, m_End;
         internal bool m_Valid, m_Activated;
-        internal OffMeshLinkType m_Type;
 
         public OffMeshLink offMeshLink => m_Link;
         public Vector3 startPos => m_Start;
-        public Vector3 endPos => m_End;
         public bool valid => m_Valid;
         public bool activated => m_Activated;
-        public OffMeshLinkType linkType => m_Type;
     }
 
     public partial class NavMeshAgent : Behaviour
@@ -82,33 +71,20 @@ namespace UnityEngine.AI
         private OffMeshLinkData _link;
 
         public float speed { get; set; } = 3.5f;
-        public float angularSpeed { get; set; } = 120f;
         public float acceleration { get; set; } = 8f;
         public float stoppingDistance { get; set; }
-        public bool autoBraking { get; set; } = true;
         public bool autoTraverseOffMeshLink { get; set; } = true;
-        public bool autoRepath { get; set; } = true;
         public bool updatePosition { get; set; } = true;
         public bool updateRotation { get; set; } = true;
-        public bool updateUpAxis { get; set; } = true;
         public bool isStopped { get; set; }
         public Vector3 velocity { get; set; }
-        public float baseOffset { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
         public int areaMask { get; set; } = NavMesh.AllAreas;
-        public int avoidancePriority { get; set; } = 50;
-        public int agentTypeID { get; set; }
 
-        public bool pathPending => false;
-        public bool hasPath => _hasPath;
-        public bool isPathStale => false;
-        public bool isOnNavMesh => true;
         public bool isOnOffMeshLink => _link.m_Link != null;
-        public NavMeshPathStatus pathStatus => NavMeshPathStatus.PathComplete;
         public OffMeshLinkData currentOffMeshLinkData => _link;
         public OffMeshLinkData nextOffMeshLinkData => NextLink();
-        public Vector3 desiredVelocity => _hasPath && !isStopped ? (_destination - transform.position).normalized * speed : Vector3.zero;
 
         public Vector3 destination
         {
@@ -124,15 +100,12 @@ namespace UnityEngine.AI
             return true;
         }
 
-        public float remainingDistance => _hasPath ? Vector3.Distance(transform.position, _destination) : 0f;
         public Vector3 steeringTarget { get { var l = NextLink(); return l.m_Link != null ? l.m_Start : _hasPath ? _destination : transform.position; } }
-        public Vector3 nextPosition { get => transform.position; set => transform.position = value; }
 
         public void Stop() { isStopped = true; velocity = Vector3.zero; }
         public void Resume() { isStopped = false; }
         public void ResetPath() { _hasPath = false; velocity = Vector3.zero; _link = default(OffMeshLinkData); }
         public void CompleteOffMeshLink() { if (_link.m_Link != null) transform.position = _link.m_End; _link = default(OffMeshLinkData); }
-        public void ActivateCurrentOffMeshLink(bool activated) { }
 
         public bool Warp(Vector3 newPosition)
         {
@@ -161,7 +134,7 @@ namespace UnityEngine.AI
                     if (t < 0f || t > len || t >= best || (pos + way * (t / len) - near).magnitude > Math.Max(radius, 1e-4f)
                         || Vector3.Distance(far, _destination) >= Vector3.Distance(near, _destination)) continue;
                     best = t;
-                    next = new OffMeshLinkData { m_Link = l, m_Start = near, m_End = far, m_Valid = true, m_Activated = true, m_Type = OffMeshLinkType.LinkTypeManual };
+                    next = new OffMeshLinkData { m_Link = l, m_Start = near, m_End = far, m_Valid = true, m_Activated = true };
                 }
             }
             return next;

@@ -9,42 +9,19 @@ namespace UnityEngine
 {
     public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
 
-    public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
-
     public partial struct AnimatorStateInfo
     {
-        internal int m_Name, m_FullPath;
         internal float m_NormalizedTime, m_Length, m_Speed;
         internal bool m_Loop;
 
-        public int shortNameHash => m_Name;
-        public int fullPathHash => m_FullPath;
-        public int nameHash => m_FullPath;
         public float normalizedTime => m_NormalizedTime;
         public float length => m_Length;
         public float speed => m_Speed;
-        public float speedMultiplier => 1f;
         public bool loop => m_Loop;
-        public int tagHash => 0;
-
-        public bool IsName(string name)
-        {
-            int h = Animator.StringToHash(name);
-            return h == m_Name || h == m_FullPath;
-        }
-
-        public bool IsTag(string tag) => false;
     }
 
     public partial class RuntimeAnimatorController : Object
     {
-        public AnimationClip[] animationClips => new AnimationClip[0];
-    }
-
-    public partial class AnimationClip : Object
-    {
-        public float length { get; set; }
-        public float frameRate { get; set; } = 60f;
     }
 
     /// <summary>Base of scripts put on animator states; the stand-in never calls them.</summary>
@@ -53,10 +30,6 @@ namespace UnityEngine
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
-        public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
     }
 
     public partial class Animator : Behaviour
@@ -69,12 +42,8 @@ namespace UnityEngine
 
         public float speed { get; set; } = 1f;
         public AnimatorUpdateMode updateMode { get; set; } = AnimatorUpdateMode.Normal;
-        public AnimatorCullingMode cullingMode { get; set; }
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public bool applyRootMotion { get; set; }
         public bool isInitialized => runtimeAnimatorController != null;
-        public bool hasBoundPlayables => false;
-        public int layerCount => 1;
 
         /// <summary>CRC-32 of the UTF-8 name, as an int.</summary>
         public static int StringToHash(string name)
@@ -126,26 +95,16 @@ namespace UnityEngine
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) => Play(stateName, layer);
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset) => Play(stateName, layer, normalizedTimeOffset);
         public void CrossFade(int stateHashName, float normalizedTransitionDuration) => Play(stateHashName);
-        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration) => Play(stateName);
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             return new AnimatorStateInfo
             {
-                m_Name = _state,
-                m_FullPath = _state,
                 m_NormalizedTime = _state == 0 ? 0f : (Time.time - _stateStart) * speed,
                 m_Length = 1f,
                 m_Speed = 1f,
                 m_Loop = true,
             };
         }
-
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default(AnimatorStateInfo);
-        public bool IsInTransition(int layerIndex) => false;
-        public float GetLayerWeight(int layerIndex) => layerIndex == 0 ? 1f : 0f;
-        public void SetLayerWeight(int layerIndex, float weight) { }
-        public int GetLayerIndex(string layerName) => layerName == "Base Layer" ? 0 : -1;
-        public void Rebind() { _floats.Clear(); _ints.Clear(); _bools.Clear(); _state = 0; }
     }
 }

@@ -1,7 +1,6 @@
-// Stand-in for Unity: AssetBundle holds the bytes it was made from. Its assets and scene paths come from a plain
+// Stand-in for Unity: AssetBundle holds the bytes it was made from. Its assets come from a plain
 // text manifest of the stand-in's own (any other bytes give a bundle with no assets):
 //   UnityStandInAssetBundle
-//   scene <scene path>
 //   asset <TextAsset|Texture2D|Sprite> <asset path> <base64 of the text (UTF-8) or of a PNG/JPG>
 // Loading is immediate; the async requests are AsyncOperations that are already done.
 using System;
@@ -15,11 +14,7 @@ namespace UnityEngine
     {
         public const string ManifestHeader = "UnityStandInAssetBundle";
 
-        private static readonly List<AssetBundle> _loaded = new List<AssetBundle>();
-        static AssetBundle() { EngineHost.ResetHooks += () => _loaded.Clear(); }
-
         private readonly List<(string path, string type, byte[] data)> _entries = new List<(string, string, byte[])>();
-        private readonly List<string> _scenes = new List<string>();
         private readonly Dictionary<string, Object> _instances = new Dictionary<string, Object>();
         private bool _unloaded;
 
@@ -38,8 +33,7 @@ namespace UnityEngine
                 for (int i = 1; i < lines.Length; i++)
                 {
                     string line = lines[i].Trim();
-                    if (line.StartsWith("scene ")) b._scenes.Add(line.Substring(6).Trim());
-                    else if (line.StartsWith("asset "))
+                    if (line.StartsWith("asset "))
                     {
                         var parts = line.Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
                         if (parts.Length < 3) continue;
@@ -50,7 +44,6 @@ namespace UnityEngine
                     }
                 }
             }
-            _loaded.Add(b);
             return b;
         }
 
@@ -62,16 +55,6 @@ namespace UnityEngine
 
         public static AssetBundle LoadFromFile(string path) => File.Exists(path) ? Parse(File.ReadAllBytes(path)) : null;
         public static AssetBundle LoadFromFile(string path, uint crc) => LoadFromFile(path);
-        public static AssetBundleCreateRequest LoadFromFileAsync(string path) => new AssetBundleCreateRequest(LoadFromFile(path));
-
-        public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles()
-        {
-            _loaded.RemoveAll(x => x == null || x._unloaded);
-            return _loaded.ToArray();
-        }
-
-        public bool isStreamedSceneAssetBundle => _scenes.Count > 0;
-        public string[] GetAllScenePaths() => _scenes.ToArray();
 
         public string[] GetAllAssetNames()
         {
@@ -185,7 +168,6 @@ namespace UnityEngine
         {
             if (_unloaded) return;
             _unloaded = true;
-            _loaded.Remove(this);
             if (unloadAllLoadedObjects)
                 foreach (var o in _instances.Values) if (o != null) Object.Destroy(o);
             _instances.Clear();

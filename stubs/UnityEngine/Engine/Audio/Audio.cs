@@ -56,8 +56,6 @@ namespace UnityEngine
         public bool mute { get; set; }
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public float spatialBlend { get; set; }
-        public float panStereo { get; set; }
         public int priority { get; set; } = 128;
 
         public bool isPlaying
@@ -83,14 +81,8 @@ namespace UnityEngine
 
         public void Play() { _playing = true; _startTime = Time.time; }
         public void Play(ulong delay) => Play();
-        public void PlayDelayed(float delay) { _playing = true; _startTime = Time.time + delay; }
         public void Stop() => _playing = false;
         public void Pause() => _playing = false;
-        public void UnPause() => _playing = true;
-        public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
     }
 
     public partial class AudioListener : Behaviour

@@ -2,7 +2,7 @@
 // UNITY_WEBCAM_DEVICES (comma-separated; default one device "Stand-in Camera"); a WebCamTexture plays blank (black)
 // frames of its requested size (640x480 by default); its video rotation and mirroring come from the public statics
 // StandInVideoRotationAngle / StandInVideoVerticallyMirrored (host settings for tests). SystemInfo describes the
-// stand-in machine (with a gyroscope, fed by EngineHost.SetGyro); Cursor and Handheld keep state only.
+// stand-in machine (with a gyroscope, fed by EngineHost.SetGyro); Cursor keeps state only.
 using System;
 using System.Collections.Generic;
 
@@ -13,10 +13,8 @@ namespace UnityEngine
     public partial struct WebCamDevice
     {
         internal string m_Name;
-        internal bool m_FrontFacing;
 
         public string name => m_Name;
-        public bool isFrontFacing => m_FrontFacing;
         public WebCamKind kind => WebCamKind.WideAngle;
     }
 
@@ -39,7 +37,7 @@ namespace UnityEngine
                 foreach (var n in names)
                 {
                     string t = n.Trim();
-                    if (t.Length > 0) list.Add(new WebCamDevice { m_Name = t, m_FrontFacing = t.IndexOf("front", StringComparison.OrdinalIgnoreCase) >= 0 });
+                    if (t.Length > 0) list.Add(new WebCamDevice { m_Name = t });
                 }
                 return list.ToArray();
             }
@@ -116,12 +114,8 @@ namespace UnityEngine
         }
     }
 
-    public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
-
     public sealed partial class SystemInfo
     {
-        public const string unsupportedIdentifier = "n/a";
-
         public static string deviceUniqueIdentifier
         {
             get
@@ -134,18 +128,8 @@ namespace UnityEngine
             }
         }
 
-        public static string deviceModel => "Stand-in";
         public static string deviceName => Environment.MachineName;
-        public static DeviceType deviceType => DeviceType.Desktop;
-        public static string operatingSystem => System.Runtime.InteropServices.RuntimeInformation.OSDescription;
-        public static int processorCount => Environment.ProcessorCount;
-        public static int systemMemorySize => 8192;
-        public static string graphicsDeviceName => "Stand-in (no rendering)";
-        public static int graphicsMemorySize => 0;
         public static bool supportsGyroscope => true;
-        public static bool supportsAccelerometer => true;
-        public static bool supportsVibration => false;
-        public static bool supportsLocationService => false;
     }
 
     public enum CursorMode { Auto = 0, ForceSoftware = 1 }
@@ -166,11 +150,5 @@ namespace UnityEngine
             CurrentTexture = texture;
             CurrentHotspot = hotspot;
         }
-    }
-
-    public partial class Handheld
-    {
-        public static void Vibrate() { }
-        public static bool use32BitDisplayBuffer { get; set; } = true;
     }
 }

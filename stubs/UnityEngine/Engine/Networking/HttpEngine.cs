@@ -21,13 +21,11 @@ namespace UnityEngine
         public string NetworkError;          // null unless no HTTP response arrived
         public readonly List<KeyValuePair<string, string>> Headers = new List<KeyValuePair<string, string>>();
         public byte[] Body = new byte[0];
-        public long Downloaded, Total = -1, Uploaded, UploadTotal;
+        public long Downloaded, Total = -1;
         public readonly CancellationTokenSource Cancel = new CancellationTokenSource();
         public volatile bool Aborted, TimedOut;
 
         public float DownloadProgress => Done ? 1f : Total > 0 ? Math.Min(1f, (float)Interlocked.Read(ref Downloaded) / Total) : 0f;
-        public float UploadProgress => Done || UploadTotal == 0 && Interlocked.Read(ref Uploaded) > 0 ? 1f
-            : UploadTotal > 0 ? Math.Min(1f, (float)Interlocked.Read(ref Uploaded) / UploadTotal) : 0f;
         public string StatusLine => "HTTP/" + HttpVersion + " " + ResponseCode + " " + ReasonPhrase;
     }
 
@@ -77,7 +75,6 @@ namespace UnityEngine
                     if (body != null)
                     {
                         msg.Content = new ByteArrayContent(body);
-                        tr.UploadTotal = body.Length;
                         if (!string.IsNullOrEmpty(contentType)) msg.Content.Headers.TryAddWithoutValidation("Content-Type", contentType);
                     }
                     foreach (var h in headers)
@@ -93,7 +90,6 @@ namespace UnityEngine
 
                     using (var resp = await Client.SendAsync(msg, HttpCompletionOption.ResponseHeadersRead, tr.Cancel.Token))
                     {
-                        Interlocked.Exchange(ref tr.Uploaded, tr.UploadTotal);
                         tr.ResponseCode = (long)resp.StatusCode;
                         tr.ReasonPhrase = resp.ReasonPhrase ?? "";
                         tr.HttpVersion = resp.Version.Major + "." + resp.Version.Minor;

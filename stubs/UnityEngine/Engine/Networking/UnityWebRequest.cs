@@ -11,10 +11,8 @@ namespace UnityEngine.Networking
     public partial class UnityWebRequest : IDisposable
     {
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbHEAD = "HEAD";
         public const string kHttpVerbPOST = "POST";
         public const string kHttpVerbPUT = "PUT";
-        public const string kHttpVerbCREATE = "CREATE";
         public const string kHttpVerbDELETE = "DELETE";
 
         public enum Result { InProgress = 0, Success = 1, ConnectionError = 2, ProtocolError = 3, DataProcessingError = 4 }
@@ -47,9 +45,6 @@ namespace UnityEngine.Networking
         }
         public UploadHandler uploadHandler { get; set; }
         public int timeout { get; set; }
-        public int redirectLimit { get; set; } = 32;
-        public bool chunkedTransfer { get; set; }
-        public bool useHttpContinue { get; set; } = true;
         public bool disposeDownloadHandlerOnDispose { get; set; } = true;
         public bool disposeUploadHandlerOnDispose { get; set; } = true;
 
@@ -57,7 +52,6 @@ namespace UnityEngine.Networking
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
         public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
-        public static UnityWebRequest Head(string uri) => new UnityWebRequest(uri, kHttpVerbHEAD);
 
         /// <summary>The string is sent url-escaped as application/x-www-form-urlencoded.</summary>
         public static UnityWebRequest Post(string uri, string postData)
@@ -101,12 +95,6 @@ namespace UnityEngine.Networking
             if (_transfer != null) throw new InvalidOperationException("UnityWebRequest has already been sent; cannot modify headers");
             _requestHeaders.RemoveAll(h => string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase));
             _requestHeaders.Add(new KeyValuePair<string, string>(name, value));
-        }
-
-        public string GetRequestHeader(string name)
-        {
-            foreach (var h in _requestHeaders) if (string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase)) return h.Value;
-            return null;
         }
 
         public string GetResponseHeader(string name)
@@ -161,7 +149,6 @@ namespace UnityEngine.Networking
 
         public bool isNetworkError => isDone && _transfer.NetworkError != null;
         public bool isHttpError => isDone && _transfer.NetworkError == null && _transfer.ResponseCode >= 400;
-        public bool isModifiable => _transfer == null;
 
         public Result result
         {
@@ -188,9 +175,6 @@ namespace UnityEngine.Networking
         }
 
         public float downloadProgress => _transfer == null ? -1f : _transfer.DownloadProgress;
-        public float uploadProgress => _transfer == null ? -1f : _transfer.UploadProgress;
-        public ulong downloadedBytes => _transfer == null ? 0 : (ulong)System.Threading.Interlocked.Read(ref _transfer.Downloaded);
-        public ulong uploadedBytes => _transfer == null ? 0 : (ulong)System.Threading.Interlocked.Read(ref _transfer.Uploaded);
 
         internal bool IsDisposed { get; private set; }
 

@@ -70,8 +70,6 @@ namespace UnityEngine
         public override bool keepWaiting => !isDone;
         public bool isDone => _cached != null || _transfer.Done;
         public float progress => _cached != null ? 1f : _transfer.DownloadProgress;
-        public float uploadProgress => _cached != null ? 1f : _transfer.UploadProgress;
-        public int bytesDownloaded => (int)(_cached != null ? _cached.Length : System.Threading.Interlocked.Read(ref _transfer.Downloaded));
 
         private bool Failed => _transfer != null && (_transfer.NetworkError != null || _transfer.ResponseCode >= 400);
 

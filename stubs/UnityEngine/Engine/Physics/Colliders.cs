@@ -14,9 +14,6 @@ namespace UnityEngine
 
         public bool enabled { get => _enabled; set => _enabled = value; }
         public bool isTrigger { get; set; }
-        public float contactOffset { get; set; } = 0.01f;
-
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 
         /// <summary>World-space axis-aligned bounds (empty at the position for a disabled or inactive collider).</summary>
         public Bounds bounds => IsLive ? WorldBounds() : new Bounds(transform.position, Vector3.zero);
@@ -210,13 +207,9 @@ namespace UnityEngine
     public partial class Rigidbody : Component
     {
         public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
         public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
-        public bool detectCollisions { get; set; } = true;
 
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
@@ -242,7 +235,5 @@ namespace UnityEngine
         public void AddForce(float x, float y, float z) => AddForce(new Vector3(x, y, z));
 
         public void Sleep() { }
-        public void WakeUp() { }
-        public bool IsSleeping() => false;
     }
 }

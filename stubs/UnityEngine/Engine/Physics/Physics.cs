@@ -19,7 +19,6 @@ namespace UnityEngine
         public Vector3 barycentricCoordinate { get; set; }
         public Collider collider => m_Collider;
         public Transform transform => m_Collider != null ? m_Collider.transform : null;
-        public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
 
         /// <summary>Texture coordinate (uv) at the hit of a MeshCollider whose mesh has uvs, else zero.</summary>
         public Vector2 textureCoord
@@ -42,12 +41,10 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         public static bool queriesHitTriggers { get; set; } = true;
         public static bool queriesHitBackfaces { get; set; }
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-        public static bool autoSyncTransforms { get; set; }
 
         private static readonly Dictionary<(Collider, Collider), bool> _triggerPairs = new Dictionary<(Collider, Collider), bool>();
         private static bool _hooked;

@@ -1,6 +1,6 @@
 // Stand-in for Unity: Camera computes its projection for real (perspective or orthographic, from fieldOfView,
 // aspect, rect, near/far planes and the target texture or Screen size): ScreenPointToRay, ViewportPointToRay,
-// World/Screen/Viewport conversions and the matrices. Nothing is drawn: each frame (before Update) the stand-in
+// World/Screen/Viewport conversions and the projection matrix. Nothing is drawn: each frame (before Update) the stand-in
 // "renders" the enabled cameras by depth, which only raises onPreCull/onPreRender/onPostRender and the
 // OnPreCull/OnPreRender/OnPostRender messages; Render() does the same for one camera and leaves its target as is.
 // A projectionMatrix that is set is returned as set but the conversions keep using the camera's fields.
@@ -9,8 +9,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     [Flags]
     public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
 
@@ -42,14 +40,9 @@ namespace UnityEngine
         public RenderTexture targetTexture { get; set; }
         public int cullingMask { get; set; } = -1;
         public int eventMask { get; set; } = -1;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
         public float depth { get; set; }
         public DepthTextureMode depthTextureMode { get; set; }
-        public bool allowHDR { get; set; } = true;
-        public bool allowMSAA { get; set; } = true;
-        public bool useOcclusionCulling { get; set; } = true;
-        public int targetDisplay { get; set; }
 
         /// <summary>The first enabled camera tagged "MainCamera" (null when none).</summary>
         public static Camera main
@@ -76,8 +69,6 @@ namespace UnityEngine
             }
         }
 
-        public static int allCamerasCount => allCameras.Length;
-
         private Vector2 TargetSize => targetTexture != null
             ? new Vector2(targetTexture.width, targetTexture.height)
             : new Vector2(Screen.width, Screen.height);
@@ -100,8 +91,6 @@ namespace UnityEngine
 
         public int pixelWidth => Mathf.RoundToInt(pixelRect.width);
         public int pixelHeight => Mathf.RoundToInt(pixelRect.height);
-        public int scaledPixelWidth => pixelWidth;
-        public int scaledPixelHeight => pixelHeight;
 
         public float aspect
         {
@@ -113,8 +102,6 @@ namespace UnityEngine
             }
             set => _aspect = value;
         }
-
-        public void ResetAspect() => _aspect = -1f;
 
         // ---- camera local space: x right, y up, z forward (the transform's axes, without scale) ----
 
@@ -157,8 +144,6 @@ namespace UnityEngine
         /// <summary>z of the result is the distance in world units in front of the camera.</summary>
         public Vector3 WorldToViewportPoint(Vector3 position) => LocalToViewport(WorldToLocalPoint(position));
         public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));
-        public Vector3 ViewportToWorldPoint(Vector3 position) => LocalToWorldPoint(ViewportToLocal(position.x, position.y, position.z));
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
 
         /// <summary>A ray starting on the near plane through the viewport point.</summary>
         public Ray ViewportPointToRay(Vector3 position)
@@ -171,13 +156,6 @@ namespace UnityEngine
         public Ray ScreenPointToRay(Vector3 position) => ViewportPointToRay(ScreenToViewportPoint(position));
 
         // ---- matrices (OpenGL convention like Unity: camera space looks down -z) ----
-
-        public Matrix4x4 worldToCameraMatrix
-        {
-            get => Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
-        }
-
-        public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
 
         public Matrix4x4 projectionMatrix
         {
@@ -207,8 +185,6 @@ namespace UnityEngine
             }
             set => _customProjection = value;
         }
-
-        public void ResetProjectionMatrix() => _customProjection = null;
 
         // ---- rendering (nothing is drawn) ----
 

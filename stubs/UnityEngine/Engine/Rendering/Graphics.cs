@@ -28,33 +28,22 @@ namespace UnityEngine
 
     public sealed partial class GL
     {
-        public const int TRIANGLES = 4;
-        public const int TRIANGLE_STRIP = 5;
-        public const int QUADS = 7;
         public const int LINES = 1;
-        public const int LINE_STRIP = 2;
 
         private static readonly Stack<Matrix4x4> _stack = new Stack<Matrix4x4>();
         private static Matrix4x4 _modelview = Matrix4x4.identity;
 
         static GL() { EngineHost.ResetHooks += () => { _stack.Clear(); _modelview = Matrix4x4.identity; }; }
 
-        public static Matrix4x4 modelview { get => _modelview; set => _modelview = value; }
         public static bool wireframe { get; set; }
 
         public static void PushMatrix() => _stack.Push(_modelview);
         public static void PopMatrix() { if (_stack.Count > 0) _modelview = _stack.Pop(); }
         public static void MultMatrix(Matrix4x4 m) => _modelview = _modelview * m;
-        public static void LoadIdentity() => _modelview = Matrix4x4.identity;
-        public static void LoadOrtho() { }
-        public static void LoadProjectionMatrix(Matrix4x4 mat) { }
         public static void Begin(int mode) { }
         public static void End() { }
         public static void Vertex(Vector3 v) { }
-        public static void Vertex3(float x, float y, float z) { }
         public static void Color(Color c) { }
-        public static void TexCoord(Vector3 v) { }
-        public static void TexCoord2(float x, float y) { }
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
         public static void Flush() { }
     }
@@ -71,29 +60,20 @@ namespace UnityEngine
         public static void DrawRay(Ray r) { }
         public static void DrawSphere(Vector3 center, float radius) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
         public static void DrawMesh(Mesh mesh) { }
         public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Vector3 scale) { }
         public static void DrawWireMesh(Mesh mesh) { }
         public static void DrawWireMesh(Mesh mesh, Vector3 position, Quaternion rotation, Vector3 scale) { }
-        public static void DrawIcon(Vector3 center, string name) { }
     }
-
-    public enum ShadowQuality { Disable = 0, HardOnly = 1, All = 2 }
 
     public sealed partial class QualitySettings
     {
         static QualitySettings() { EngineHost.ResetHooks += () => { shadowDistance = 150f; antiAliasing = 0; vSyncCount = 1; }; }
 
         public static float shadowDistance { get; set; } = 150f;
-        public static ShadowQuality shadows { get; set; } = ShadowQuality.All;
         public static int antiAliasing { get; set; }
         public static int vSyncCount { get; set; } = 1;
-        public static float lodBias { get; set; } = 1f;
-        public static int GetQualityLevel() => 0;
-        public static void SetQualityLevel(int index) { }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { }
         public static string[] names => new[] { "Stand-in" };
     }
 
@@ -116,29 +96,24 @@ namespace UnityEngine
         private LOD[] _lods = new LOD[0];
 
         public bool enabled { get; set; } = true;
-        public int lodCount => _lods.Length;
         public float size { get; set; } = 1f;
-        public Vector3 localReferencePoint { get; set; }
 
         public LOD[] GetLODs() => (LOD[])_lods.Clone();
         public void SetLODs(LOD[] lods) { _lods = lods == null ? new LOD[0] : (LOD[])lods.Clone(); }
         public void RecalculateBounds() { }
-        public void ForceLOD(int index) { }
     }
 
     public partial class ReflectionProbe : Behaviour
     {
         private static int _nextRender;
 
-        public float intensity { get; set; } = 1f;
         public Vector3 size { get; set; } = new Vector3(10f, 10f, 10f);
         public Vector3 center { get; set; }
         public Texture texture { get; private set; }
 
-        /// <summary>Nothing is rendered; the returned id is reported finished at once.</summary>
+        /// <summary>Nothing is rendered; each call returns a new id.</summary>
         public int RenderProbe() => ++_nextRender;
         public int RenderProbe(RenderTexture targetTexture) { texture = targetTexture; return ++_nextRender; }
-        public bool IsFinishedRendering(int renderId) => true;
     }
 
     public enum TextAlignment { Left = 0, Center = 1, Right = 2 }
@@ -148,7 +123,6 @@ namespace UnityEngine
         public string text { get; set; } = "Hello World";
         public Color color { get; set; } = UnityEngine.Color.white;
         public int fontSize { get; set; }
-        public float characterSize { get; set; } = 1f;
         public TextAnchor anchor { get; set; } = TextAnchor.UpperLeft;
         public TextAlignment alignment { get; set; }
         public Font font { get; set; }

@@ -1,4 +1,4 @@
-// Stand-in for Unity: Material keeps its shader and named properties (floats, ints, colours, vectors, textures) as
+// Stand-in for Unity: Material keeps its shader and named properties (floats, ints, colours, textures) as
 // data; Shader.Find returns one Shader object per name. No shader code exists and nothing is drawn (SetPass does
 // nothing and returns true).
 using System;
@@ -27,24 +27,11 @@ namespace UnityEngine
             }
             return s;
         }
-
-        public static int PropertyToID(string name) => Material.PropertyId(name);
     }
 
     public partial class Material : Object
     {
-        private static readonly Dictionary<string, int> _ids = new Dictionary<string, int>();
-        private static readonly List<string> _names = new List<string>();
-
-        internal static int PropertyId(string name)
-        {
-            lock (_ids)
-            {
-                if (!_ids.TryGetValue(name, out int id)) { id = _names.Count; _names.Add(name); _ids[name] = id; }
-                return id;
-            }
-        }
-        private static string PropertyName(int id) { lock (_ids) return id >= 0 && id < _names.Count ? _names[id] : "#" + id; }
+        private static string PropertyName(int id) => "#" + id;
 
         private readonly Dictionary<string, object> _props = new Dictionary<string, object>();
 
@@ -83,8 +70,6 @@ namespace UnityEngine
         public int GetInt(string name) => (int)GetFloat(name);
         public void SetColor(string name, Color value) => _props[name] = value;
         public Color GetColor(string name) => Get(name, name == "_Color" ? Color.white : new Color(0, 0, 0, 0));
-        public void SetVector(string name, Vector4 value) => _props[name] = value;
-        public Vector4 GetVector(string name) => Get(name, new Vector4(0, 0, 0, 0));
         public void SetTexture(string name, Texture value) => _props[name] = value;
         public Texture GetTexture(string name) => Get<Texture>(name, null);
 

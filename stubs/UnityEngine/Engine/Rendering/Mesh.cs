@@ -114,21 +114,11 @@ namespace UnityEngine
 
         internal Vector3[] VerticesInternal => _vertices;
 
-        public int[] GetTriangles(int submesh)
-        {
-            CheckSubMesh(submesh);
-            return _topologies[submesh] == MeshTopology.Triangles ? Copy(_indices[submesh]) : new int[0];
-        }
-
-        public void SetTriangles(int[] triangles, int submesh) => SetIndices(triangles, MeshTopology.Triangles, submesh);
-
         public int[] GetIndices(int submesh)
         {
             CheckSubMesh(submesh);
             return CheckReadable("indices") ? Copy(_indices[submesh]) : new int[0];
         }
-
-        public MeshTopology GetTopology(int submesh) { CheckSubMesh(submesh); return _topologies[submesh]; }
 
         public void SetIndices(int[] indices, MeshTopology topology, int submesh)
         {

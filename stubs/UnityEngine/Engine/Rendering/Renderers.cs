@@ -37,7 +37,6 @@ namespace UnityEngine
         private bool[] _instanced = new bool[0];
 
         public bool enabled { get => _enabled; set => _enabled = value; }
-        public bool isVisible => _enabled && gameObject.activeInHierarchy;
 
         public Material[] sharedMaterials
         {

@@ -42,11 +42,9 @@ namespace UnityEngine
         public Texture2D texture => _texture;
         public Rect rect => _rect;
         public Rect textureRect => _rect;
-        public Vector2 textureRectOffset => Vector2.zero;
         public Vector2 pivot => _pivotPixels;
         public float pixelsPerUnit => _pixelsPerUnit;
         public Vector4 border => _border;
-        public bool packed => false;
 
         /// <summary>Local bounds in world units around the pivot.</summary>
         public Bounds bounds

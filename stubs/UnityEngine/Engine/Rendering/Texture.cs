@@ -35,10 +35,6 @@ namespace UnityEngine
         public virtual int height { get => _height; set => throw new NotSupportedException("Texture.height can't be set on this texture"); }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
-        public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
-        public virtual int mipmapCount => 1;
-        public Vector2 texelSize => new Vector2(_width > 0 ? 1f / _width : 0f, _height > 0 ? 1f / _height : 0f);
         public virtual bool isReadable => true;
 
         /// <summary>Instantiate copies the pixels, not just the reference to them.</summary>
@@ -92,7 +88,6 @@ namespace UnityEngine
     {
         private TextureFormat _format;
         private bool _readable = true;
-        private bool _mipChain;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true, false) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
@@ -101,13 +96,11 @@ namespace UnityEngine
         {
             Allocate(width, height);
             _format = textureFormat;
-            _mipChain = mipChain;
             // A new texture is not blank in Unity; the stand-in starts it fully transparent black.
         }
 
         public TextureFormat format => _format;
         public override bool isReadable => _readable;
-        public override int mipmapCount => _mipChain ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(_width, _height)), 2)) : 1;
 
         public static Texture2D whiteTexture => Solid(new Color32(255, 255, 255, 255));
 
@@ -229,7 +222,6 @@ namespace UnityEngine
             CheckReadable();
             Allocate(width, height);
             _format = format;
-            _mipChain = hasMipMap;
             return true;
         }
 
@@ -374,9 +366,6 @@ namespace UnityEngine
         public RenderTextureFormat format { get; set; }
         public RenderTextureReadWrite readWrite { get; private set; }
         public int antiAliasing { get; set; } = 1;
-        public bool useMipMap { get; set; }
-        public bool autoGenerateMips { get; set; } = true;
-        public bool enableRandomWrite { get; set; }
         internal bool IsTemporaryInUse { get; set; }
 
         private void Resize(int w, int h)
@@ -386,10 +375,7 @@ namespace UnityEngine
         }
 
         public bool Create() { _created = true; return true; }
-        public bool IsCreated() => _created;
         public void Release() { _created = false; }
-        public void DiscardContents() { }
-        public void DiscardContents(bool discardColor, bool discardDepth) { }
 
         public static RenderTexture GetTemporary(int width, int height) => GetTemporary(width, height, 0, RenderTextureFormat.Default, RenderTextureReadWrite.Default, 1);
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) => GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default, RenderTextureReadWrite.Default, 1);
@@ -413,11 +399,6 @@ namespace UnityEngine
             rt.IsTemporaryInUse = true;
             _temporaryPool.Add(rt);
             return rt;
-        }
-
-        public static void ReleaseTemporary(RenderTexture temp)
-        {
-            if (temp != null) temp.IsTemporaryInUse = false;
         }
     }
 }
