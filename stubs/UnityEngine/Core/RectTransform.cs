@@ -178,7 +178,6 @@ namespace UnityEngine
                     rt.NotifyDimensionsChanged();
         }
 
-        internal static void RaiseReapply(RectTransform rt) => reapplyDrivenProperties?.Invoke(rt);
         internal static void ResetStatics() => reapplyDrivenProperties = null;
     }
 

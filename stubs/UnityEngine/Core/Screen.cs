@@ -11,14 +11,6 @@ namespace UnityEngine
         public const int SystemSetting = -2;
     }
 
-    public partial struct Resolution
-    {
-        public int width { get; set; }
-        public int height { get; set; }
-        public int refreshRate { get; set; }
-        public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
-    }
-
     public sealed partial class Screen
     {
         internal const int DefaultWidth = 1280, DefaultHeight = 720;
@@ -31,8 +23,6 @@ namespace UnityEngine
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
         public static bool fullScreen { get; set; }
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.Windowed;
-        public static Resolution currentResolution => new Resolution { width = s_Width, height = s_Height, refreshRate = 60 };
-
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             fullScreen = fullscreen;

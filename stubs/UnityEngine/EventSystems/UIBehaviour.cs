@@ -25,6 +25,5 @@ namespace UnityEngine.EventSystems
         public new bool IsDestroyed() { return this == null; }
 
         internal void RaiseCanvasGroupChanged() { OnCanvasGroupChanged(); }
-        internal void RaiseCanvasHierarchyChanged() { OnCanvasHierarchyChanged(); }
     }
 }

@@ -110,8 +110,6 @@ namespace UnityEngine
             return onNormal * (Dot(vector, onNormal) / sq);
         }
 
-        public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal) => vector - Project(vector, planeNormal);
-
         public static Vector3 Slerp(Vector3 a, Vector3 b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
 
         public static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t)

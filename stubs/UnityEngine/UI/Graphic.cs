@@ -222,9 +222,6 @@ namespace UnityEngine.UI
             canvasRenderer.SetMesh(m_Mesh);
         }
 
-        /// <summary>The vertices last built for this graphic (after mesh effects), for inspection.</summary>
-        internal Mesh workerMesh => m_Mesh;
-
         /// <summary>A quad over the rect in the graphic's colour.</summary>
         protected virtual void OnPopulateMesh(VertexHelper vh)
         {

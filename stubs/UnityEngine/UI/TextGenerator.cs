@@ -20,12 +20,9 @@ namespace UnityEngine
 
         int m_FontSize = 16;
         public Material material { get; set; }
-        public string[] fontNames { get; set; }
         public bool dynamic => true;
         public int fontSize => m_FontSize;
         public int lineHeight => m_FontSize;
-        public static event Action<Font> textureRebuilt;
-        internal static void RaiseTextureRebuilt(Font f) => textureRebuilt?.Invoke(f);
     }
 
     public partial struct TextGenerationSettings

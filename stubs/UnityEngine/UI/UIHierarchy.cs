@@ -1,6 +1,6 @@
-// Stand-in for Unity: internal helpers of the UI stand-in - telling UI components under an object that a CanvasGroup or
-// Canvas changed (Unity's OnCanvasGroupChanged/OnCanvasHierarchyChanged messages) and setting RectTransform values only
-// when they change (so no spurious dimension-change messages).
+// Stand-in for Unity: internal helpers of the UI stand-in - telling UI components under an object that a CanvasGroup
+// changed (Unity's OnCanvasGroupChanged message) and setting RectTransform values only when they change (so no spurious
+// dimension-change messages).
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -22,13 +22,6 @@ namespace UnityEngine.UI
                 var c = t.GetComponent<Canvas>();
                 if (c != null && c.isActiveAndEnabled) { c.rootCanvas.DriveRootRect(); return; }
             }
-        }
-
-        internal static void CanvasHierarchyChanged(Transform root)
-        {
-            if (root == null) return;
-            foreach (var b in root.GetComponentsInChildren<UIBehaviour>(true))
-                if (b != null) b.RaiseCanvasHierarchyChanged();
         }
     }
 

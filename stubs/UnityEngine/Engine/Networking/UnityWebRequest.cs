@@ -145,8 +145,6 @@ namespace UnityEngine.Networking
             }
         }
 
-        internal bool TransferDone => _transfer != null && _transfer.Done;
-
         public bool isNetworkError => isDone && _transfer.NetworkError != null;
         public bool isHttpError => isDone && _transfer.NetworkError == null && _transfer.ResponseCode >= 400;
 
