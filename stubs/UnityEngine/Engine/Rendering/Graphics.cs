@@ -1,9 +1,8 @@
 // Stand-in for Unity: drawing does nothing. Graphics.Blit copies (scaled, nearest pixel) between two pixel-buffer
 // textures (the material is ignored; a null destination is the screen, which is never drawn). GL, Gizmos and
-// Graphics.DrawMeshNow keep their state but draw nothing. QualitySettings, LOD/LODGroup, ReflectionProbe, TextMesh
+// Graphics.DrawMeshNow draw nothing (Gizmos keep their colour and matrix). QualitySettings, LOD/LODGroup, ReflectionProbe, TextMesh
 // and GUIText keep their values only.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -30,16 +29,11 @@ namespace UnityEngine
     {
         public const int LINES = 1;
 
-        private static readonly Stack<Matrix4x4> _stack = new Stack<Matrix4x4>();
-        private static Matrix4x4 _modelview = Matrix4x4.identity;
-
-        static GL() { EngineHost.ResetHooks += () => { _stack.Clear(); _modelview = Matrix4x4.identity; }; }
-
         public static bool wireframe { get; set; }
 
-        public static void PushMatrix() => _stack.Push(_modelview);
-        public static void PopMatrix() { if (_stack.Count > 0) _modelview = _stack.Pop(); }
-        public static void MultMatrix(Matrix4x4 m) => _modelview = _modelview * m;
+        public static void PushMatrix() { }
+        public static void PopMatrix() { }
+        public static void MultMatrix(Matrix4x4 m) { }
         public static void Begin(int mode) { }
         public static void End() { }
         public static void Vertex(Vector3 v) { }

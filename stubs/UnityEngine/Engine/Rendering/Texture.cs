@@ -334,13 +334,12 @@ namespace UnityEngine
 
     public partial class RenderTexture : Texture
     {
-        private static readonly List<RenderTexture> _temporaryPool = new List<RenderTexture>();
         private static RenderTexture _active;
         private bool _created;
 
         static RenderTexture()
         {
-            EngineHost.ResetHooks += () => { _active = null; _temporaryPool.Clear(); };
+            EngineHost.ResetHooks += () => { _active = null; };
         }
 
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default, RenderTextureReadWrite.Default) { }
@@ -366,8 +365,6 @@ namespace UnityEngine
         public RenderTextureFormat format { get; set; }
         public RenderTextureReadWrite readWrite { get; private set; }
         public int antiAliasing { get; set; } = 1;
-        internal bool IsTemporaryInUse { get; set; }
-
         private void Resize(int w, int h)
         {
             if (_created) throw new InvalidOperationException("Setting the size of an already created render texture is not supported");
@@ -382,23 +379,8 @@ namespace UnityEngine
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) => GetTemporary(width, height, depthBuffer, format, RenderTextureReadWrite.Default, 1);
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite) => GetTemporary(width, height, depthBuffer, format, readWrite, 1);
 
-        /// <summary>A free pooled texture of the same description, else a new one.</summary>
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite, int antiAliasing)
-        {
-            _temporaryPool.RemoveAll(t => t == null);
-            foreach (var t in _temporaryPool)
-            {
-                if (!t.IsTemporaryInUse && t._width == width && t._height == height && t.depth == depthBuffer && t.format == format && t.antiAliasing == antiAliasing)
-                {
-                    t.IsTemporaryInUse = true;
-                    return t;
-                }
-            }
-            var rt = new RenderTexture(width, height, depthBuffer, format, readWrite) { antiAliasing = antiAliasing };
-            rt.name = "TempBuffer " + (_temporaryPool.Count + 1) + " " + width + "x" + height;
-            rt.IsTemporaryInUse = true;
-            _temporaryPool.Add(rt);
-            return rt;
-        }
+        /// <summary>A new texture of that description (nothing is pooled: nothing here releases one).</summary>
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite, int antiAliasing) =>
+            new RenderTexture(width, height, depthBuffer, format, readWrite) { antiAliasing = antiAliasing };
     }
 }
