@@ -150,7 +150,7 @@ using UnityEngine;
 
                 do
                 {
-                    // Yielding first means at least one frame passes before the reply is read.
+                    // Yielding first means at least one frame passes, even for a zero timeout.
                     yield return null;
 
                     // Update request's timer.
@@ -169,9 +169,7 @@ using UnityEngine;
                         lastProgress = www.progress;
                     }
                 }
-                // A timeout of 0 or less (none given, when run outside RequestExecutor) waits for
-                // the reply.
-                while (!www.isDone && (timeout <= 0 || timer < timeout));
+                while (!www.isDone && timer < timeout);
 
                 // Check for completition  and determine the status.
                 if (!www.isDone)

@@ -104,19 +104,15 @@ namespace Tests
         }
 
         [Fact]
-        public void ARequestAnswersWithTheHttpStatusOnErrorAndWaitsWithoutATimeoutOutsideTheExecutor()
+        public void ARequestAnswersWithTheHttpStatusOnError()
         {
             Runner runner = Build<Runner>("Runner");
             runner.gameObject.SetActive(true);
             RequestErrorInfo error = null;
-            TextResponse text = null;
             runner.StartCoroutine(TextRequest.Create(Files() + "missing.txt", 5, null, e => error = e).Execute());
-            // No timeout given (-1): the request waits for the reply.
-            runner.StartCoroutine(TextRequest.Create(Files() + "hello.txt", -1, r => text = r, e => error = e).Execute());
 
-            Assert.True(StubServer.RunFramesUntil(() => text != null && error != null));
+            Assert.True(StubServer.RunFramesUntil(() => error != null));
             Assert.Equal(404, error.status);
-            Assert.Equal(Hello, text.Text);
         }
 
         [Fact]
