@@ -78,11 +78,16 @@ public class DropDownList<ITEM, EVENT, ITEMS_PROVIDER, ELEMENT, ELEMENTS_PROVIDE
     private ITEM selectedItem;
 
     /// <summary>
-    /// Stores the choice and closes the list. onSelectedItemChanged is not raised here.
+    /// Stores the choice, shows it in selectedItemDisplayer, raises onSelectedItemChanged and closes the list.
     /// </summary>
     protected virtual void OnSelectItem(ITEM item)
     {
         selectedItem = item;
+        if (selectedItemDisplayer != null)
+        {
+            selectedItemDisplayer.Item = item;
+        }
+        onSelectedItemChanged.Invoke(item);
         SetListVisibility(false);
     }
 

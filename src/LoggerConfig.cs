@@ -17,13 +17,17 @@ public class LoggerConfig : MonoBehaviour
 	}
 
 	/// <summary>
-	/// developmentBuildMaxLevel is not read here; non-editor builds use releaseMaxLevel.
+	/// Development builds use developmentBuildMaxLevel, release builds releaseMaxLevel.
 	/// </summary>
 	void Apply()
 	{
 		if(Application.isEditor)
 		{
 			Logging.Default = new UnityLogger(editorMaxLevel);
+		}
+		else if(Debug.isDebugBuild)
+		{
+			Logging.Default = new UnityLogger(developmentBuildMaxLevel);
 		}
 		else
 		{

@@ -35,6 +35,11 @@ public class PhysicsPointerMoveTrigger : MonoBehaviour, IPointerEnterHandler, IP
 
   public void OnPointerEnter(PointerEventData eventData)
     {
+    if (filter != null && !filter.AcceptEvent(eventData))
+    {
+      return;
+    }
+
     // The raycaster that found this object builds the ray, so the hit matches the camera that saw
     // the pointer.
     currentRaycaster = eventData.pointerCurrentRaycast.module;

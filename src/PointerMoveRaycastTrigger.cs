@@ -31,6 +31,11 @@ public class PointerMoveRaycastTrigger : MonoBehaviour, IPointerEnterHandler, IP
 
     public void OnPointerEnter(PointerEventData eventData)
     {
+    if (filter != null && !filter.AcceptEvent(eventData))
+    {
+      return;
+    }
+
     // The reference is kept so exit or disable can stop this loop.
     StartCoroutine(onPointerInCoroutine = OnPointerIn(eventData));
     }

@@ -107,6 +107,7 @@ namespace Pulp {
             settingText = textToSet;
             registeredInputField.text = textToSet;
             settingText = null;
+            LastValidText = textToSet;
         }
 
         protected abstract bool IsValid(string text, out string validText);

@@ -62,6 +62,28 @@ namespace Tests
         }
 
         [Fact]
+        public void APointerThatTheFilterRefusesSendsNoHits()
+        {
+            Camera camera = OrthographicCamera();
+            BoxCollider box = Build<BoxCollider>("Box");
+            box.size = new Vector3(4, 4, 1);
+            var rightOnly = box.gameObject.AddComponent<MouseButtonEventFilter>();
+            rightOnly.buttons = new[] { PointerEventData.InputButton.Right };
+            var physics = box.gameObject.AddComponent<PhysicsPointerMoveTrigger>();
+            var scene = box.gameObject.AddComponent<PointerMoveRaycastTrigger>();
+            physics.filter = scene.filter = rightOnly;
+            var hits = new List<string>();
+            physics.onPointerMove.AddListener(hit => hits.Add("physics"));
+            scene.onPointerMove.AddListener(hit => hits.Add("scene"));
+            box.gameObject.SetActive(true);
+
+            EngineHost.PointerMove(box.gameObject, camera.WorldToScreenPoint(Vector3.zero));
+            EngineHost.PointerMove(box.gameObject, camera.WorldToScreenPoint(Vector3.right));
+            EngineHost.RunFrame();
+            Assert.Empty(hits);
+        }
+
+        [Fact]
         public void DraggingAroundAGlobalAxisTurnsAsDocumented()
         {
             Camera camera = OrthographicCamera();

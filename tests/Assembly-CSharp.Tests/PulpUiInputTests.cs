@@ -29,6 +29,23 @@ namespace Tests
         }
 
         [Fact]
+        public void AnUnreadableEntryFallsBackToTheLastCorrectedNumber()
+        {
+            InputField quantity = Build<InputField>("Quantity");
+            var validator = quantity.gameObject.AddComponent<ClampedIntegerInputFieldValidator>();
+            validator.Min = 1;
+            validator.Max = 100;
+            validator.InputField = quantity;
+            Activate(quantity);
+
+            EngineHost.TypeText(quantity.gameObject, "30");
+            EngineHost.TypeText(quantity.gameObject, "0");
+            Assert.Equal("100", quantity.text);
+            EngineHost.TypeText(quantity.gameObject, "x");
+            Assert.Equal("100", quantity.text);
+        }
+
+        [Fact]
         public void EnterSubmitsTheTypedTextAndAButtonClearsIt()
         {
             Build<EventSystem>("EventSystem").gameObject.SetActive(true);

@@ -73,6 +73,38 @@ namespace Tests
         [Fact]
         public void TheHonorificDropDownShowsLocalizedChoicesAndKeepsTheOneClicked()
         {
+            LocalizedHonorificsDropDownList dropDown = HonorificDropDown();
+            Activate(dropDown);
+            EngineHost.RunFrame();
+            Assert.Equal(new[] { "Monsieur", "Docteur" }, Texts(dropDown.container));
+
+            Localization.SelectedLanguageId = "en";
+            Assert.Equal(new[] { "Mister", "Doctor" }, Texts(dropDown.container));
+            EngineHost.Tap(dropDown.container.GetChild(1).gameObject);
+            Assert.Equal(Honorific.Doctor, dropDown.SelectedValue);
+            Assert.False(dropDown.container.gameObject.activeSelf);
+            dropDown.SwitchListVisibility();
+            Assert.True(dropDown.container.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void TheHonorificDropDownShowsAndReportsTheOneClicked()
+        {
+            LocalizedHonorificsDropDownList dropDown = HonorificDropDown();
+            dropDown.selectedItemDisplayer = Build<LocalizedHonorificDisplayer>("Shown", dropDown.transform);
+            var picked = new List<Honorific>();
+            dropDown.onSelectedItemChanged.AddListener(item => picked.Add(item.value));
+            Activate(dropDown);
+            EngineHost.RunFrame();
+
+            EngineHost.Tap(dropDown.container.GetChild(1).gameObject);
+            Assert.Equal(new[] { Honorific.Doctor }, picked);
+            Assert.Equal(Honorific.Doctor, dropDown.selectedItemDisplayer.Item.value);
+        }
+
+        /// <summary>A drop-down of Mister and Doctor, each option a button that selects it.</summary>
+        static LocalizedHonorificsDropDownList HonorificDropDown()
+        {
             GameObject option = EngineHost.NewPrefab("Option", typeof(RectTransform), typeof(LocalizedHonorificsDropDownListElement),
                 typeof(DisplayLocalizedHonorificText), typeof(Button));
             var element = option.GetComponent<LocalizedHonorificsDropDownListElement>();
@@ -86,17 +118,7 @@ namespace Tests
             dropDown.displayersProvider = elements;
             dropDown.container = new GameObject("Options", typeof(RectTransform)).transform;
             dropDown.container.SetParent(dropDown.transform, false);
-            Activate(dropDown);
-            EngineHost.RunFrame();
-            Assert.Equal(new[] { "Monsieur", "Docteur" }, Texts(dropDown.container));
-
-            Localization.SelectedLanguageId = "en";
-            Assert.Equal(new[] { "Mister", "Doctor" }, Texts(dropDown.container));
-            EngineHost.Tap(dropDown.container.GetChild(1).gameObject);
-            Assert.Equal(Honorific.Doctor, dropDown.SelectedValue);
-            Assert.False(dropDown.container.gameObject.activeSelf);
-            dropDown.SwitchListVisibility();
-            Assert.True(dropDown.container.gameObject.activeSelf);
+            return dropDown;
         }
 #pragma warning restore CS0612, CS0618
 

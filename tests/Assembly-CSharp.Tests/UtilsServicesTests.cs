@@ -110,6 +110,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ADevelopmentBuildLogsUpToItsOwnLevel()
+        {
+            EngineHost.SetDebugBuild(true);
+            LoggerConfig config = Build<LoggerConfig>("Logger");
+            config.releaseMaxLevel = LogLevel.Info;
+            StepsManager steps = Build<StepsManager>("Steps");
+            config.gameObject.SetActive(true);
+            steps.gameObject.SetActive(true);
+
+            steps.NextStep(); // logged at Debug level
+            Assert.Contains(EngineHost.LogHistory, line => line.Contains("ON STEP CHANGE"));
+        }
+
+        [Fact]
         public void TypedMessagesReachTheActiveHandlersDownOrUpTheHierarchy()
         {
             Scoreboard root = Build<Scoreboard>("Root");

@@ -1,5 +1,6 @@
 // Stand-in for Unity: Debug writes log lines to Console.Out ("Warning: " / "Error: " prefixes), keeps them in
 // EngineHost.LogHistory and raises Application.logMessageReceived. DrawLine/DrawRay/Break draw or stop nothing.
+// isDebugBuild is false unless the host sets it (EngineHost.SetDebugBuild).
 using System;
 using System.Globalization;
 
@@ -10,6 +11,8 @@ namespace UnityEngine
     public partial class Debug
     {
         static readonly object s_Lock = new object();
+
+        public static bool isDebugBuild { get; internal set; }
 
         static string Str(object message) => message == null ? "Null" : Convert.ToString(message, CultureInfo.InvariantCulture);
         static string Fmt(string format, object[] args) => args == null || args.Length == 0 ? format : string.Format(format, args);

@@ -44,6 +44,7 @@ namespace UnityEngine
             Input.Reset();
             Screen.Reset();
             Application.Reset();
+            Debug.isDebugBuild = false;
             PlayerPrefs.Unload();
             Resources.Reset();
             RectTransform.ResetStatics();
@@ -116,6 +117,9 @@ namespace UnityEngine
 
         /// <summary>Folder that Resources.Load reads; null: back to the default.</summary>
         public static void SetResourcesPath(string path) => Resources.SetRoot(path);
+
+        /// <summary>Debug.isDebugBuild: true as in a development build, false (the default) as in a release build.</summary>
+        public static void SetDebugBuild(bool debugBuild) => Debug.isDebugBuild = debugBuild;
 
         // ---- input ----
         public static void SetMousePosition(Vector3 p) => Input.SetMousePosition(p);
