@@ -44,7 +44,7 @@ public abstract class MeshVoxelizer : MonoBehaviour
     /// <param name="mesh">The mesh to voxelize.</param>
     public void Voxelize(Mesh mesh)
     {
-        Voxelize(new MeshAdapter(mesh));
+        Voxelize(mesh != null ? new MeshAdapter(mesh) : null);
     }
 
     public void Voxelize(IMesh mesh)

@@ -13,6 +13,8 @@ public static class PhysicsUtils {
 		for (int i = 2; i >= 0; --i) {
 			float direction = ray.direction[i];
 			if (direction == 0) {
+				if (ray.origin[i] < min[i] || ray.origin[i] > max[i])
+					tmax = float.NegativeInfinity;
 				continue;
 			}
 			float invD = 1 / direction;

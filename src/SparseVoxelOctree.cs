@@ -233,7 +233,12 @@ public class SparseVoxelOctree : BetterScriptableObject, ISerializable, ISeriali
 				}
 				else
 				{
-					return this.fillMask != 0 ? 1f : 0f;
+					int count = 0;
+					for (int i=8-1; i>=0; --i)
+					{
+						if (ChildExists(i)) ++count;
+					}
+					return count * 0.125f;
 				}
 			}
 		}

@@ -110,7 +110,7 @@ public class SvoFilter : MonoBehaviour
 
     void OnEnable()
     {
-        StartListening(svo);
+        StartListening(lastSvo = svo);
 		
         onReferenceChanged.Invoke(null, svo);
     }

@@ -70,9 +70,9 @@ public class UndoManager : MonoBehaviour {
 			}
 			maxSavedGroups = value;
 			
-			// One extra slot is kept because index 0 holds the baseline state before the oldest
-			// undoable group.
-			int total = value + 1;
+			// Two extra slots are kept: index 0 holds the baseline state before the oldest undoable
+			// group, and the last index holds the open group.
+			int total = value + 2;
 			int toRemove = groups.Count - total;
 			if (toRemove > 0) {
 				// Trims the oldest groups first; if that would pass the current index, the
@@ -190,10 +190,10 @@ public class UndoManager : MonoBehaviour {
 			currentGroup ++;
 			lastGroup = currentGroup;
 			currentGroupIndex ++;
-			// Drops the oldest group so that at most maxSavedGroups+1 groups are kept.
-			if (currentGroupIndex > maxSavedGroups) {
+			// Drops the oldest group so that at most maxSavedGroups+2 groups (baseline, open) are kept.
+			if (currentGroupIndex > maxSavedGroups + 1) {
 				groups.RemoveAt(0);
-				currentGroupIndex = maxSavedGroups;
+				currentGroupIndex = maxSavedGroups + 1;
 			}
 			if (currentGroupIndex >= groups.Count) {
 				groups.Add(new Dictionary<IUndoable, object>());

@@ -73,5 +73,13 @@ namespace Tests
             var ray = new Ray(new Vector3(0, 20, 3), new Vector3(1, -0.2f, 0).normalized);
             Assert.Empty(new SvoVoxelsSphereCast(filter.transform, filter.SharedSvo, ray, float.PositiveInfinity, 1f, SvoVoxelsSphereCast.RadiusType.World, false));
         }
+
+        [Fact]
+        public void ASphereCastAlongXAboveTheModelFindsNoVoxels()
+        {
+            var (filter, _) = Row();
+            var ray = new Ray(new Vector3(0, 30, 3), Vector3.right); // y = 15 in voxels, the grid ends at 4
+            Assert.Empty(new SvoVoxelsSphereCast(filter.transform, filter.SharedSvo, ray, float.PositiveInfinity, 1f, SvoVoxelsSphereCast.RadiusType.World, false));
+        }
     }
 }

@@ -86,5 +86,28 @@ namespace Tests
             manager.Undo();
             Assert.Equal(19, Solid(svo).Count);
         }
+
+        [Fact]
+        public void MaxSavedGroupsPressesCanBeUndone()
+        {
+            UndoManager manager = Build<UndoManager>("UndoManager");
+            Serialize(manager, "maxSavedGroups", 2);
+            manager.gameObject.SetActive(true);
+            VoxelsPath path = Build<VoxelsPath>("Path");
+            path.undoManager = manager;
+            path.gameObject.SetActive(true);
+            for (int i = 0; i < 4; i++)
+            {
+                path.AddPoint(new vec3i(i, 0, 0));
+                manager.IncrementCurrentGroup();
+            }
+
+            while (manager.PerformUndo()) { }
+            Assert.Equal(2, path.PointCount);
+            while (manager.PerformRedo()) { }
+            manager.MaxSavedGroups = 1;
+            while (manager.PerformUndo()) { }
+            Assert.Equal(3, path.PointCount);
+        }
     }
 }

@@ -35,5 +35,19 @@ namespace Tests
             Assert.Equal(27, centers.Count); // the voxel centres at -1, 0 and 1 on each axis
             Assert.All(centers, c => Assert.True(Mathf.Abs(c.x) <= 1 && Mathf.Abs(c.y) <= 1 && Mathf.Abs(c.z) <= 1));
         }
+
+        [Fact]
+        public void VoxelizingAMeshFilterWithoutAMeshGivesAnEmptyModel()
+        {
+            SvoFilter filter = Filter(null);
+            SimpleMeshVoxelizer voxelizer = Build<SimpleMeshVoxelizer>("Voxelizer");
+            voxelizer.onVoxelizationDone.AddListener(svo => filter.SharedSvo = svo);
+            voxelizer.gameObject.SetActive(true);
+            EngineHost.RunFrame();
+
+            voxelizer.Voxelize(new GameObject("Model").AddComponent<MeshFilter>());
+
+            Assert.Empty(Solid(filter.SharedSvo));
+        }
     }
 }
