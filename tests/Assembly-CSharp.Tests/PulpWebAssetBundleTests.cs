@@ -1,11 +1,14 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
 using Pulp;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests
 {
-    public class PulpWebAssetBundleTests : EngineTest, IClassFixture<StubServer>
+    public class PulpWebAssetBundleTests : EngineTest, IClassFixture<StubServer>, System.IDisposable
     {
         readonly StubServer server;
         AssetBundlesId bundleId;
@@ -16,6 +19,16 @@ namespace Tests
             this.server = server;
             PlayerPrefs.DeleteKey("BundleCacheIdKey");
         }
+
+        void System.IDisposable.Dispose()
+        {
+            EngineHost.SetResourcesPath(null);
+            Dispose();
+        }
+
+        /// <summary>Resources read from tests/Assembly-CSharp.Tests/Data/Bundles instead of src/Resources.</summary>
+        static void UseResources([CallerFilePath] string source = "") =>
+            EngineHost.SetResourcesPath(Path.Combine(Path.GetDirectoryName(source), "Data", "Bundles"));
 
         /// <summary>The scene's queue, its bundles fetched from "http://127.0.0.1:port/files/".</summary>
         void Queue()
@@ -105,6 +118,55 @@ namespace Tests
             Assert.True(StubServer.RunFramesUntil(() => MainTexture(query) != null));
             Assert.Equal(0, queue.CurrentCount);
             Assert.Empty(EngineHost.Exceptions);
+        }
+
+        [Fact]
+        public void ASceneOutsideTheBuildIsLoadedFromTheBundleThatTheLoaderDownloads()
+        {
+            Queue();
+            UseResources();
+            BundlableSceneLoader loader = Build<BundlableSceneLoader>("GardenLoader");
+            loader.sceneName = "Garden";
+            loader.bundleName = "garden_scene";
+            loader.priorityProviderId = "Constant";
+            loader.gameObject.SetActive(true);
+
+            loader.Load();
+            EngineHost.RunFrame();
+            Assert.False(SceneManager.GetSceneByName("Garden").IsValid());
+            Assert.True(StubServer.RunFramesUntil(() => loader.Status == LoadStatus.Loaded));
+            Assert.True(SceneManager.GetSceneByName("Garden").isLoaded);
+        }
+
+        [Fact]
+        public void AMaterialQueryPutsTheMaterialOfItsBundleOnItsRenderer()
+        {
+            Queue();
+            Renderer renderer = Build<MeshRenderer>("Crate");
+            renderer.sharedMaterials = new Material[1];
+            AssetBundlesQueriableMaterial query = renderer.gameObject.AddComponent<AssetBundlesQueriableMaterial>();
+            query.BundleName = "crate_model_asset";
+            query.gameObject.SetActive(true);
+
+            Assert.True(StubServer.RunFramesUntil(() => renderer.sharedMaterial != null));
+            Assert.Equal("Legacy Shaders/Diffuse", renderer.sharedMaterial.shader.name);
+            Assert.Equal(new Color(0, 0.5f, 1, 1), renderer.sharedMaterial.color);
+        }
+
+        [Fact]
+        public void AMeshQueryPutsTheMeshOfItsBundleOnItsMeshFilter()
+        {
+            Queue();
+            MeshRenderer renderer = Build<MeshRenderer>("Crate");
+            renderer.sharedMaterial = new Material(Shader.Find("Standard"));
+            AssetBundlesQueriableMesh query = renderer.gameObject.AddComponent<AssetBundlesQueriableMesh>();
+            query.BundleName = "crate_model";
+            query.gameObject.SetActive(true);
+
+            MeshFilter filter = query.GetComponent<MeshFilter>();
+            Assert.True(StubServer.RunFramesUntil(() => filter.sharedMesh != null));
+            Assert.Equal("crate", filter.sharedMesh.name);
+            Assert.Equal(3, filter.sharedMesh.vertexCount);
         }
 
         [Fact]

@@ -48,6 +48,25 @@ namespace Tests
         }
 
         [Fact]
+        public void SceneLoaderReportsASceneThatIsNotInTheBuild()
+        {
+            var errors = new List<string>();
+            foreach (bool loadAsync in new[] { true, false })
+            {
+                SceneLoader loader = Build<SceneLoader>("NowhereLoader");
+                loader.sceneName = "Nowhere";
+                loader.loadAsync = loadAsync;
+                loader.onLoadError.AddListener(errors.Add);
+                loader.gameObject.SetActive(true);
+                loader.Load();
+            }
+
+            EngineHost.RunFrames(3);
+            Assert.Equal(new[] { "[SceneLoader] Cannot find scene : Nowhere", "[SceneLoader] Cannot find scene : Nowhere" }, errors);
+            Assert.False(SceneManager.GetSceneByName("Nowhere").IsValid());
+        }
+
+        [Fact]
         public void NextSceneReplacesTheSceneButKeepsWhatMustSurvive()
         {
             EngineHost.RegisterScene("Menu", 0, () =>
@@ -103,6 +122,8 @@ namespace Tests
         [Fact]
         public void TransitionLoaderLeavesNoObjectBehind()
         {
+            EngineHost.RegisterScene("Menu", 0, () => { });
+            EngineHost.RegisterScene("Level", 1, () => { });
             WithTransitionSceneLoader loader = ScriptableObject.CreateInstance<WithTransitionSceneLoader>();
             loader.LoadScene("Level");
             EngineHost.RunFrames(10);

@@ -1,6 +1,7 @@
 // Stand-in for Unity: Resources reads files under a Resources folder (UNITY_RESOURCES_PATH, else
 // <AppContext.BaseDirectory>/Resources; EngineHost.SetResourcesPath in tests). A ScriptableObject or component type
-// is read from <path>.json through JsonUtility.FromJsonOverwrite (a component comes on a prefab asset GameObject);
+// is read from <path>.json through JsonUtility.FromJsonOverwrite (a component comes on a prefab asset GameObject; a
+// top-level "$type":"Namespace.Type" names the component the prefab holds, so a load by a base type finds it);
 // TextAsset from <path>.txt/.json/.csv/.bytes/... (text and bytes). Loaded assets are cached per path and type
 // until EngineHost.Reset. Missing files give null. Other types (textures...) only through the partial method
 // LoadOtherAsset that another area may implement. No asset database; of a prefab, only the loaded component and the
@@ -108,13 +109,15 @@ namespace UnityEngine
                 Lifecycle.StartScriptableObject(so);
                 return so;
             }
-            if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+            if (typeof(Component).IsAssignableFrom(type))
             {
                 var file = Find(path, ".json", ".prefab");
                 if (file == null) return null;
-                var go = EngineHost.NewPrefab(Path.GetFileName(path));
-                var c = go.GetComponent(type) ?? go.AddComponent(type);
                 string json = File.ReadAllText(file);
+                Type held = PrefabComponentType(json, type);
+                if (held == null || held.IsAbstract) return null;
+                var go = EngineHost.NewPrefab(Path.GetFileName(path));
+                var c = go.GetComponent(held) ?? go.AddComponent(held);
                 JsonUtility.FromJsonOverwrite(json, c);
                 ReadPrefabComponents(c, json);
                 return c;

@@ -2,8 +2,8 @@
 // component refers to another component of the same prefab by its file id; here a reference field of the loaded
 // component (a component, or an array or List of components) whose JSON value is {"$type":"Namespace.Type", ...} gets a
 // component of that type added to the prefab's GameObject, filled from the same JSON object through JsonUtility (and
-// its own such references in turn). Nothing else of the prefab format is read; other references stay as JsonUtility
-// leaves them.
+// its own such references in turn). A "$type" at the top of the file names the loaded component's own type, so a load
+// by a base type finds it. Nothing else of the prefab format is read; other references stay as JsonUtility leaves them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,6 +17,16 @@ namespace UnityEngine
         {
             using var doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
             ReadReferences(component, doc.RootElement);
+        }
+
+        /// <summary>The component type a prefab file holds: the one its top-level "$type" names (null when that is not
+        /// one of the type asked), else the type asked.</summary>
+        static Type PrefabComponentType(string json, Type asked)
+        {
+            using var doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
+            if (doc.RootElement.ValueKind != JsonValueKind.Object || !doc.RootElement.TryGetProperty("$type", out var name)) return asked;
+            Type held = FindType(name.GetString());
+            return held != null && asked.IsAssignableFrom(held) ? held : null;
         }
 
         static void ReadReferences(Component component, JsonElement node)

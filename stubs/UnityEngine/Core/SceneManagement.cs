@@ -1,8 +1,10 @@
 // Stand-in for Unity: SceneManager and Scene. A scene is made by the builder the host registered for its name or
-// build index (EngineHost.RegisterScene; none: an empty scene and a warning). Loads (LoadScene and LoadSceneAsync)
-// complete at the start of the next frame as in Unity: Single destroys the objects of the loaded scenes (not the
-// DontDestroyOnLoad ones), then the builder runs (Awake/OnEnable as objects are added; Start in that frame), then
-// sceneLoaded is raised. Objects belong to the scene being built, else to the active scene. No scene files.
+// build index (EngineHost.RegisterScene), or is one that a loaded AssetBundle holds (loaded empty: its contents are
+// not modelled); any other scene is refused as in Unity (an error; LoadSceneAsync returns null, LoadScene loads
+// nothing). Loads (LoadScene and LoadSceneAsync) complete at the start of the next frame as in Unity: Single destroys
+// the objects of the loaded scenes (not the DontDestroyOnLoad ones), then the builder runs (Awake/OnEnable as objects
+// are added; Start in that frame), then sceneLoaded is raised. Objects belong to the scene being built, else to the
+// active scene. No scene files.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -208,7 +210,6 @@ namespace UnityEngine.SceneManagement
             var builder = FindBuilder(name, index);
             string sceneName = builder?.Name ?? name ?? ("Scene" + index);
             int buildIndex = builder?.BuildIndex ?? (name == null ? index : -1);
-            if (builder == null) Debug.LogWarning("Scene '" + (name ?? index.ToString()) + "' has no builder registered; it is loaded empty.");
             var data = NewScene(sceneName, buildIndex);
             if (mode == LoadSceneMode.Single)
             {
@@ -266,14 +267,23 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => s_Pending.Add(new Request { Name = sceneName, Mode = mode });
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => s_Pending.Add(new Request { Index = sceneBuildIndex, Mode = mode });
+        public static void LoadScene(string sceneName, LoadSceneMode mode) { if (CanLoad(sceneName, -1)) s_Pending.Add(new Request { Name = sceneName, Mode = mode }); }
+        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { if (CanLoad(null, sceneBuildIndex)) s_Pending.Add(new Request { Index = sceneBuildIndex, Mode = mode }); }
+
+        /// <summary>A scene in the build (a registered builder) or in a loaded AssetBundle; else Unity's error.</summary>
+        static bool CanLoad(string name, int index)
+        {
+            if (FindBuilder(name, index) != null || (name != null && AssetBundle.HoldsScene(name))) return true;
+            Debug.LogError("Scene '" + (name ?? index.ToString()) + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
+            return false;
+        }
 
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
+            if (!CanLoad(sceneName, -1)) return null;
             var op = new AsyncOperation();
             s_Pending.Add(new Request { Name = sceneName, Mode = mode, Op = op });
             return op;
@@ -281,6 +291,7 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
         {
+            if (!CanLoad(null, sceneBuildIndex)) return null;
             var op = new AsyncOperation();
             s_Pending.Add(new Request { Index = sceneBuildIndex, Mode = mode, Op = op });
             return op;

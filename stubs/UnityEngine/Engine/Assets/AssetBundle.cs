@@ -2,6 +2,11 @@
 // text manifest of the stand-in's own (any other bytes give a bundle with no assets):
 //   UnityStandInAssetBundle
 //   asset <TextAsset|Texture2D|Sprite> <asset path> <base64 of the text (UTF-8) or of a PNG/JPG>
+//   asset Material <asset path> <base64 of the JSON {"shader":"<shader name>","color":{"r":..,"g":..,"b":..,"a":..}}>
+//   asset Mesh <asset path> <base64 of the JSON {"vertices":[{"x":..,"y":..,"z":..},...],"triangles":[...]}>
+//   asset Scene <scene path, e.g. Assets/Scenes/Garden.unity>
+// A scene entry gives no asset: while the bundle is loaded (not unloaded), SceneManager can load a scene of that name
+// or path; the scene is loaded empty (its contents are not modelled).
 // Loading is immediate; the async requests are AsyncOperations that are already done.
 using System;
 using System.Collections.Generic;
@@ -17,6 +22,12 @@ namespace UnityEngine
         private readonly List<(string path, string type, byte[] data)> _entries = new List<(string, string, byte[])>();
         private readonly Dictionary<string, Object> _instances = new Dictionary<string, Object>();
         private bool _unloaded;
+        private static readonly List<AssetBundle> s_Loaded = new List<AssetBundle>();
+
+        static AssetBundle() { EngineHost.ResetHooks += () => s_Loaded.Clear(); }
+
+        [Serializable]
+        private class Data { public string shader; public Color color; public Vector3[] vertices; public int[] triangles; }
 
         internal byte[] Bytes { get; private set; }
 
@@ -25,6 +36,7 @@ namespace UnityEngine
         private static AssetBundle Parse(byte[] bytes)
         {
             var b = new AssetBundle { Bytes = bytes ?? new byte[0] };
+            s_Loaded.Add(b);
             string text;
             try { text = Encoding.UTF8.GetString(b.Bytes); } catch (Exception) { text = ""; }
             var lines = text.Replace("\r\n", "\n").Split('\n');
@@ -63,6 +75,14 @@ namespace UnityEngine
             return names;
         }
 
+        /// <summary>Whether a loaded bundle holds a scene entry of that name or path.</summary>
+        internal static bool HoldsScene(string name)
+        {
+            foreach (var b in s_Loaded)
+                for (int i = 0; i < b._entries.Count; i++) if (b._entries[i].type == "Scene" && b.Matches(i, name)) return true;
+            return false;
+        }
+
         public bool Contains(string name)
         {
             for (int i = 0; i < _entries.Count; i++) if (Matches(i, name)) return true;
@@ -95,6 +115,18 @@ namespace UnityEngine
                             t.name = Path.GetFileNameWithoutExtension(path);
                             o = Sprite.Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f), 100f);
                         }
+                        break;
+                    }
+                case "Material":
+                    {
+                        var d = JsonUtility.FromJson<Data>(Encoding.UTF8.GetString(data));
+                        o = new Material(Shader.Find(d.shader)) { color = d.color };
+                        break;
+                    }
+                case "Mesh":
+                    {
+                        var d = JsonUtility.FromJson<Data>(Encoding.UTF8.GetString(data));
+                        o = new Mesh { vertices = d.vertices, triangles = d.triangles };
                         break;
                     }
             }
@@ -168,6 +200,7 @@ namespace UnityEngine
         {
             if (_unloaded) return;
             _unloaded = true;
+            s_Loaded.Remove(this);
             if (unloadAllLoadedObjects)
                 foreach (var o in _instances.Values) if (o != null) Object.Destroy(o);
             _instances.Clear();
