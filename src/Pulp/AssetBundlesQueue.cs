@@ -306,9 +306,9 @@ namespace Pulp
 			float progress = 1f;
 			if(count > 0)
 			{
-				// Items currently downloading weigh 0 here, e.g. 1 waiting download and 1 current
+				// Items still waiting to download weigh 0 here, e.g. 1 current download and 1 current
 				// extract give (0.25 + 0.75) / 2 = 0.5.
-				progress = 0.25f * waitingDownloads.Count
+				progress = 0.25f * currentDownloads.Count
 								+ 0.5f * waitingExtracts.Count
 								+ 0.75f * currentExtracts.Count;
 				progress /= count;

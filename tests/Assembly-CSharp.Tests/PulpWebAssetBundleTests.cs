@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Pulp;
 using UnityEngine;
 using Xunit;
@@ -93,6 +94,24 @@ namespace Tests
             Assert.True(StubServer.RunFramesUntil(() => answers.Count == 2));
             Assert.Equal(new[] { "assets/notes.txt" }, answers["crate_notes"][0].GetAllAssetNames());
             Assert.Null(answers["missing_scene"][0]);
+        }
+
+        [Fact]
+        public void TheQueueProgressOnlyGoesForwardWhileItsBundlesDownload()
+        {
+            Queue();
+            var progress = new List<float>();
+            ((FloatEvent)typeof(AssetBundlesQueue).GetField("onProgressChange", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(queue))
+                .AddListener(p => { if (progress.Count == 0 || progress[progress.Count - 1] != p) progress.Add(p); });
+            int answers = 0;
+            foreach (string name in new[] { "crate_notes", "crate_texture" })
+                queue.Add<AssetBundle>(name, () => 0, bundles => answers++);
+
+            Assert.True(StubServer.RunFramesUntil(() => answers == 2 && queue.CurrentCount == 0));
+            EngineHost.RunFrame();
+
+            // One download running and one waiting, then the second one running, then done.
+            Assert.Equal(new[] { 0.125f, 0.25f, 1f }, progress);
         }
 
         [Fact]
