@@ -53,6 +53,7 @@ namespace Pulp
 					// Flags the controller for a refresh; the texture is rebuilt at LateUpdate,
 					// not right away.
 					this.SetDirty();
+					onDeviceChange.Invoke(device);
 				}
 			}
 		}

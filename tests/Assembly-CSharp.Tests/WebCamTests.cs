@@ -63,6 +63,36 @@ namespace Tests
         }
 
         [Fact]
+        public void AListenerIsToldOnceOfEachNewDevice()
+        {
+            string devices = Environment.GetEnvironmentVariable("UNITY_WEBCAM_DEVICES");
+            Environment.SetEnvironmentVariable("UNITY_WEBCAM_DEVICES", "Back Cam,USB Cam");
+            try
+            {
+                WebCamDeviceSelector selector = Build<WebCamDeviceSelector>("Devices");
+                WebCamController controller = Build<WebCamController>("WebCam");
+                selector.onSelectedDeviceChange.AddListener(device => controller.Device = device);
+                WebCamControllerListener feed = Build<WebCamControllerListener>("Feed");
+                feed.Target = controller;
+                var seen = new List<string>();
+                feed.onDeviceChange.AddListener(device => seen.Add(device?.name));
+                foreach (var b in new MonoBehaviour[] { selector, controller, feed }) b.gameObject.SetActive(true);
+                EngineHost.RunFrame();
+
+                selector.SelectNext(false);
+                EngineHost.RunFrame();
+                selector.SelectNext(false);
+                EngineHost.RunSeconds(1.5f);
+
+                Assert.Equal(new[] { "Back Cam", "USB Cam" }, seen);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("UNITY_WEBCAM_DEVICES", devices);
+            }
+        }
+
+        [Fact]
         public void APictureIsTakenWhenTheCameraIsTurnedNearlyAFullTurn()
         {
             WebCamController controller = Build<WebCamController>("WebCam");
