@@ -24,8 +24,8 @@ public abstract class CompositeContentLoaderBase : ContentLoader
     }
 
     /// <summary>
-    /// Runs every loader in parallel and finishes only when each has raised its success or error
-    /// event.
+    /// Runs every loader in parallel and finishes only when each was already loaded or has raised
+    /// its success or error event.
     /// </summary>
     public static IEnumerator LoadAll(IEnumerable<ContentLoader> loaders, ProcessResult result)
     {
@@ -33,6 +33,7 @@ public abstract class CompositeContentLoaderBase : ContentLoader
             l => l.Load(),
             l => l.onLoaded,
             l => l.onLoadError,
+            LoadStatus.Loaded,
             result);
     }
 
@@ -42,6 +43,7 @@ public abstract class CompositeContentLoaderBase : ContentLoader
             l => l.Unload(),
             l => l.onUnloaded,
             l => l.onUnloadError,
+            LoadStatus.NotLoaded,
             result);
     }
 
@@ -52,7 +54,7 @@ public abstract class CompositeContentLoaderBase : ContentLoader
     static IEnumerator ExecuteLoaders(IEnumerable<ContentLoader> loaders,
         System.Action<ContentLoader> execute,
         System.Func<ContentLoader, UnityEvent> getSuccessEvent, System.Func<ContentLoader, StringEvent> getErrorEvent,
-        ProcessResult result)
+        LoadStatus targetStatus, ProcessResult result)
     {
         Dictionary<ContentLoader, pair<UnityAction, UnityAction<string>>> pendingLoaders =
             new Dictionary<ContentLoader, pair<UnityAction, UnityAction<string>>>();
@@ -88,6 +90,10 @@ public abstract class CompositeContentLoaderBase : ContentLoader
 
         //Trigger loaders execution
         ContentLoader[] toExecute = CollectionUtils.ToArray<ContentLoader>(pendingLoaders.Keys);
+        // A loader already in the target state skips its work and raises nothing, so it counts as
+        // done.
+        foreach (ContentLoader loader in toExecute)
+            if (loader.Status == targetStatus) UnregisterLoader(loader, pendingLoaders, getSuccessEvent, getErrorEvent);
         // Every loader is registered before the first one executes; the loop runs in reverse
         // order.
         for (int i = toExecute.Length - 1; i >= 0; --i) execute(toExecute[i]);

@@ -143,6 +143,32 @@ namespace Tests
         }
 
         [Fact]
+        public void CompositeLoaderCountsAPartAlreadyLoadedAsDone()
+        {
+            CompositeContentLoader level = Build<CompositeContentLoader>("Level");
+            TriggerContentLoader terrain = Build<TriggerContentLoader>("Terrain");
+            TriggerContentLoader props = Build<TriggerContentLoader>("Props");
+            SetSerialized(level, "loaders", new List<ContentLoader> { terrain, props });
+            level.gameObject.SetActive(true);
+            terrain.gameObject.SetActive(true);
+            props.gameObject.SetActive(true);
+            bool loaded = false;
+            level.onLoaded.AddListener(() => loaded = true);
+            level.Load();
+            terrain.SetLoaded();
+            props.SetLoadError("props missing");
+            EngineHost.RunFrames(2);
+            Assert.Equal(LoadStatus.NotLoaded, level.Status);
+
+            level.Load();
+            props.SetLoaded();
+            EngineHost.RunFrames(2);
+
+            Assert.Equal(LoadStatus.Loaded, level.Status);
+            Assert.True(loaded);
+        }
+
+        [Fact]
         public void OpenWorldStreamsTheCellsAroundTheWalkingPlayer()
         {
             OpenWorldManager manager = Build<OpenWorldManager>("World");
