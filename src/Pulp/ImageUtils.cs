@@ -1517,9 +1517,9 @@ namespace Pulp
             }
 
             /// <summary>
-            /// The distance cut uses the true squared distance, but the ranking weights it by the
-            /// absolute cosine between the normals. A contour perpendicular to the edge normal
-            /// therefore gets cost 0 and wins ties. On a miss the cost is infinity.
+            /// The distance cut uses the true squared distance, but the ranking divides it by the
+            /// absolute cosine between the normals, so a contour whose normal matches the edge
+            /// normal costs less. On a miss the cost is infinity.
             /// </summary>
             public bool TryGetClosestContour(
                 Vector2 point,
@@ -1547,7 +1547,7 @@ namespace Pulp
 
                     float cosNormalAngleWeight = Mathf.Abs(Vector2.Dot(normal, localNormal));
 
-                    float cost = cosNormalAngleWeight * sqrDist;
+                    float cost = sqrDist / Mathf.Max(cosNormalAngleWeight, 1e-6f);
 
                     if (cost < bestMatchCost)
                     {

@@ -88,8 +88,8 @@ namespace Pulp
             {
                 if (endInDiff)
                 {
-                    // Remove the intersection part.
-                    if (MathUtils.FromZeroToTwoPi(subEnd - start) >= MathUtils.FromZeroToTwoPi(subStart - start))
+                    // Remove the intersection part; a full circle keeps the one arc from subEnd to subStart.
+                    if (end - start < Mathf.PI * 2f && MathUtils.FromZeroToTwoPi(subEnd - start) >= MathUtils.FromZeroToTwoPi(subStart - start))
                     {
                         resultArc1.SetAnglesRad(start, subStart);
                         resultArc2.SetAnglesRad(subEnd, end);

@@ -42,6 +42,21 @@ namespace Tests
             return handle;
         }
 
+        /// <summary>A white capsule on black, 64 x 64: the pixels within 8 of the segment from (20, 32) to (44, 32).</summary>
+        private static Sprite Capsule()
+        {
+            var texture = new Texture2D(64, 64, TextureFormat.RGBA32, false);
+            var pixels = new Color32[64 * 64];
+            for (int i = 0; i < pixels.Length; i++)
+            {
+                var p = new Vector2(i % 64, i / 64);
+                pixels[i] = (p - new Vector2(Mathf.Clamp(p.x, 20, 44), 32)).sqrMagnitude <= 64 ? new Color32(255, 255, 255, 255) : new Color32(0, 0, 0, 255);
+            }
+            texture.SetPixels32(pixels);
+            texture.Apply();
+            return Sprite.Create(texture, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f), 100f);
+        }
+
         private static Vector2 OnScreen(float x, float y) => new Vector2(640 + 100 * x, 360 + 100 * y);
 
         private static void AssertAt(float x, float y, Vector2 actual)
@@ -118,6 +133,29 @@ namespace Tests
             Assert.InRange(fitted.Nodes[0].radius, 0.58f, 0.66f);
             Assert.InRange(fitted.Nodes[0].center.magnitude, 0f, 0.05f);
             Assert.Equal(0.45f, magnetizer.shapeAsset.Shape.Nodes[0].radius);
+        }
+
+        [Fact]
+        public void TheMagnetizerFitsATwoNodeCapsuleToTheEdgesOfItsPicture()
+        {
+            RoundShape2D fitted = null;
+            RoundShapeMagnetizer magnetizer = Build<RoundShapeMagnetizer>("Magnetizer");
+            JsonUtility.FromJsonOverwrite("{\"maxDisplacementStopThreshold\":0.001,\"maxIterations\":50}", magnetizer);
+            magnetizer.onShapeChanged.AddListener(s => fitted = s);
+            RoundShape2D shape = Shape(Node("left", -0.25f, 0.06f, 0.18f), Node("right", 0.25f, 0.06f, 0.18f));
+            foreach (var node in shape.Nodes) { node.minRadius = 0.1f; node.maxRadius = 1f; }
+            shape.Links.Add(new RoundShape2D.Link("left", "right", 0, 10));
+            magnetizer.shapeAsset = Asset(shape);
+            magnetizer.Source = Capsule();
+            magnetizer.gameObject.SetActive(true);
+
+            magnetizer.ExecuteFullMagnetizationProcess();
+            magnetizer.ExecuteMagnetizationIterations(300);
+
+            // 32 pixels a unit from the middle: the ends are at x -0.375 and 0.375, the radius is 0.25.
+            Assert.Equal(-0.375f, fitted.Nodes[0].center.x, 0.02f);
+            Assert.Equal(0.375f, fitted.Nodes[1].center.x, 0.02f);
+            Assert.All(fitted.Nodes, n => Assert.Equal(0.25f, n.radius, 0.02f));
         }
 
         [Fact]
