@@ -165,9 +165,9 @@ public class FollowVoxel : MonoBehaviour
             // previous scale.
             selfTransform.localScale = Vector3.one;
             Vector3 scale = selfTransform.InverseTransformVector(svoTransform.TransformVector(Vector3.one)); // Get target scale
-            // Divides by the inherited scale, so the object ends up exactly one voxel long in the
-            // SVO's scaled space.
-            selfTransform.localScale = new Vector3(voxelLength / scale.x, voxelLength / scale.y, voxelLength / scale.z); // Dezoom target to SVO scale
+            // Multiplies by the SVO's scale as seen from this object, so the object ends up exactly
+            // one voxel long in the SVO's scaled space.
+            selfTransform.localScale = new Vector3(voxelLength * scale.x, voxelLength * scale.y, voxelLength * scale.z); // Zoom target to SVO scale
         }
     }
 }

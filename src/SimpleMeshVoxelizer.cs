@@ -37,7 +37,7 @@ public class SimpleMeshVoxelizer : MeshVoxelizer
 
     /// <summary>
     /// Widens each triangle's bounding box in the iterator so that integer cells on its edges are
-    /// tested.
+    /// tested; also the tolerance on a mesh width of a whole even number of voxels.
     /// </summary>
     private const float epsilon = 0.01f;
 
@@ -78,8 +78,12 @@ public class SimpleMeshVoxelizer : MeshVoxelizer
             Mathf.CeilToInt(maxDepthVoxelsPerUnit * (meshBoundsSize.y + 2 * voxelLength)),
             Mathf.CeilToInt(maxDepthVoxelsPerUnit * (meshBoundsSize.z + 2 * voxelLength)));
         Vector3 svoBounds = 0.5f * maxDepthVoxelLength * new Vector3(xyzVoxlesCount.x, xyzVoxlesCount.y, xyzVoxlesCount.z);
-        // Moves the mesh center to the center of the SVO box.
-        Vector3 boundsOffset = svoBounds - meshBounds.center;
+        // Moves the mesh center to the center of the SVO box, which is a sample position (samples are taken at integer
+        // positions of the SVO space). Along an axis where the mesh is a whole even number of voxels wide, as the export
+        // of a voxel model can be, its faces would then lie on sample rows, so it is moved half a voxel further.
+        Func<float, float> evenWidthShift = size => Mathf.Abs(0.5f * voxelsPerUnit * size - Mathf.Round(0.5f * voxelsPerUnit * size)) < epsilon ? 0.5f * voxelLength : 0;
+        Vector3 boundsOffset = svoBounds - meshBounds.center
+            + new Vector3(evenWidthShift(meshBoundsSize.x), evenWidthShift(meshBoundsSize.y), evenWidthShift(meshBoundsSize.z));
         if (fillUnder != fillOver)
         {
             // In single-sided fill, the mesh sits flat on the bottom (fillUnder) or the top of the
@@ -269,12 +273,13 @@ public class SimpleMeshVoxelizer : MeshVoxelizer
 
     /// <summary>
     /// Edge normal and offset such that points inside, for the winding used, give a result of zero
-    /// or less.
+    /// or less. The offset is taken at the edge's middle, so the neighbouring triangle, which walks the
+    /// same edge the other way, gets exactly the opposite result and a point on it is never refused by both.
     /// </summary>
     void GetSideNormalAndDelta(Vector2 v0, Vector2 v1, out Vector2 normal, out float delta)
     {
         normal = new Vector2(v0.y - v1.y, v1.x - v0.x).normalized;
-        delta = -Vector2.Dot(normal, v0);
+        delta = -Vector2.Dot(normal, 0.5f * (v0 + v1));
     }
 
     bool IsInside(Vector2 point, Vector2 sideNormal, float sideDelta)

@@ -19,7 +19,9 @@ public class TransformMatrixVerticesTransformation : IVerticesTransformation {
     }
 
     public Vector3 GetTransformedPosition(MeshData mesh, VertexData vertex, Vector3 previousOrderResult, Vector3 currentOrderResult) {
-        // affectVertexCondition is stored but never consulted, so every vertex is transformed.
+        if (!affectVertexCondition(vertex)) {
+            return currentOrderResult;
+        }
         return matrix.MultiplyPoint(currentOrderResult);
     }
 }

@@ -107,6 +107,22 @@ namespace Tests
         }
 
         [Fact]
+        public void AMatrixTransformationMovesOnlyTheVerticesItsConditionAccepts()
+        {
+            EditableMesh surface = Build<EditableMesh>("Surface");
+            surface.gameObject.SetActive(true);
+            var data = new MeshData(Grid());
+            surface.Data = data;
+
+            data.AddTransformation(new TransformMatrixVerticesTransformation(0, Matrix4x4.TRS(Vector3.forward, Quaternion.identity, Vector3.one), v => v.id < 4));
+            data.ApplyTransformations();
+            EngineHost.RunFrame();
+
+            Vector3[] shown = surface.MeshFilter.sharedMesh.vertices;
+            Assert.Equal(new[] { 0, 1, 2, 3 }, System.Linq.Enumerable.Range(0, 25).Where(i => shown[i].z == 1));
+        }
+
+        [Fact]
         public void MeshQueriesFollowTheTopology()
         {
             var data = new MeshData(Grid());

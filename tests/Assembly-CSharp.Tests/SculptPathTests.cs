@@ -85,6 +85,19 @@ namespace Tests
         }
 
         [Fact]
+        public void AMarkerOutsideTheScaledModelIsOneVoxelLong()
+        {
+            var model = Model((x, y, z) => true);
+            model.transform.localScale = new Vector3(2, 2, 2);
+            FollowVoxel marker = Build<FollowVoxel>("Marker");
+            marker.svoFilter = model.Target;
+            model.gameObject.SetActive(true);
+            marker.gameObject.SetActive(true);
+
+            Assert.Equal(new Vector3(2, 2, 2), marker.transform.lossyScale);
+        }
+
+        [Fact]
         public void ABoxAlignedWithTheModelFollowsItsOctree()
         {
             var model = Model((x, y, z) => true);

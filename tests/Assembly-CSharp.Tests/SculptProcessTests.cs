@@ -148,6 +148,29 @@ namespace Tests
             Assert.Equal(64, Count(copy.SvoCopy));
         }
 
+        [Theory]
+        [InlineData(CombinerSvoProcess.Mode.Union, 47)]
+        [InlineData(CombinerSvoProcess.Mode.Intersection, 8)]
+        [InlineData(CombinerSvoProcess.Mode.SourceMinusResult, 20)]
+        [InlineData(CombinerSvoProcess.Mode.ResultMinusSource, 19)]
+        public void TheCombinerJoinsTheModelWithTheSecondOneByItsMode(CombinerSvoProcess.Mode mode, int count)
+        {
+            SvoFilter second = Build<SvoFilter>("Second");
+            second.SharedSvo = Voxels((x, y, z) => x <= 2 && y >= 5 && z <= 2);
+            SvoFilter result = Build<SvoFilter>("Result");
+            second.gameObject.SetActive(true);
+            result.gameObject.SetActive(true);
+            Process<CombinerSvoProcess>((x, y, z) => x < 2 && y < 7 && z < 2, out var svo, p =>
+            {
+                p.secondTarget = second;
+                p.resultTarget = result;
+                p.mode = mode;
+            });
+
+            Assert.Equal(28, Count(svo));
+            Assert.Equal(count, Count(result.SvoCopy));
+        }
+
         [Fact]
         public void TheHeatMapShowsTheDensityOfEachColumnOnTheRenderer()
         {

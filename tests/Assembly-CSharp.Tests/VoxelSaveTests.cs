@@ -94,6 +94,26 @@ namespace Tests
             Assert.Equal(Centers(source.SharedSvo), Centers(target.SharedSvo));
         }
 
+        [Theory]
+        [InlineData(2, 1, 1)]
+        [InlineData(3, 1, 1)]
+        [InlineData(4, 4, 4)]
+        public void AnStlFileOfABlockLoadsBackTheSameVoxels(int width, int height, int depth)
+        {
+            var block = SparseVoxelOctree.CreateInstance(new vec3i(1, 1, 1), 2, 1, Vector3.zero);
+            for (int i = 0; i < width * height * depth; i++)
+                block.Set(i % width, i / width % height, i / width / height, true);
+            SvoFilter source = Filter(block, "Source");
+            SvoFilter target = Filter(null, "Target");
+            string file = Path.Combine(folder, "block.stl");
+
+            SaveSystem<StlVoxelsSaveSystem>(source).SaveToFile(file);
+            SaveSystem<StlVoxelsSaveSystem>(target).LoadFromFile(file);
+
+            Assert.Equal(width * height * depth, Solid(target.SharedSvo).Count);
+            Assert.Equal(Centers(source.SharedSvo), Centers(target.SharedSvo));
+        }
+
         [Fact]
         public void AnStlImportWithoutMergingKeepsTheFacesOutward()
         {
