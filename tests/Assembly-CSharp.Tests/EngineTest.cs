@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -17,7 +19,14 @@ namespace Tests
 
         public void Dispose()
         {
+            EngineHost.SetResourcesPath(null);
             EngineHost.Reset();
+        }
+
+        /// <summary>Resources read from tests/Assembly-CSharp.Tests/Data/folder instead of src/Resources.</summary>
+        protected static void UseResources(string folder, [CallerFilePath] string source = "")
+        {
+            EngineHost.SetResourcesPath(Path.Combine(Path.GetDirectoryName(source), "Data", folder));
         }
 
         /// <summary>Creates an inactive object with a component, so fields can be set before Awake as a scene does.</summary>

@@ -8,16 +8,17 @@ namespace Tests
     internal static class Pictures
     {
         /// <summary>A white disc on black, centred on pixel (cx, cy), on a size x size texture; the sprite covers rect.</summary>
-        public static Sprite Disc(int size, float cx, float cy, float radius, Rect? rect = null)
+        public static Sprite Disc(int size, float cx, float cy, float radius, Rect? rect = null) =>
+            Draw(size, (x, y) => (x - cx) * (x - cx) + (y - cy) * (y - cy) <= radius * radius, rect);
+
+        /// <summary>A size x size texture, white where inside(x, y) holds and black elsewhere; the sprite covers rect.</summary>
+        public static Sprite Draw(int size, System.Func<int, int, bool> inside, Rect? rect = null)
         {
             var texture = new Texture2D(size, size, TextureFormat.RGBA32, false);
             var pixels = new Color32[size * size];
             for (int y = 0; y < size; y++)
                 for (int x = 0; x < size; x++)
-                {
-                    bool inside = (x - cx) * (x - cx) + (y - cy) * (y - cy) <= radius * radius;
-                    pixels[x + y * size] = inside ? new Color32(255, 255, 255, 255) : new Color32(0, 0, 0, 255);
-                }
+                    pixels[x + y * size] = inside(x, y) ? new Color32(255, 255, 255, 255) : new Color32(0, 0, 0, 255);
             texture.SetPixels32(pixels);
             texture.Apply();
             return Sprite.Create(texture, rect ?? new Rect(0, 0, size, size), new Vector2(0.5f, 0.5f), 100f);

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using Pulp;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -9,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class PulpWebAssetBundleTests : EngineTest, IClassFixture<StubServer>, System.IDisposable
+    public class PulpWebAssetBundleTests : EngineTest, IClassFixture<StubServer>
     {
         readonly StubServer server;
         AssetBundlesId bundleId;
@@ -20,16 +18,6 @@ namespace Tests
             this.server = server;
             PlayerPrefs.DeleteKey("BundleCacheIdKey");
         }
-
-        void System.IDisposable.Dispose()
-        {
-            EngineHost.SetResourcesPath(null);
-            Dispose();
-        }
-
-        /// <summary>Resources read from tests/Assembly-CSharp.Tests/Data/Bundles instead of src/Resources.</summary>
-        static void UseResources([CallerFilePath] string source = "") =>
-            EngineHost.SetResourcesPath(Path.Combine(Path.GetDirectoryName(source), "Data", "Bundles"));
 
         /// <summary>The scene's queue, its bundles fetched from "http://127.0.0.1:port/files/".</summary>
         void Queue()
@@ -143,7 +131,7 @@ namespace Tests
         public void ASceneOutsideTheBuildIsLoadedFromTheBundleThatTheLoaderDownloads()
         {
             Queue();
-            UseResources();
+            UseResources("Bundles");
             BundlableSceneLoader loader = Build<BundlableSceneLoader>("GardenLoader");
             loader.sceneName = "Garden";
             loader.bundleName = "garden_scene";

@@ -43,19 +43,8 @@ namespace Tests
         }
 
         /// <summary>A white capsule on black, 64 x 64: the pixels within 8 of the segment from (20, 32) to (44, 32).</summary>
-        private static Sprite Capsule()
-        {
-            var texture = new Texture2D(64, 64, TextureFormat.RGBA32, false);
-            var pixels = new Color32[64 * 64];
-            for (int i = 0; i < pixels.Length; i++)
-            {
-                var p = new Vector2(i % 64, i / 64);
-                pixels[i] = (p - new Vector2(Mathf.Clamp(p.x, 20, 44), 32)).sqrMagnitude <= 64 ? new Color32(255, 255, 255, 255) : new Color32(0, 0, 0, 255);
-            }
-            texture.SetPixels32(pixels);
-            texture.Apply();
-            return Sprite.Create(texture, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f), 100f);
-        }
+        private static Sprite Capsule() =>
+            Pictures.Draw(64, (x, y) => (new Vector2(x, y) - new Vector2(Mathf.Clamp(x, 20, 44), 32)).sqrMagnitude <= 64);
 
         private static Vector2 OnScreen(float x, float y) => new Vector2(640 + 100 * x, 360 + 100 * y);
 
