@@ -244,9 +244,8 @@ public class BetterList<T> : IList<T>, ICollection<T>
 			return false;
 		}
 		for (int i = 0; i < size; ++ i) {
-			// Calls Equals on the stored element, which throws when a stored element is a null
-			// reference.
-			if (buffer[i].Equals(item)) {
+			// Uses the default equality comparer, so a stored null reference is compared safely.
+			if (EqualityComparer<T>.Default.Equals(buffer[i], item)) {
 				return true;
 			}
 		}
@@ -263,7 +262,7 @@ public class BetterList<T> : IList<T>, ICollection<T>
 			return -1;
 		}
 		for (int i = 0; i < size; ++i) {
-			if (buffer[i].Equals(item)) {
+			if (EqualityComparer<T>.Default.Equals(buffer[i], item)) {
 				return i;
 			}
 		}
