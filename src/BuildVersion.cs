@@ -15,7 +15,7 @@ public class BuildVersion {
 
     static void UpdateVersion() {
         EditorApplication.update -= UpdateVersion;
-        string[] dateTime = System.DateTime.Now.ToString().Split(' ');
+        string[] dateTime = System.DateTime.Now.ToString("dd-MM-yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture).Split(' ');
         string[] dayMonthYear = dateTime[0].Split('-');
         DateTime = dayMonthYear[0] + "-" + dayMonthYear[1].ToString() + "-" +  dayMonthYear[2].ToString() + " " + dateTime[1] + " " + dateTime[2];
     }
