@@ -51,7 +51,7 @@ public class CanvasRT_Render : MonoBehaviour
 
         if (moteurRT != null)
         {
-            moteurRT.Release();
+            RenderTexture.ReleaseTemporary(moteurRT);
         }
 
         // Both textures match in size and anti-aliasing, and both follow the panel size times
@@ -69,7 +69,7 @@ public class CanvasRT_Render : MonoBehaviour
 
         if (renderRT != null)
         {
-            renderRT.Release();
+            RenderTexture.ReleaseTemporary(renderRT);
         }
         renderRT = RenderTexture.GetTemporary((int)(rectSize.x * scale),
                                                 (int)(rectSize.y * scale),

@@ -379,8 +379,10 @@ namespace UnityEngine
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) => GetTemporary(width, height, depthBuffer, format, RenderTextureReadWrite.Default, 1);
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite) => GetTemporary(width, height, depthBuffer, format, readWrite, 1);
 
-        /// <summary>A new texture of that description (nothing is pooled: nothing here releases one).</summary>
+        /// <summary>A new texture of that description (nothing is pooled).</summary>
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite, int antiAliasing) =>
             new RenderTexture(width, height, depthBuffer, format, readWrite) { antiAliasing = antiAliasing };
+
+        public static void ReleaseTemporary(RenderTexture temp) => temp.Release();
     }
 }
