@@ -81,6 +81,10 @@ public abstract class Draggable : MonoBehaviour, IBeginDragHandler, IDragHandler
 
     public virtual void OnDrag(PointerEventData data)
     {
+        if (m_DraggingOver == null)
+        {
+            return;
+        }
         SetDraggedPosition(data);
     }
 
@@ -160,6 +164,7 @@ public abstract class Draggable : MonoBehaviour, IBeginDragHandler, IDragHandler
     {
         try
         {
+            m_DraggingOver = null;
             if (m_DraggingIcon != null)
             {
                 Destroy(m_DraggingIcon);
