@@ -172,9 +172,9 @@ public class DynamicQuad : MonoBehaviour {
 		mesh.vertices = vertices;
 		mesh.triangles = triangles;
 		mesh.RecalculateNormals();
-		// When keepMeshInMemory is false the CPU copy is released, so the mesh cannot be read or
-		// edited later.
-		mesh.UploadMeshData(!keepMeshInMemory);
+		// When keepMeshInMemory is false the CPU copy of a mesh created here is released, so it
+		// cannot be read or edited later; an overwritten shared mesh stays readable.
+		mesh.UploadMeshData(!keepMeshInMemory && mesh == lastGeneratedMesh);
 		
 		meshFilter.sharedMesh = mesh;
 		onMeshUpdated.Invoke(mesh);
