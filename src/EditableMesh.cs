@@ -36,15 +36,16 @@ public class EditableMesh : MonoBehaviour {
 		set {
 			if (!object.ReferenceEquals(value, data)) {
 				UnregisterMeshDataListener();
+				geometryChanged = false;
+				// No delayed refresh is still owed for the old data; new data gives the collider
+				// its mesh at once.
+				needsColliderRefresh = false;
 				data = value;
 				if (data != null) {
 					// Both components share the same Mesh object, so later geometry edits show at
 					// once in rendering.
 					mf.sharedMesh = data.GetMesh();
 					mc.sharedMesh = data.GetMesh();
-					// The collider was just given the new mesh, so no delayed refresh is still
-					// owed for the old data.
-					needsColliderRefresh = false;
 				}
 				RegisterMeshDataListener();
 				onDataChanged.Invoke();
