@@ -102,15 +102,13 @@ public class BorderBlurSvoProcess : SvoProcess
         }
     }
 
-    /// <summary>
-    /// Strength is not copied here.
-    /// </summary>
     protected override void CopyParametersTo(SvoProcess process)
     {
         BorderBlurSvoProcess sp = (BorderBlurSvoProcess)process;
         sp.iterations = iterations;
         sp.radius = radius;
         sp.radiusInVoxels = radiusInVoxels;
+        sp.strength = strength;
         sp.displayDebug = displayDebug;
         debugParameters.CopyTo(sp.debugParameters);
     }

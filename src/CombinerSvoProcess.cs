@@ -22,6 +22,7 @@ public class CombinerSvoProcess : SvoProcess
 
     protected override void CopyParametersTo(SvoProcess other)
     {
+        ((CombinerSvoProcess)other).mode = mode;
     }
 
     public override IEnumerator ApplyTo(UndoableVoxelsEditor target)

@@ -43,6 +43,7 @@ public class GradientTestSvoProcess : SvoProcess {
         other.removedVoxelsColor = removedVoxelsColor;
         other.duration = duration;
         other.depthTest = depthTest;
+        other.gradientSource = gradientSource;
     }
 
     public override IEnumerator ApplyTo(UndoableVoxelsEditor target) {

@@ -82,6 +82,8 @@ public class SetVoxelsInPathLoopSvoProcess : SvoProcess
             var o = (SetVoxelsInPathLoopSvoProcess)other;
             o.path = path;
             o.setSolid = setSolid;
+            o.radius = radius;
+            o.radiusInVoxels = radiusInVoxels;
         }
     }
 
