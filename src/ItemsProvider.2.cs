@@ -2,8 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The prefab field is not serialised, so nothing assigns it here and it stays null unless set
-/// elsewhere.
+/// The prefab field is serialised, so it is assigned in the Inspector.
 /// </summary>
 [System.Obsolete]
 public abstract class SimpleItemDisplayersProvider<ITEM, EVENT, DISPLAYER>
@@ -11,6 +10,7 @@ public abstract class SimpleItemDisplayersProvider<ITEM, EVENT, DISPLAYER>
     where EVENT : UnityEngine.Events.UnityEvent<ITEM>, new()
     where DISPLAYER : Pulp.ItemDisplayer<ITEM, EVENT>
 {
+    [SerializeField]
     private DISPLAYER displayerPrefab;
 
     //==============================================================================================================================
