@@ -134,7 +134,7 @@ public static class LayoutUtils {
             childrenUsedForLayout++;
 
             float minHeight = LayoutUtility.GetLayoutProperty(child, e => { return e.minHeight; }, 0);
-            float prefHeight = LayoutUtility.GetLayoutProperty(child, e => { return e.preferredHeight; }, 0);
+            float prefHeight = Mathf.Max(minHeight, LayoutUtility.GetLayoutProperty(child, e => { return e.preferredHeight; }, 0));
             float flexHeight = LayoutUtility.GetLayoutProperty(child, e => { return e.flexibleHeight; }, 0);
 
             // Only positive values count, matching how unset -1 values are ignored.
