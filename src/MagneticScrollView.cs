@@ -18,6 +18,8 @@ public class MagneticScrollView : MonoBehaviour, IEndDragHandler, IDragHandler
     //detect direction
     private Vector2 touchZeroPos;
 
+    private Coroutine waitForUserInputRoutine;
+
     private ScrollRect scrollRect;
     private RectTransform contentRect;
 
@@ -143,9 +145,8 @@ public class MagneticScrollView : MonoBehaviour, IEndDragHandler, IDragHandler
 
         inMotionAtStart = false;
         canMove = false;
-        // A new enumerator is passed here, which does not match a coroutine already running, so a
-        // pending resume is not cancelled.
-        StopCoroutine(WaitForUserInput());
+        // A pending resume is cancelled while the user interacts.
+        StopWaitForUserInput();
     }
 
     public void OnEndDrag(PointerEventData data)
@@ -154,7 +155,7 @@ public class MagneticScrollView : MonoBehaviour, IEndDragHandler, IDragHandler
         Vector2 touchZeroNewPos = new Vector2();
         touchZeroNewPos = touch0.position;
 
-        float distance = Vector2.Distance(touchZeroPos, touchZeroNewPos);
+        float distance = Vector2.Distance(data.pressPosition, touchZeroNewPos);
 
         // A drag under 1.5 px counts as a tap: the previous target is kept and the idle timer is
         // not restarted.
@@ -162,7 +163,7 @@ public class MagneticScrollView : MonoBehaviour, IEndDragHandler, IDragHandler
         {
             canMove = true;
 
-            StopCoroutine(WaitForUserInput());
+            StopWaitForUserInput();
             return;
         }
 
@@ -187,8 +188,8 @@ public class MagneticScrollView : MonoBehaviour, IEndDragHandler, IDragHandler
         }
         canMove = true;
 
-        StopCoroutine(WaitForUserInput());
-        StartCoroutine(WaitForUserInput());
+        StopWaitForUserInput();
+        waitForUserInputRoutine = StartCoroutine(WaitForUserInput());
     }
 
     void MoveContentRect()
@@ -376,8 +377,17 @@ public class MagneticScrollView : MonoBehaviour, IEndDragHandler, IDragHandler
 
     public void ValidationStep()
     {
-        StopCoroutine(WaitForUserInput());
-        StartCoroutine(WaitForUserInput());
+        StopWaitForUserInput();
+        waitForUserInputRoutine = StartCoroutine(WaitForUserInput());
+    }
+
+    private void StopWaitForUserInput()
+    {
+        if (waitForUserInputRoutine != null)
+        {
+            StopCoroutine(waitForUserInputRoutine);
+            waitForUserInputRoutine = null;
+        }
     }
 
     /// <summary>
