@@ -25,7 +25,7 @@ public class PointLine2D : IEnumerable<vec2i>
     }
 
     /// <summary>
-    /// Yields start and end inclusive; the error accumulator begins at half the major step so the
+    /// Yields start and end inclusive; the error accumulator begins just under half the major step so the
     /// minor-axis steps are centred. E.g. (0,0) to (4,2) gives (0,0) (1,0) (2,1) (3,1) (4,2).
     /// </summary>
     public IEnumerator<vec2i> GetEnumerator()
@@ -45,7 +45,7 @@ public class PointLine2D : IEnumerable<vec2i>
         int otherAxis = (pivot + 1) % 2;
         vec2i steps = new vec2i(SignOf(lineSigns.x), SignOf(lineSigns.y));
         vec2i point = start;
-        vec2i sum = new vec2i(bigStep >> 1);
+        vec2i sum = new vec2i((bigStep - 1) >> 1);
 
         // iterate
         yield return point;
