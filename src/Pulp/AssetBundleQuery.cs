@@ -38,6 +38,11 @@ namespace Pulp
 
 		private bool isLoaded = false;
 
+		// Number of live queries waiting on each queue key, so a shared request stays while any still needs it.
+		static Dictionary<string, int> queuedCounts = new Dictionary<string, int>();
+
+		private string queuedKey = null;
+
 		public override bool IsLoaded { get {return isLoaded; } }
 
 		public string BundleName
@@ -81,6 +86,10 @@ namespace Pulp
 			}
 			else
 			{
+				queuedKey = bundleName + BundleNameSuffix;
+				int queued;
+				queuedCounts.TryGetValue(queuedKey, out queued);
+				queuedCounts[queuedKey] = queued + 1;
 				AssetBundlesQueue.Instance
 					.Add<TYPE>(bundleName + BundleNameSuffix,
 								() => CurrentPriority,
@@ -90,14 +99,36 @@ namespace Pulp
 
 		protected virtual void StopLoading()
 		{
-			if(AssetBundlesQueue.Instance != null)
+			string key = queuedKey;
+			if(ReleaseQueueSlot() && AssetBundlesQueue.Instance != null)
 			{
-				AssetBundlesQueue.Instance.Remove(bundleName + BundleNameSuffix);
+				AssetBundlesQueue.Instance.Remove(key);
 			}
+		}
+
+		private bool ReleaseQueueSlot()
+		{
+			if(queuedKey == null)
+				return false;
+			string key = queuedKey;
+			queuedKey = null;
+			int queued;
+			queuedCounts.TryGetValue(key, out queued);
+			if(queued > 1)
+			{
+				queuedCounts[key] = queued - 1;
+				return false;
+			}
+			queuedCounts.Remove(key);
+			return true;
 		}
 
 		void OnLoadedObject(TYPE[] obj)
 		{
+			// A query destroyed while another kept the shared request takes no share of the result.
+			if(this == null)
+				return;
+			ReleaseQueueSlot();
 			counter.AddOrIncrement(bundleName, obj);
 			OnLoaded(obj);
 			// isLoaded is set after OnLoaded, so listeners see a finished state.
