@@ -69,6 +69,7 @@ namespace Pulp
 		public AssetBundlesId bundleId;
 
 		private int lastFrameCount = 0;
+		private bool ready = false;
 
 		[Header("Parameters")]
 		[Range(1, 20)]
@@ -166,11 +167,13 @@ namespace Pulp
 			}
 			else if(waitingExtracts.TryGetValue(name, out item))
 			{
+				item.assetBundle.Unload(false);
 				waitingExtracts.Remove(item.name);
 			}
 			else if(currentExtracts.TryGetValue(name, out item))
 			{
 				StopCoroutine(item.currentCoroutine);
+				item.assetBundle.Unload(false);
 				currentExtracts.Remove(item.name);
 			}
 		}
@@ -216,11 +219,16 @@ namespace Pulp
 			}
 
 			// Wait for initialisation before sending request
+			ready = true;
 			onReady.Invoke();
 		}
 
 		void Update()
 		{
+			if(!ready)
+			{
+				return;
+			}
 			// Continue also raises the empty-queue events, so it must run before the queues are
 			// refreshed.
 			if(!Continue())
@@ -427,6 +435,7 @@ namespace Pulp
 			{
 				Debug.LogError(string.Format(AssetBundleItem.errorMessage,
 								"Extract", name));
+				item.assetBundle.Unload(false);
 				item.fail = true;
 				// Si échec ; onItemLoaded null !
 				item.onItemLoaded.Invoke(item, null);
