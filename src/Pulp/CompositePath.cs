@@ -105,6 +105,16 @@ namespace Pulp
             }
         }
 		
+		void OnEnable()
+		{
+			StartListening();
+		}
+
+		void OnDisable()
+		{
+			StopListening();
+		}
+
 		/// <summary>
 		/// Returns early if already subscribed to the current parent; otherwise it unsubscribes
 		/// from the old parent first, so no handler is ever added twice.
