@@ -16,7 +16,7 @@ namespace Pulp
 
 		public override Vector3 GetRandomPoint()
 		{
-			return transform.TransformPoint( RandomUtils.RandomInCylinder( transform.position , height , radius ) );
+			return transform.TransformPoint( RandomUtils.RandomInCylinder( Vector3.zero , height , radius ) );
 		}
 
 
