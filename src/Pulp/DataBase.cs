@@ -89,7 +89,7 @@ namespace Pulp
 		{
 			object obj;
 			bool result = this.TryGetImmediate(typeof(TYPE), key, out obj);
-			value = (TYPE)obj;
+			value = (obj == null) ? default(TYPE) : (TYPE)obj;
 			return result;
 		}
 
