@@ -84,6 +84,10 @@ namespace Pulp
         /// </summary>
         public void Refresh()
         {
+            if (!pendingRequest.HasValue)
+            {
+                return;
+            }
             requestedKey = pendingRequest;
             pendingRequest.SetNull();
             if (requestedKey.HasValue)
