@@ -72,8 +72,8 @@ namespace Pulp {
 			// Detects changes 
 			bool c0 = p.Count == 0;
 			bool c1 = c.Count == 0;
-			// Nothing inside before or now means no events, and the buffers are left as they are.
-			if (c1 && c0) return;
+			// Nothing inside before or now means no events unless a state event is forced, and the buffers are left as they are.
+			if (c1 && c0 && !forceTriggerCollidedState) return;
 
 			// Chanfe state
 			previousCollided = c;
