@@ -147,8 +147,8 @@ namespace Pulp {
 			for (int i = segmentCount - 1; i >= 0; i--) {
 				float endAngle = i * deltaAngle;
 				
-				// Casting to Vector2 drops the Z of center and of the axes before transforming.
-				var newPosition = (Vector2) (center + radius * (Mathf.Cos(endAngle) * right + Mathf.Sin(endAngle) * up));
+				// The full Vector3 keeps the Z of center and of the axes before transforming.
+				var newPosition = center + radius * (Mathf.Cos(endAngle) * right + Mathf.Sin(endAngle) * up);
 				newPosition = matrix.MultiplyPoint(newPosition);
 				
 				Gizmos.DrawLine(last, newPosition);
