@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Text;
 using SimpleJSON;
 using UnityEngine;
@@ -33,7 +35,7 @@ namespace Pulp
 			if(type == typeof(string))
 			{
 				// A string is taken as the text between the first and the last quote of either
-				// kind, without unescaping; for "'abc'" this gives abc.
+				// kind, with escape sequences unescaped; for "'abc'" this gives abc.
 				int start = json.IndexOfAny(QUOTES);
 				int end = start >= 0 ? json.LastIndexOfAny(QUOTES) : start;
 				// With no quote, or a single one, end does not exceed start and the result is null
@@ -41,14 +43,14 @@ namespace Pulp
 				if(end > start)
 				{
 					++start;
-					return json.Substring(start, end - start);
+					return Regex.Unescape(json.Substring(start, end - start));
 				}
 				else
 				{
 					return null;
 				}
 			}
-			else if(type.IsPrimitive)
+			else if(type.IsPrimitive || type == typeof(decimal))
 			{
 				return FromJson(JSON.Parse(json), type);
 			}
@@ -142,7 +144,7 @@ namespace Pulp
 			{
 				return ToString;
 			}
-			else if(type.IsPrimitive)
+			else if(type.IsPrimitive || type == typeof(decimal))
 			{
 				     if(type == typeof(byte))    return ToByte;
 				else if(type == typeof(sbyte))   return ToSByte;
@@ -235,12 +237,12 @@ namespace Pulp
 
 		private static object ToFloat(JSONNode json) 
 		{
-			return float.Parse(json.Value);
+			return float.Parse(json.Value, CultureInfo.InvariantCulture);
 		}
 
 		private static object ToDouble(JSONNode json) 
 		{
-			return double.Parse(json.Value);
+			return double.Parse(json.Value, CultureInfo.InvariantCulture);
 		}
 
 		private static object ToChar(JSONNode json) 
@@ -257,13 +259,15 @@ namespace Pulp
 
 		private static object ToDecimal(JSONNode json)
 		{
-			return decimal.Parse(json.Value);
+			return decimal.Parse(json.Value, CultureInfo.InvariantCulture);
 		}
 
 
 		public static string ToJson(object obj, bool prettyPrint)
 		{
-			// obj must not be null, since its runtime type picks the writer.
+			// A null obj is written as null; otherwise its runtime type picks the writer.
+			if(obj == null)
+				return "null";
 			Type type = obj.GetType();
 			return GetToJsonMethod(type, prettyPrint).Invoke(obj);
 		}
@@ -276,11 +280,13 @@ namespace Pulp
 				// quotes.
 				return (obj) => '"' + JSONNode.Escape((string)obj) + '"';
 			}
-			else if(type.IsPrimitive)
+			else if(type.IsPrimitive || type == typeof(decimal))
 			{
-				// Primitive output uses ToString, so bool gives True/False and floats follow the
-				// current culture.
-				return (obj) => obj.ToString();
+				// Primitive output uses the invariant culture; bools are lower case and chars are
+				// quoted like strings.
+				return (obj) => obj is bool ? ((bool)obj ? "true" : "false")
+					: obj is char ? '"' + JSONNode.Escape(obj.ToString()) + '"'
+					: Convert.ToString(obj, CultureInfo.InvariantCulture);
 			}
 			else if(type.IsArray)
 			{
