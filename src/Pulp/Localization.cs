@@ -159,6 +159,8 @@ namespace Pulp
             // id wins over the config default, and the first selection rewrites the preference and
             // raises onSelectedLanguageChange.
             SelectedLanguageId = PlayerPrefs.GetString(LangPrefKey, conf.defaultLangId);
+            if (selectedLanguage == null)
+                SelectedLanguageId = conf.defaultLangId;
         }
 
         public static void TryGetText(string key, UnityAction<bool, string> callback)
