@@ -62,9 +62,9 @@ namespace Pulp
 				if(value != key)
 				{
 					key = value;
-					// Uses the field directly, so it assumes the event exists; ValueChangeEvent is
-					// the path that recreates it.
-					onValueChange.Invoke();
+					// Goes through ValueChangeEvent, the path that recreates the event when it
+					// is missing.
+					ValueChangeEvent.Invoke();
 				}
 			}
 		}
@@ -80,7 +80,7 @@ namespace Pulp
 				if(value != lang)
 				{
 					lang = value;
-					onValueChange.Invoke();
+					ValueChangeEvent.Invoke();
 				}
 			}
 		}
@@ -99,7 +99,7 @@ namespace Pulp
 				if(value != this.value)
 				{
 					this.value = value;
-					onValueChange.Invoke();
+					ValueChangeEvent.Invoke();
 				}
 			}
 		}
