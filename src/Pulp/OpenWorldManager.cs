@@ -197,7 +197,7 @@ namespace Pulp
         {
             // Neighbours that are not registered are excluded from the search.
             foreach (OpenWorldNode.Neighbour neighbour in node.Neighbours)
-                if (registeredNodes.ContainsKey(neighbour.node))
+                if (neighbour != null && neighbour.node != null && registeredNodes.ContainsKey(neighbour.node))
                     yield return neighbour.node;
         }
 
