@@ -304,6 +304,13 @@ namespace Pulp
         return;
       }
 
+      if(shapeSprite != null)
+      {
+        ReleaseObject(shapeSprite.texture);
+        ReleaseObject(shapeSprite);
+        shapeSprite = null;
+      }
+
       if(shape != null && width > 0 && height > 0)
       {
         // Origin is rounded to whole pixels. Example: width 101 and relative x 0.5 give 50.5,
@@ -339,6 +346,18 @@ namespace Pulp
     }
 
     // ========================== PRIVATE METHODS ========================== //
+
+    private static void ReleaseObject(UnityEngine.Object obj)
+    {
+      if(Application.isPlaying)
+      {
+        Destroy(obj);
+      }
+      else
+      {
+        DestroyImmediate(obj);
+      }
+    }
 
     private void StartListening()
     {
