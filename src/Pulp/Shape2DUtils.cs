@@ -37,7 +37,28 @@ namespace Pulp
             // Do they intersect?
             if (endRads < startRads)
             {
-                return false;
+                // A range that wraps through zero may still meet the other one past the wrap.
+                if (e1 > Mathf.PI * 2f && e2 <= Mathf.PI * 2f)
+                {
+                    s2 += Mathf.PI * 2f;
+                    e2 += Mathf.PI * 2f;
+                }
+                else if (e2 > Mathf.PI * 2f && e1 <= Mathf.PI * 2f)
+                {
+                    s1 += Mathf.PI * 2f;
+                    e1 += Mathf.PI * 2f;
+                }
+                else
+                {
+                    return false;
+                }
+                startRads = Mathf.Max(s1, s2);
+                endRads = Mathf.Min(e1, e2);
+                if (endRads < startRads)
+                {
+                    return false;
+                }
+                startRads = startRads - Mathf.PI * 2f;
             }
 
             // Return to [0, 2pi].
@@ -324,7 +345,7 @@ namespace Pulp
             }
             else
             {
-                dist = e.sqrMagnitude;
+                dist = rayProj <= 0 ? e.sqrMagnitude : (c.center - s.end).sqrMagnitude;
             }
             // Compared as squared values to avoid a square root. Touching the circle counts as
             // overlap.
