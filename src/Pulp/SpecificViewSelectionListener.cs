@@ -32,7 +32,7 @@ namespace Pulp {
             set {
                 if (value != view) {
                     view = value;
-                    if (isActiveAndEnabled)
+                    if (isActiveAndEnabled && viewStack != null)
                         OnSelectedViewChanged();
                 }
             }
