@@ -47,8 +47,11 @@ namespace Pulp
         /// </summary>
         public static bool IsAssignableToGenericType(this Type givenType, Type genericType)
         {
-            // Interfaces are checked first; then the base chain is walked recursively until
-            // object.
+            // The type itself is checked first, then its interfaces; then the base chain is walked
+            // recursively until object.
+            if (givenType.IsGenericType && givenType.GetGenericTypeDefinition() == genericType)
+                return true;
+
             Type[] interfaceTypes = givenType.GetInterfaces();
 
             foreach (Type it in interfaceTypes)
