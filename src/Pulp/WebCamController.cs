@@ -99,6 +99,7 @@ namespace Pulp
 					lastRequestedFPS == requestedFPS &&
 					EqualityComparer<WebCamDevice?>.Default.Equals(lastDevice, device))
 				{
+					ApplyPlayMode();
 					return;
 				}
 
