@@ -38,11 +38,11 @@ public static class RandomUtils
     public static Vector3 RandomInCylinder(Vector3 pos, float height, float radius)
     {
         Vector2 pos2 = Random.insideUnitCircle * radius;
-        // x and z are overwritten by a sample around the world origin, and y by a value between 0
+        // x and z are offset by a sample around the given position, and y by a value between 0
         // and height.
-        pos.x = pos2.x;
-        pos.z = pos2.y;
-        pos.y = Random.Range(0, height);
+        pos.x += pos2.x;
+        pos.z += pos2.y;
+        pos.y += Random.Range(0, height);
         return pos;
     }
 }
