@@ -102,7 +102,8 @@ public class RenderTextureRenderPanel : RenderPanel {
         // destroyed; a named, assigned asset is kept even if its size differs.
         if (renderTexture != null && string.IsNullOrEmpty(renderTexture.name)) {
             var loadInNewTexture = !Mathf.Approximately(renderTexture.width, expectedTextureSize.x) ||
-                                   !Mathf.Approximately(renderTexture.height, expectedTextureSize.y);
+                                   !Mathf.Approximately(renderTexture.height, expectedTextureSize.y) ||
+                                   renderTexture.antiAliasing != (int) antiAliasing;
 
             if (loadInNewTexture) {
                 Destroy(renderTexture);
@@ -114,8 +115,7 @@ public class RenderTextureRenderPanel : RenderPanel {
             // Clamped to one pixel because a zero-sized rect would give an invalid texture size.
             expectedTextureSize.x = Mathf.Max(1, expectedTextureSize.x);
             expectedTextureSize.y = Mathf.Max(1, expectedTextureSize.y);
-            // Depth buffer of 24 bits; the anti-aliasing value is only applied when a new texture
-            // is made, so changing it resizes nothing unless the old texture was destroyed.
+            // Depth buffer of 24 bits; the anti-aliasing value is set when the texture is made.
             renderTexture = new RenderTexture(Mathf.RoundToInt(expectedTextureSize.x),
                     Mathf.RoundToInt(expectedTextureSize.y), 24, RenderTextureFormat.ARGB32, RenderTextureReadWrite.Default) {
                     antiAliasing = (int) antiAliasing,
