@@ -174,12 +174,13 @@ using UnityEngine;
                 // Check for completition  and determine the status.
                 if (!www.isDone)
                 {
-                    // Field values go into the message unmasked, so a password field appears in
-                    // the timeout text.
+                    // Password and token field values are masked in the timeout text.
                     string message = "Timeout: [url => '" + url + "'";
                     foreach (var kvp in fields)
                     {
-                        message += " " + kvp.Key + " => " + kvp.Value;
+                        bool isSecret = kvp.Key.IndexOf("password", System.StringComparison.OrdinalIgnoreCase) >= 0
+                                        || kvp.Key.IndexOf("token", System.StringComparison.OrdinalIgnoreCase) >= 0;
+                        message += " " + kvp.Key + " => " + (isSecret ? "***" : kvp.Value);
                     }
                     message += ']';
 
