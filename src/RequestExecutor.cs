@@ -119,13 +119,16 @@ public class RequestExecutor : Pulp.DefaultableBehaviour<RequestExecutor>
         // finish hook.
         request.onStart.AddListener(OnRequestStart);
 
-        // Executing the same request twice prefixes domainUrl twice.
-        request.url = domainUrl + request.url;
+        // The domainUrl prefix is applied only once, so the same request can be executed again.
+        if (string.IsNullOrEmpty(domainUrl) || request.url == null || !request.url.StartsWith(domainUrl))
+        {
+            request.url = domainUrl + request.url;
+        }
 
         foreach (KeyValuePair<string, string> header in injectedHeaders)
         {
-            // Dictionary.Add throws if the request already has a header with the same key.
-            request.headers.Add(header.Key, header.Value);
+            // An existing header with the same key is replaced by the injected value.
+            request.headers[header.Key] = header.Value;
         }
 
         // Add the request to the queue if processing.
