@@ -11,10 +11,14 @@ public class RuntimeState : MonoBehaviour,ISerializationCallbackReceiver
 	}
 
 	/// <summary>
-	/// Applies the serialized _active flag to the GameObject each time Unity deserializes this
-	/// component.
+	/// Unity deserializes this component off the main thread; the serialized _active flag is
+	/// applied to the GameObject in Awake.
 	/// </summary>
 	public void OnAfterDeserialize()
+	{
+	}
+
+	private void Awake()
 	{
         gameObject.SetActive(_active);
 	}
