@@ -12,15 +12,32 @@ public class SetTriggerAfterRandomDelay : StateMachineBehaviour
     /// </summary>
     private Dictionary<Animator, float> timers = new Dictionary<Animator, float>();
 
+    /// <summary>
+    /// Number of visits per animator whose exit has not run yet.
+    /// </summary>
+    private Dictionary<Animator, int> visits = new Dictionary<Animator, int>();
+
     public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
         // Each entry starts a fresh delay between minDelay and maxDelay.
-        timers.Add(animator, Random.Range(minDelay, maxDelay));
+        timers[animator] = Random.Range(minDelay, maxDelay);
+        int count;
+        visits.TryGetValue(animator, out count);
+        visits[animator] = count + 1;
     }
 
     public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
-        timers.Remove(animator);
+        int count;
+        if (visits.TryGetValue(animator, out count) && count > 1)
+        {
+            visits[animator] = count - 1;
+        }
+        else
+        {
+            visits.Remove(animator);
+            timers.Remove(animator);
+        }
     }
 
     public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
