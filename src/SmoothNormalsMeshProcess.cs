@@ -127,9 +127,9 @@ public class SmoothNormalsMeshProcess : MeshProcess {
 		for (int i = normals.Length - 1; i >= 0; --i) {
 			if (countBuffer[i] > 1) {
 				Vector3 dPos = sumBuffer[i] / countBuffer[i] - normals[i];
-				// Results are not normalized here, so smoothed normals can come out shorter than
-				// unit length.
+				// Results are normalized here, so smoothed normals keep unit length.
 				normals[i] += factor * dPos;
+				normals[i].Normalize();
 				
 			}
 		}
