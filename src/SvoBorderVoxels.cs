@@ -71,7 +71,11 @@ public class SvoBorderVoxels : IEnumerable<vec3i> {
 			var cy = chunk.y;
 			var cz = chunk.z;
 			if (depth == 0) {
-				if (svo.GetChunk(cx, cy, cz).IsFull == solidSide) {
+				if (svo.GetChunk(cx, cy, cz).IsFull == solidSide && (
+					svo.GetChunk(cx - 1, cy, cz).IsEmpty == solidSide || svo.GetChunk(cx + 1, cy, cz).IsEmpty == solidSide ||
+					svo.GetChunk(cx, cy - 1, cz).IsEmpty == solidSide || svo.GetChunk(cx, cy + 1, cz).IsEmpty == solidSide ||
+					svo.GetChunk(cx, cy, cz - 1).IsEmpty == solidSide || svo.GetChunk(cx, cy, cz + 1).IsEmpty == solidSide
+				)) {
 					yield return new vec3i(cx, cy, cz);
 				}
 				continue;
