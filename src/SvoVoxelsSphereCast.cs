@@ -105,26 +105,10 @@ public class SvoVoxelsSphereCast: IEnumerable<vec3i>
 		Bounds bounds = svo.Bounds;
 		
 		Vector3 boundsMin = bounds.min, boundsMax = bounds.max;
-		// Only the faces the sphere approaches are grown by the radius, so the ray test catches
-		// the sphere touching them first.
-		if (direction.x >= 0)
-		{
-			boundsMin.x -= localRadius;
-		} else {
-			boundsMax.x += localRadius;
-		}
-		if (direction.y >= 0)
-		{
-			boundsMin.y -= localRadius;
-		} else {
-			boundsMax.y += localRadius;
-		}
-		if (direction.z >= 0)
-		{
-			boundsMin.z -= localRadius;
-		} else {
-			boundsMax.z += localRadius;
-		}
+		// All faces are grown by the radius, so the ray test catches the sphere touching any
+		// of them, on entry and on exit.
+		boundsMin -= new Vector3(localRadius, localRadius, localRadius);
+		boundsMax += new Vector3(localRadius, localRadius, localRadius);
 		bounds.SetMinMax(boundsMin, boundsMax);
 		
 		// Check for collision
