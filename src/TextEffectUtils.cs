@@ -60,6 +60,9 @@ public static class TextEffectUtils
 	/// </summary>
 	public static int GetLineEnd(List<UIVertex> vertexList, int startIndex) {
 		int characterCount = GetCharacterCount(vertexList);
+		if (startIndex >= characterCount) {
+			return startIndex;
+		}
 		
 		float xMin, xMax, yMin, yMax;
 		GetCharacterPos(vertexList, startIndex, out xMin, out xMax, out yMin, out yMax);
