@@ -124,8 +124,12 @@ public class UndoableVoxelsEditor : MonoBehaviour, IUndoable {
 		// records nothing.
 		bool hasChanged = SvoUtility.Set(svo, voxel, solid);
 		if (hasChanged) {
-			SvoUtility.Set(filledVoxels, voxel, solid);
-			SvoUtility.Set(emptiedVoxels, voxel, !solid);
+			// A change that reverses an earlier one in this group clears that record instead.
+			SparseVoxelOctree opposite = solid ? emptiedVoxels : filledVoxels;
+			SparseVoxelOctree same = solid ? filledVoxels : emptiedVoxels;
+			if (!SvoUtility.Set(opposite, voxel, false)) {
+				SvoUtility.Set(same, voxel, true);
+			}
 			return true;
 		}
 		return false;
@@ -142,8 +146,9 @@ public class UndoableVoxelsEditor : MonoBehaviour, IUndoable {
 	public bool SetEmpty() {
 		// If it is full, each voxel will be emptied
 		foreach (vec3i voxel in SvoUtility.GetVoxels(svo, true)) { 
-			SvoUtility.Set(filledVoxels, voxel, false);
-			SvoUtility.Set(emptiedVoxels, voxel, true);
+			if (!SvoUtility.Set(filledVoxels, voxel, false)) {
+				SvoUtility.Set(emptiedVoxels, voxel, true);
+			}
 		}
 		return svo.SetEmpty();
 	}
@@ -151,8 +156,9 @@ public class UndoableVoxelsEditor : MonoBehaviour, IUndoable {
 	public bool SetFull() {
 		// If it is empty, each voxel will be filled
 		foreach (vec3i voxel in SvoUtility.GetVoxels(svo, false)) {
-			SvoUtility.Set(filledVoxels, voxel, true);
-			SvoUtility.Set(emptiedVoxels, voxel, false);
+			if (!SvoUtility.Set(emptiedVoxels, voxel, false)) {
+				SvoUtility.Set(filledVoxels, voxel, true);
+			}
 		}
 		return svo.SetFull();
 	}
