@@ -38,7 +38,7 @@ public class VertexPath : MonoBehaviour, IUndoable, ISerializationCallbackReceiv
         }
         if(loop && p > 0) {
             points[p].pathToNext = GetIntermediateVertices(points[p].vertex, points[0].vertex);
-        } else if(p == 0) {
+        } else if(p >= 0) {
             points[p].pathToNext = null;
         }
         onChange.Invoke();
