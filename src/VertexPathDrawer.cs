@@ -39,6 +39,7 @@ public class VertexPathDrawer : MonoBehaviour {
                 return;
             }
             path = value;
+            dirty = true;
             if (isActiveAndEnabled) {
                 StartListening();
             }
