@@ -67,8 +67,8 @@ public class WebGlSupportWWW
 
     private void CreateWWW(BaseRequest request)
     {
-        // With no fields or binary data this empty form is still sent as the body.
-        WWWForm form = new WWWForm();
+        // Stays null when there are no fields or binary data, so no body is sent.
+        WWWForm form = null;
 
         if (request.fields.Count > 0 || request.binaryData.Count > 0)
         {
@@ -98,13 +98,16 @@ public class WebGlSupportWWW
 
         // Form headers such as Content-Type overwrite same-named request headers so the multipart
         // boundary matches.
-        foreach(KeyValuePair<string, string> kvp in form.headers)
+        if (form != null)
         {
-            request.headers[kvp.Key] = kvp.Value;
+            foreach(KeyValuePair<string, string> kvp in form.headers)
+            {
+                request.headers[kvp.Key] = kvp.Value;
+            }
         }
 
-        // A non-null body makes WWW send a POST, even with an empty form.
-        www = new WWW(request.url, form.data, request.headers);
+        // A non-null body makes WWW send a POST; without a form the request is a GET.
+        www = new WWW(request.url, form != null ? form.data : null, request.headers);
     }
 
     private void CreateJsLibWWW(BaseRequest request)
