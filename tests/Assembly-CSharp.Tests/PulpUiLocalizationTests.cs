@@ -84,6 +84,13 @@ namespace Tests
         }
 
         [Fact]
+        public void ASavedLanguageThatTheConfigNoLongerListsGivesWayToTheDefault()
+        {
+            PlayerPrefs.SetString(Localization.Config.langPlayerPrefKey, "de");
+            Assert.Equal("fr", Localization.SelectedLanguageId);
+        }
+
+        [Fact]
         public void ACsvWithoutItsKeyColumnIsRefused()
         {
             UseResources("Localization");

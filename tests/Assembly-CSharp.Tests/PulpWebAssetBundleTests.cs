@@ -57,7 +57,7 @@ namespace Tests
             AssetBundleQuery loaded = null;
             query.onLoaded.AddListener(q => loaded = q);
 
-            // The version file and the bundle are fetched side by side: wait for both.
+            // The bundle is fetched once the version file has come: wait for both.
             Assert.True(StubServer.RunFramesUntil(() => loaded != null && MainTexture(query) != null && bundleId.BundleVersion != 0));
 
             var texture = (Texture2D)MainTexture(query);
@@ -188,6 +188,20 @@ namespace Tests
             EngineHost.RunFrame();
 
             Assert.Equal(0, queue.CurrentCount);
+            Assert.Empty(EngineHost.Exceptions);
+        }
+
+        [Fact]
+        public void AQueryDestroyedWhileAnotherWaitsForTheSameBundleLeavesTheOtherLoading()
+        {
+            Queue();
+            AssetBundlesQueriableTexture kept = TexturedRenderer("crate_texture");
+            AssetBundlesQueriableTexture dropped = TexturedRenderer("crate_texture");
+            EngineHost.RunFrame();
+
+            Object.Destroy(dropped.gameObject);
+
+            Assert.True(StubServer.RunFramesUntil(() => MainTexture(kept) != null));
             Assert.Empty(EngineHost.Exceptions);
         }
     }

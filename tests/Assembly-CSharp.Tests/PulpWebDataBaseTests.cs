@@ -104,6 +104,31 @@ namespace Tests
         }
 
         [Fact]
+        public void ARequesterAskedForAnotherKeyThenBackForTheOneInFlightGetsThatEntity()
+        {
+            Scene<DictionaryDatabaseEntityStorage>();
+            ItemRequester requester = Build<ItemRequester>("Requester");
+            requester.gameObject.SetActive(true);
+            var got = new List<Item>();
+            requester.onSuccess.AddListener(got.Add);
+            requester.Request(2);
+            EngineHost.RunFrame();
+
+            requester.Request(1);
+            requester.Request(2);
+
+            Assert.True(StubServer.RunFramesUntil(() => got.Count == 1));
+            Assert.Equal("Second item", got[0].name);
+        }
+
+        [Fact]
+        public void JsonTextsReadBackWhatWasWritten()
+        {
+            Assert.Equal("say \"hi\"\n", JsonUtils.FromJson<string>(JsonUtils.ToJson("say \"hi\"\n", false)));
+            Assert.Equal("[1.5,null,true]", JsonUtils.ToJson(new object[] { 1.5f, null, true }, false));
+        }
+
+        [Fact]
         public void AListRequesterGetsTheFoundEntitiesInKeyOrderInOneBatch()
         {
             Scene<WeakDictionaryDatabaseEntityStorage>();

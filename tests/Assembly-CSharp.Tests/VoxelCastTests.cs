@@ -81,5 +81,16 @@ namespace Tests
             var ray = new Ray(new Vector3(0, 30, 3), Vector3.right); // y = 15 in voxels, the grid ends at 4
             Assert.Empty(new SvoVoxelsSphereCast(filter.transform, filter.SharedSvo, ray, float.PositiveInfinity, 1f, SvoVoxelsSphereCast.RadiusType.World, false));
         }
+
+        [Fact]
+        public void ASphereCastAlongXJustAboveTheModelFindsTheTopVoxelsItGrazes()
+        {
+            var (filter, _) = Row();
+            var ray = new Ray(new Vector3(0, 9, 3), Vector3.right); // y = 4.5 in voxels, half a voxel above the grid
+            var grazed = new SvoVoxelsSphereCast(filter.transform, filter.SharedSvo, ray, float.PositiveInfinity, 3f, SvoVoxelsSphereCast.RadiusType.World, false).ToList();
+            Assert.Contains(new vec3i(0, 3, 1), grazed);
+            Assert.Contains(new vec3i(7, 3, 1), grazed);
+            Assert.DoesNotContain(grazed, v => v.y < 3);
+        }
     }
 }

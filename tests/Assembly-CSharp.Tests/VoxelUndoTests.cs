@@ -88,6 +88,26 @@ namespace Tests
         }
 
         [Fact]
+        public void UndoingAPressThatFilledAVoxelAndEmptiedItAgainLeavesItEmpty()
+        {
+            UndoManager manager = Build<UndoManager>("UndoManager");
+            manager.gameObject.SetActive(true);
+            SparseVoxelOctree svo = Ball();
+            UndoableVoxelsEditor editor = Build<UndoableVoxelsEditor>("Editor");
+            Serialize(editor, "target", Filter(svo));
+            editor.undoManager = manager;
+            editor.gameObject.SetActive(true);
+            EngineHost.RunFrame();
+
+            editor.RegisterForUndo();
+            editor.Set(new vec3i(0, 0, 0), true);
+            editor.Set(new vec3i(0, 0, 0), false);
+            editor.IncrementUndoManager();
+            manager.Undo();
+            Assert.Equal(19, Solid(svo).Count);
+        }
+
+        [Fact]
         public void MaxSavedGroupsPressesCanBeUndone()
         {
             UndoManager manager = Build<UndoManager>("UndoManager");
