@@ -79,7 +79,7 @@ public class CanvasRT_Render : MonoBehaviour
         Camera_Manager.instance.cameraRender.targetTexture = renderRT;
 
         // The panel shows the render camera output, not the shadow camera output.
-        CanvasRT_Manager.instance.canvasRTPanel.rawImage.texture = renderRT as Texture;
+        CanvasRT_Manager.instance.canvasRTPanel.rawImage.texture = renderRT;
     }
 
     bool ResAsChanged()

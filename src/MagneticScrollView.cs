@@ -152,8 +152,7 @@ public class MagneticScrollView : MonoBehaviour, IEndDragHandler, IDragHandler
     public void OnEndDrag(PointerEventData data)
     {
         Touch touch0 = Input.GetTouch(0);
-        Vector2 touchZeroNewPos = new Vector2();
-        touchZeroNewPos = touch0.position;
+        Vector2 touchZeroNewPos = touch0.position;
 
         float distance = Vector2.Distance(data.pressPosition, touchZeroNewPos);
 

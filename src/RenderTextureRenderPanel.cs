@@ -79,8 +79,7 @@ public class RenderTextureRenderPanel : RenderPanel {
     }
 
     private Vector2 GetExpectedTextureSize() {
-        Vector2 size = matchScreenResolution ? UIUtils.ToScreenRect(rectTransform).size : rectTransform.rect.size;
-        return size;
+        return matchScreenResolution ? UIUtils.ToScreenRect(rectTransform).size : rectTransform.rect.size;
     }
 
     private void UpdateRenderTextureAndCamera() {

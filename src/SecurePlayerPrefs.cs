@@ -60,8 +60,7 @@ public static class SecurePlayerPrefs {
 
 	public static bool HasKey(string key){
 		var k = GenerateMD5 (key);
-		var v = PlayerPrefs.HasKey (k);
-		return v;
+		return PlayerPrefs.HasKey (k);
 	}
 
 	private static string GenerateMD5(string text){

@@ -105,8 +105,7 @@ namespace UnityEngine.SceneManagement
         // ---- internal ----
         static SceneData NewScene(string name, int buildIndex)
         {
-            var d = new SceneData { Handle = s_NextHandle++, Name = name, BuildIndex = buildIndex, Path = "Assets/" + name + ".unity" };
-            return d;
+            return new SceneData { Handle = s_NextHandle++, Name = name, BuildIndex = buildIndex, Path = "Assets/" + name + ".unity" };
         }
 
         internal static SceneData Data(int handle)
