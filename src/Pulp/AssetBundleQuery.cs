@@ -38,11 +38,6 @@ namespace Pulp
 
 		private bool isLoaded = false;
 
-		// Number of live queries waiting on each queue key, so a shared request stays while any still needs it.
-		static Dictionary<string, int> queuedCounts = new Dictionary<string, int>();
-
-		private string queuedKey = null;
-
 		public override bool IsLoaded { get {return isLoaded; } }
 
 		public string BundleName
@@ -86,10 +81,6 @@ namespace Pulp
 			}
 			else
 			{
-				queuedKey = bundleName + BundleNameSuffix;
-				int queued;
-				queuedCounts.TryGetValue(queuedKey, out queued);
-				queuedCounts[queuedKey] = queued + 1;
 				AssetBundlesQueue.Instance
 					.Add<TYPE>(bundleName + BundleNameSuffix,
 								() => CurrentPriority,
@@ -99,28 +90,10 @@ namespace Pulp
 
 		protected virtual void StopLoading()
 		{
-			string key = queuedKey;
-			if(ReleaseQueueSlot() && AssetBundlesQueue.Instance != null)
+			if(AssetBundlesQueue.Instance != null)
 			{
-				AssetBundlesQueue.Instance.Remove(key);
+				AssetBundlesQueue.Instance.Remove(bundleName + BundleNameSuffix);
 			}
-		}
-
-		private bool ReleaseQueueSlot()
-		{
-			if(queuedKey == null)
-				return false;
-			string key = queuedKey;
-			queuedKey = null;
-			int queued;
-			queuedCounts.TryGetValue(key, out queued);
-			if(queued > 1)
-			{
-				queuedCounts[key] = queued - 1;
-				return false;
-			}
-			queuedCounts.Remove(key);
-			return true;
 		}
 
 		void OnLoadedObject(TYPE[] obj)
@@ -128,7 +101,6 @@ namespace Pulp
 			// A query destroyed while another kept the shared request takes no share of the result.
 			if(this == null)
 				return;
-			ReleaseQueueSlot();
 			counter.AddOrIncrement(bundleName, obj);
 			OnLoaded(obj);
 			// isLoaded is set after OnLoaded, so listeners see a finished state.

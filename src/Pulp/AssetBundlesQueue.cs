@@ -28,6 +28,7 @@ namespace Pulp
 			public Func<int> getPriority;
 			public bool fail = false;
 			public AssetBundle assetBundle;
+			public int requestCount = 0;
 
 			[Header("Progress")]
 			public float downloadProgress = 0.0f;
@@ -142,6 +143,7 @@ namespace Pulp
 				}
 				waitingDownloads.Add(name, item);
 			}
+			++item.requestCount;
 
 			// Each caller's callback is cast to the type it asked for; two callers asking the same
 			// name with different types would share the first item's type.
@@ -150,10 +152,14 @@ namespace Pulp
 			});
 		}
 
-		// Remove queries waiting for this bundle
+		// Remove queries waiting for this bundle; the item stays while another request still waits for it
 		public void Remove(string name)
 		{
 			AssetBundleItem item;
+			if(TryFindItem(name, out item) && --item.requestCount > 0)
+			{
+				return;
+			}
 			if(waitingDownloads.TryGetValue(name, out item))
 			{
 				waitingDownloads.Remove(item.name);
