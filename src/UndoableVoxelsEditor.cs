@@ -124,15 +124,19 @@ public class UndoableVoxelsEditor : MonoBehaviour, IUndoable {
 		// records nothing.
 		bool hasChanged = SvoUtility.Set(svo, voxel, solid);
 		if (hasChanged) {
-			// A change that reverses an earlier one in this group clears that record instead.
-			SparseVoxelOctree opposite = solid ? emptiedVoxels : filledVoxels;
-			SparseVoxelOctree same = solid ? filledVoxels : emptiedVoxels;
-			if (!SvoUtility.Set(opposite, voxel, false)) {
-				SvoUtility.Set(same, voxel, true);
-			}
+			RecordChange(voxel, solid);
 			return true;
 		}
 		return false;
+	}
+
+	/// <summary>
+	/// A change that reverses an earlier one in this group clears that record instead.
+	/// </summary>
+	private void RecordChange(vec3i voxel, bool solid) {
+		if (!SvoUtility.Set(solid ? emptiedVoxels : filledVoxels, voxel, false)) {
+			SvoUtility.Set(solid ? filledVoxels : emptiedVoxels, voxel, true);
+		}
 	}
 
 	public bool SetAll(IEnumerable<vec3i> voxels, bool solid) {
@@ -146,9 +150,7 @@ public class UndoableVoxelsEditor : MonoBehaviour, IUndoable {
 	public bool SetEmpty() {
 		// If it is full, each voxel will be emptied
 		foreach (vec3i voxel in SvoUtility.GetVoxels(svo, true)) { 
-			if (!SvoUtility.Set(filledVoxels, voxel, false)) {
-				SvoUtility.Set(emptiedVoxels, voxel, true);
-			}
+			RecordChange(voxel, false);
 		}
 		return svo.SetEmpty();
 	}
@@ -156,9 +158,7 @@ public class UndoableVoxelsEditor : MonoBehaviour, IUndoable {
 	public bool SetFull() {
 		// If it is empty, each voxel will be filled
 		foreach (vec3i voxel in SvoUtility.GetVoxels(svo, false)) {
-			if (!SvoUtility.Set(emptiedVoxels, voxel, false)) {
-				SvoUtility.Set(filledVoxels, voxel, true);
-			}
+			RecordChange(voxel, true);
 		}
 		return svo.SetFull();
 	}
