@@ -83,12 +83,19 @@ namespace Tests
             return db;
         }
 
-        [Fact]
-        public void ARequesterGetsAnEntityFromTheServerOnceThenFromTheDataBase()
+        /// <summary>The scene with an active requester of Items.</summary>
+        ItemRequester RequesterScene()
         {
             Scene<DictionaryDatabaseEntityStorage>();
             ItemRequester requester = Build<ItemRequester>("Requester");
             requester.gameObject.SetActive(true);
+            return requester;
+        }
+
+        [Fact]
+        public void ARequesterGetsAnEntityFromTheServerOnceThenFromTheDataBase()
+        {
+            ItemRequester requester = RequesterScene();
             var got = new List<Item>();
             requester.onSuccess.AddListener(got.Add);
 
@@ -106,9 +113,7 @@ namespace Tests
         [Fact]
         public void ARequesterAskedForAnotherKeyThenBackForTheOneInFlightGetsThatEntity()
         {
-            Scene<DictionaryDatabaseEntityStorage>();
-            ItemRequester requester = Build<ItemRequester>("Requester");
-            requester.gameObject.SetActive(true);
+            ItemRequester requester = RequesterScene();
             var got = new List<Item>();
             requester.onSuccess.AddListener(got.Add);
             requester.Request(2);
@@ -175,9 +180,7 @@ namespace Tests
         [Fact]
         public void AnUnknownKeyOrAReplyWithoutJsonEndsTheRequestInError()
         {
-            Scene<DictionaryDatabaseEntityStorage>();
-            ItemRequester requester = Build<ItemRequester>("Requester");
-            requester.gameObject.SetActive(true);
+            ItemRequester requester = RequesterScene();
             var errors = new List<string>();
             requester.onError.AddListener(errors.Add);
 
