@@ -174,7 +174,6 @@ public class SurfaceVoxelsPathEditor : MonoBehaviour, IDragHandler, IPointerDown
     public void OnPointerUp(PointerEventData evt)
     {
         dragging = false;
-        newPoint = false;
     }
     public void OnDrag(PointerEventData evt)
     {

@@ -127,10 +127,10 @@ public class VertexPathEditor : MonoBehaviour, IDragHandler, IPointerDownHandler
 					indices.MoveNext();
 					bool found = false;
 					int keyIndex = 1;
-					// Maps the segment end in AllPoints to the first key point beyond it, which is
-					// the insertion index in key order.
+					// Maps the segment end in AllPoints to the first key point at or beyond it, which
+					// is the insertion index in key order.
 					while (indices.MoveNext()) {
-						if (indices.Current > insertIndex) {
+						if (indices.Current >= insertIndex) {
 							insertIndex = keyIndex;
 							found = true;
 							break;
@@ -154,7 +154,6 @@ public class VertexPathEditor : MonoBehaviour, IDragHandler, IPointerDownHandler
 
 	public void OnPointerUp(PointerEventData evt) {
 		dragging = false;
-		newPoint = false;
 	}
 
 	public void OnDrag(PointerEventData evt) {
@@ -178,8 +177,8 @@ public class VertexPathEditor : MonoBehaviour, IDragHandler, IPointerDownHandler
 			SelectedIndex = -1;
 			dragging = false;
 		} else if (Input.GetButtonDown(cancelInputAxis)) {
-			// Cancel removes a point this press created, or restores the dragged point's original
-			// vertex.
+			// Cancel removes a point the last press created, or restores the dragged point's
+			// original vertex.
 			if (newPoint) {
 				path.RemovePoint(selectedIndex);
 				SelectedIndex = -1;

@@ -83,6 +83,23 @@ namespace Tests
         }
 
         [Fact]
+        public void AClickOnASegmentThatEndsAtAKeyInsertsBeforeThatKeyAndCancelRemovesItAfterRelease()
+        {
+            VertexPath path = Surface(out var surface);
+            Click(surface, -1.9f, -1.9f);
+            Click(surface, 1.9f, 1.9f);
+            Click(surface, 1.9f, -1.9f);
+
+            Click(surface, 1.4f, 1.6f); // beside the segment from vertex 18 to the key at 24
+            Assert.Equal(new[] { 0, 23, 24, 4 }, Ids(path.KeyPoints));
+
+            EngineHost.SetButton("Cancel", true);
+            EngineHost.RunFrame();
+            EngineHost.SetButton("Cancel", false);
+            Assert.Equal(new[] { 0, 24, 4 }, Ids(path.KeyPoints));
+        }
+
+        [Fact]
         public void TheEditableMeshShowsTheTransformationsInTheirOrder()
         {
             EditableMesh surface = Build<EditableMesh>("Surface");

@@ -53,6 +53,12 @@ namespace Tests
             Assert.Equal(new vec3i(5, 4, 0), path.GetPoint(3));
             Undo.Undo();
             Assert.Equal(new vec3i(6, 6, 0), path.GetPoint(3));
+
+            Click(model.gameObject, 3, 3);
+            EngineHost.SetButton("Cancel", true);
+            EngineHost.RunFrame();
+            EngineHost.SetButton("Cancel", false);
+            Assert.Equal(new[] { new vec3i(1, 1, 0), new vec3i(3, 1, 0), new vec3i(6, 1, 0), new vec3i(6, 6, 0) }, path.Points);
         }
 
         [Fact]
