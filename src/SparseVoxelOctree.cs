@@ -436,12 +436,12 @@ public class SparseVoxelOctree : BetterScriptableObject, ISerializable, ISeriali
 		}
 		
 		/// <summary>
-		/// Collapses every subtree at relDepth into full or empty by fill rate; nodes already
-		/// without children are kept.
+		/// Collapses every subtree at relDepth into full or empty by fill rate; above relDepth,
+		/// nodes already without children are kept.
 		/// </summary>
 		public void Truncate(int relDepth, float fillRateLimit)
 		{
-			if (this.children == null) return;
+			if (this.children == null && relDepth > 0) return;
 			
 			if (relDepth == 0)
 			{
@@ -460,6 +460,11 @@ public class SparseVoxelOctree : BetterScriptableObject, ISerializable, ISeriali
 				for (int i=8-1; i>=0; --i)
 				{
 					children[i].Truncate(relDepth, fillRateLimit);
+					// A child that collapsed to empty no longer holds anything.
+					if (children[i].IsEmpty)
+					{
+						this.fillMask = (byte)(this.fillMask & (byte)~(1 << i));
+					}
 				}
 			}
 		}
