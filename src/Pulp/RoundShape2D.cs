@@ -465,6 +465,7 @@ namespace Pulp
       set
       {
         runtimeShape = value;
+        toBeInit = false;
       }
     }
 

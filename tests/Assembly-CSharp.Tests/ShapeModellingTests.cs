@@ -184,7 +184,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ResettingTheAssetBringsBackTheShapeOfItsFile()
+        public void ResettingTheAssetBringsBackTheShapeOfItsFileAndAShapeAssignedBeforeAnyReadIsKept()
         {
             RoundShape2DAsset asset = Asset(Shape(Node("a", 1, 2, 0.5f)));
             asset.Shape.FindNode("a").center = new Vector2(3, 4);
@@ -192,6 +192,11 @@ namespace Tests
             asset.ResetShape();
 
             AssertAt(1, 2, asset.Shape.FindNode("a").center);
+
+            RoundShape2D assigned = Shape(Node("b", 5, 6, 0.5f));
+            RoundShape2DAsset fresh = Asset(Shape(Node("a", 1, 2, 0.5f)));
+            fresh.Shape = assigned;
+            Assert.Same(assigned, fresh.Shape);
         }
 
         [Fact]
