@@ -214,6 +214,7 @@ public class MachineManager : MonoBehaviour
 
         currentRotateSpeed = rotateSpeed;
         rotateTo = new Vector3(0, angle, 0);
+        ResetRotate();
         rotateCoroutine = RotateCircle();
         StartCoroutine(rotateCoroutine);
     }

@@ -125,6 +125,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ATurnToTheClosestMachineReplacesTheTurnInProgressSoResetStopsTheRing()
+        {
+            Unlocked();
+            Click("MachineB");
+            MachineManager.instance.RotateToClosestMachine();
+            EngineHost.RunFrame();
+
+            MachineManager.instance.ResetRotate();
+            float stopped = RingYaw;
+            EngineHost.RunSeconds(1);
+            Assert.Equal(stopped, RingYaw);
+        }
+
+        [Fact]
         public void SpreadingTwoFingersZoomsTowardThePointBetweenThem()
         {
             Unlocked();
