@@ -29,16 +29,16 @@ public static class Analytics
 
         config = Resources.Load<AnalyticsConfig>("AnalyticsConfig");
 
-        // Create the sender for sending things
-        sender = new GameObject("AnalyticsRequestExecutor").AddComponent<AnalyticsSender>();
-        sender.Initialize(config);
-        // The sender hosts the send coroutines, so it must survive scene loads or queued messages
-        // stop going out.
-        GameObject.DontDestroyOnLoad(sender.gameObject);
-
         // Init config stuff
         if (config != null)
         {
+            // Create the sender for sending things
+            sender = new GameObject("AnalyticsRequestExecutor").AddComponent<AnalyticsSender>();
+            sender.Initialize(config);
+            // The sender hosts the send coroutines, so it must survive scene loads or queued messages
+            // stop going out.
+            GameObject.DontDestroyOnLoad(sender.gameObject);
+
             application = config.GetApplicationJson();
             return config.IsEnabled;
         }

@@ -64,5 +64,14 @@ namespace Tests
             File.Delete(first);
             File.Delete(second);
         }
+
+        [Fact]
+        public void WithoutItsConfigurationAnalyticsStaysOffAndMakesNoSender()
+        {
+            UseResources("Localization");
+            Assert.False(Analytics.Initialize());
+            Assert.False(Analytics.Initialize());
+            Assert.Null(UnityEngine.GameObject.Find("AnalyticsRequestExecutor"));
+        }
     }
 }
