@@ -60,8 +60,9 @@ public class SvoFilter : MonoBehaviour
 			{
 				if (usingCopy)
 				{
-					// A private copy is owned here and destroyed when replaced.
-					Destroy(svo);
+					// A private copy is owned here and destroyed when replaced; lastSvo holds it even
+					// when the inspector has already written the new value into svo.
+					Destroy(lastSvo);
 				}
 				
 				SetSvo(value, false);
