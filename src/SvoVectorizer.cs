@@ -483,8 +483,11 @@ public abstract class SvoVectorizer : MonoBehaviour, IEnumerable<Mesh>
     /// <param name="mesh">The mesh in which to copy buffers.</param>
     protected virtual void CopyBuffersToMesh(Mesh mesh)
     {
-        // ToArray receives the mesh's current array, presumably so it can reuse an array of
-        // matching size.
+        // A re-used mesh is emptied first: Unity rejects new vertices while the old triangles
+        // index past them.
+        mesh.Clear();
+        // ToArray receives the mesh's current array, which it would re-use at a matching size;
+        // after Clear it makes a new one.
         mesh.vertices = vertices.ToArray(mesh.vertices);
         // Triangles are assigned after vertices; Unity rejects indices beyond the current vertex
         // count.
