@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// This component is meant for comments and has no influence on the application behaviour.
 /// 
-/// Once deserialized, it is destroyed.
+/// Once awake in the running application, it is destroyed.
 /// </summary>
 public class Comment : MonoBehaviour, ISerializationCallbackReceiver {
 	/// <summary>
@@ -15,10 +15,14 @@ public class Comment : MonoBehaviour, ISerializationCallbackReceiver {
 	public void OnBeforeSerialize() {
 	}
 	
-	/// <summary>
-	/// Runs on every deserialization, so the comment stays out of the running application.
-	/// </summary>
 	public void OnAfterDeserialize() {
+	}
+	
+	/// <summary>
+	/// Runs once the component is loaded, so the comment stays out of the running application;
+	/// Destroy is not allowed during deserialization.
+	/// </summary>
+	void Awake() {
 		Destroy(this);
 	}
 }
